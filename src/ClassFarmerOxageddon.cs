@@ -1,0 +1,81 @@
+using UnityEngine;
+
+namespace QualeVel
+{
+    /// <summary>
+    /// Line attack of range 6 that plays ground fire along the selected cells and damages any
+    /// occupant.
+    /// </summary>
+    class ClassFarmerOxageddon : BaseTargetedAbility
+    {
+        public override string GetName()
+        {
+            return "Oxageddon";
+        }
+
+        public override string GetSprite()
+        {
+            return "FarmerAbilityAtlas,icon_skill_oxageddon";
+        }
+
+        public override int GetStaminaCost()
+        {
+            return 3;
+        }
+
+        public override int GetRadius()
+        {
+            return 0;
+        }
+        public override int GetRange()
+        {
+            return 6;
+        }
+        public override TargetedAbilityShape GetShape()
+        {
+            return TargetedAbilityShape.Line;
+        }
+
+        public override int GetDamageModifier()
+        {
+            return 2;
+        }
+
+        public override ViewTargetedAbility._OnSelected GetOnSelected()
+        {
+            return delegate(int x, int y)
+            {
+                // Every three cells the animation delay grows by 0.1s, so fire sweeps down the
+                // line in groups of three.
+                float Dly = 0;
+                int lol = 0;
+                Player.PlaySound("Bull1");
+                foreach (Vector2i V2 in ViewTargetedAbility.SelectedSquares)
+                {
+                    int InsideDex = V2.x;
+                    int InsideDex2 = V2.y;
+                    Cell SelectedCell = Player.CurrentCell.ParentMap.GetCell(InsideDex, InsideDex2);
+                    SelectedCell.PlayOneoffAnimation("spells/groundfire", Dly, new Vector3(0, 0, -50));
+                    lol++;
+                    if (lol >= 3)
+                    {
+                        lol = 0;
+                        Dly += 0.1f;
+                    }
+                    if (SelectedCell.CombatObject != null)
+                    {
+                        // Each occupant takes AttackActor and then a second subtraction of
+                        // GetDamage with the same +2 modifier straight from Health.
+                        Player.pPhysics.AttackActor(this, SelectedCell.CombatObject, GetDamageModifier(), null, string.Empty, 0);
+                        SelectedCell.CombatObject.GetPart<Parts.Combat>().Health -= Player.GetPart<Parts.Combat>().GetDamage(SelectedCell.CombatObject.GetPart<Parts.Combat>().HealthType, GetDamageModifier());
+                    }
+                }
+                Player.pPhysics.bActed = true;
+                AdventureController.Controller.Stamina -= GetStaminaCost();
+                // Returns to the dungeon view after stamina is paid.
+                AdventureController.Controller.Views.SetView("Dungeon");
+            };
+        }
+
+    }
+}

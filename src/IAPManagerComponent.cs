@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no behaviour; it exists only as a component type.
+/// </summary>
+public class IAPManagerComponent : MonoBehaviour
+{
+}
