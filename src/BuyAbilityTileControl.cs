@@ -1,10 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Glyph.Json;
-using TGUnity;
-using exSpriteManagement;
-using exSpriteMapFormat;
 
 namespace QualeVel
 {

@@ -1,9 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Glyph.Json;
-using TGUnity;
-using exSpriteManagement;
-using exSpriteMapFormat;
 
 namespace QualeVel
 {

@@ -1,13 +1,5 @@
-using Glyph.Json;
 using UnityEngine;
 using System.Collections.Generic;
-using exSpriteManagement;
-using exSpriteMapFormat;
-using TGUnity;
-using ExitGames.Client.GUI;
-using ExitGames.Client.Photon;
-using ExitGames.LoadBalancing;
-using ExitGames.Client.DemoParticle;
 using System;
 
 namespace QualeVel

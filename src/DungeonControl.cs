@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using UnityEngine;
-using FullInspector;
-using exUI;
 
 namespace QualeVel
 {

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using QualeVel.Calendar;
 using Wintellect.PowerCollections;
 using System.Reflection;
 using UnityEngine;
 using QualeVel;
-using QualeVel.ActorFactory;
 using QualeVel.Particles;
 
 public static class Rules {

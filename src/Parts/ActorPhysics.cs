@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using Freehold;
 using QualeVel.Particles;
 namespace QualeVel.Parts
 {

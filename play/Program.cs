@@ -1,0 +1,99 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>
+/// The host: builds each scene's root objects (the engine's scene files are not part of the game's code), loads
+/// the first scene and runs the frame loop on typed input, a command a line (see README.md).
+/// </summary>
+public static class Program
+{
+	public static void Scenes()
+	{
+		Engine.Scenes["Town"] = () => { Common(); };
+		Engine.Scenes["Adventure"] = () => { Common(); };
+		// "Main Menu" has no code of its own in the game: it opens the town.
+		Engine.Scenes["Main Menu"] = () => Application.LoadLevel("Town");
+	}
+
+	static void Common()
+	{
+		Camera main = new GameObject("Main Camera").AddComponent<Camera>();
+		main.transform.position = new Vector3(0, 0, -10);
+		Camera ui = new GameObject("_UICamera").AddComponent<Camera>();
+		ui.transform.position = new Vector3(0, 0, -10);
+	}
+
+	/// <summary>A fresh engine with the first scene loaded and one frame run.</summary>
+	public static void Start(string dataPath)
+	{
+		Engine.Reset();
+		UnityEngine.Random.seed = 0;
+		if (dataPath != null) Application.persistentDataPath = dataPath;
+		Scenes();
+		Engine.LoadScene("Town");
+		Engine.Frame();
+	}
+
+	public static void Main(string[] args)
+	{
+		Start(args.Length > 0 ? args[0] : null);
+		string line;
+		while (!Application.Quitting && (line = Console.In.ReadLine()) != null)
+		{
+			if (line.Trim() == "quit") break;
+			Console.Out.Write(Run(line));
+		}
+		PlayerPrefs.Save();
+	}
+
+	/// <summary>Runs one command and what it prints; each command runs at least one frame.</summary>
+	public static string Run(string line)
+	{
+		string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		StringWriter o = new StringWriter();
+		if (w.Length == 0) return "";
+		switch (w[0])
+		{
+			case "frames":
+				for (int i = int.Parse(w[1]); i > 0; i--) Engine.Frame();
+				return "";
+			case "key":
+				KeyCode k;
+				if (!Enum.TryParse(w[1], out k)) { o.WriteLine("no key " + w[1]); break; }
+				Input.Press(k);
+				break;
+			case "tap":
+				if (w.Length == 3) { FingerGestures.Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); break; }
+				Collider c = Engine.AllObjects.Where(g => g.activeInHierarchy && g.name == w[1]).Select(g => g.collider).FirstOrDefault(x => x != null && x.enabled);
+				if (c == null) { o.WriteLine("nothing to tap named " + w[1]); break; }
+				Vector3 at = GameObject.Find("_UICamera").GetComponent<Camera>().WorldToScreenPoint(c.transform.position);
+				FingerGestures.Tap(new Vector2(at.x, at.y));
+				break;
+			case "show":
+				Show(o);
+				break;
+			default:
+				o.WriteLine("commands: tap NAME | tap X Y | key NAME | frames N | show | quit");
+				return o.ToString();
+		}
+		Engine.Frame();
+		return o.ToString();
+	}
+
+	static void Show(TextWriter o)
+	{
+		o.WriteLine("scene " + Application.loadedLevelName);
+		foreach (GameObject g in Engine.AllObjects.Where(g => g.activeInHierarchy))
+		{
+			Vector3 p = g.transform.position;
+			string where = " @" + p.x.ToString("0") + "," + p.y.ToString("0");
+			exPlane d = g.GetComponent<exPlane>();
+			if (d != null && g.renderer != null && g.renderer.enabled) o.WriteLine("  " + d + where);
+			Collider c = g.collider;
+			if (c != null && c.enabled && (g.name.Contains("Command-") || g.name.Contains("Command{")))
+				o.WriteLine("  button " + g.name);
+		}
+	}
+}
