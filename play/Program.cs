@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using QualeVel;
 using UnityEngine;
 
 /// <summary>
@@ -11,18 +12,22 @@ public static class Program
 {
 	public static void Scenes()
 	{
-		Engine.Scenes["Town"] = () => { Common(); };
-		Engine.Scenes["Adventure"] = () => { Common(); };
+		Engine.Scenes["Town"] = () => { Common(); new GameObject("TownController").AddComponent<TownController>(); };
+		Engine.Scenes["Adventure"] = () => { Common(); new GameObject("AdventureController").AddComponent<AdventureController>(); };
 		// "Main Menu" has no code of its own in the game: it opens the town.
 		Engine.Scenes["Main Menu"] = () => Application.LoadLevel("Town");
 	}
 
 	static void Common()
 	{
+		// Both cameras show 768 units of height, as the views' layout assumes; the interface camera looks at its own
+		// part of the world, away from the map. The scene's controller is the game's GameController.
 		Camera main = new GameObject("Main Camera").AddComponent<Camera>();
+		main.orthographicSize = 384;
 		main.transform.position = new Vector3(0, 0, -10);
 		Camera ui = new GameObject("_UICamera").AddComponent<Camera>();
-		ui.transform.position = new Vector3(0, 0, -10);
+		ui.orthographicSize = 384;
+		ui.transform.position = new Vector3(5000, 0, -10);
 	}
 
 	/// <summary>A fresh engine with the first scene loaded and one frame run.</summary>
@@ -48,7 +53,7 @@ public static class Program
 		PlayerPrefs.Save();
 	}
 
-	/// <summary>Runs one command and what it prints; each command runs at least one frame.</summary>
+	/// <summary>Runs one command and returns what it prints; each command runs at least one frame.</summary>
 	public static string Run(string line)
 	{
 		string[] w = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -57,8 +62,8 @@ public static class Program
 		switch (w[0])
 		{
 			case "frames":
-				for (int i = int.Parse(w[1]); i > 0; i--) Engine.Frame();
-				return "";
+				for (int i = int.Parse(w[1]); i > 1; i--) Engine.Frame();
+				break;
 			case "key":
 				KeyCode k;
 				if (!Enum.TryParse(w[1], out k)) { o.WriteLine("no key " + w[1]); break; }
@@ -66,10 +71,10 @@ public static class Program
 				break;
 			case "tap":
 				if (w.Length == 3) { FingerGestures.Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); break; }
-				Collider c = Engine.AllObjects.Where(g => g.activeInHierarchy && g.name == w[1]).Select(g => g.collider).FirstOrDefault(x => x != null && x.enabled);
+				Collider c = Engine.AllObjects.Where(g => g.name == w[1] && g.activeInHierarchy && g.layer != 2)
+					.Select(g => g.collider).FirstOrDefault(x => x != null && x.enabled);
 				if (c == null) { o.WriteLine("nothing to tap named " + w[1]); break; }
-				Vector3 at = GameObject.Find("_UICamera").GetComponent<Camera>().WorldToScreenPoint(c.transform.position);
-				FingerGestures.Tap(new Vector2(at.x, at.y));
+				FingerGestures.Tap(ScreenPoint(c.transform.position));
 				break;
 			case "show":
 				Show(o);
@@ -82,18 +87,26 @@ public static class Program
 		return o.ToString();
 	}
 
+	/// <summary>Where a point of the world is on the screen, through the camera nearest to it (the interface's or the map's).</summary>
+	static Vector2 ScreenPoint(Vector3 at)
+	{
+		Camera ui = GameObject.Find("_UICamera").GetComponent<Camera>(), main = GameObject.Find("Main Camera").GetComponent<Camera>();
+		Camera near = Vector2.Distance(at, ui.transform.position) < Vector2.Distance(at, main.transform.position) ? ui : main;
+		Vector3 s = near.WorldToScreenPoint(at);
+		return new Vector2(s.x, s.y);
+	}
+
 	static void Show(TextWriter o)
 	{
-		o.WriteLine("scene " + Application.loadedLevelName);
-		foreach (GameObject g in Engine.AllObjects.Where(g => g.activeInHierarchy))
+		View current = ViewManager.Manager == null ? null : ViewManager.Manager.CurrentView;
+		o.WriteLine("scene " + Application.loadedLevelName + ", view " + (current == null ? "-" : current.ViewID));
+		foreach (GameObject g in Engine.AllObjects.Where(g => g.activeInHierarchy && g.layer != 2))
 		{
-			Vector3 p = g.transform.position;
+			Vector2 p = ScreenPoint(g.transform.position);
 			string where = " @" + p.x.ToString("0") + "," + p.y.ToString("0");
-			exPlane d = g.GetComponent<exPlane>();
-			if (d != null && g.renderer != null && g.renderer.enabled) o.WriteLine("  " + d + where);
+			foreach (exPlane d in g.GetComponents<exPlane>().Where(d => d.Drawn)) o.WriteLine("  " + d + where);
 			Collider c = g.collider;
-			if (c != null && c.enabled && (g.name.Contains("Command-") || g.name.Contains("Command{")))
-				o.WriteLine("  button " + g.name);
+			if (c != null && c.enabled && g.name.Contains("Command")) o.WriteLine("  button " + g.name + where);
 		}
 	}
 }

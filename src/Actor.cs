@@ -163,29 +163,29 @@ namespace QualeVel
 
 		/// <summary>
 		/// The text comes from a pool, is placed at Offset from the actor and fades to zero alpha
-		/// over Life.
+		/// over delay seconds.
 		/// </summary>
-		public void PlayOneoffOverlayText(string Text, float Life, UnityEngine.Vector3 Offset)
+		public void PlayOneoffOverlayText(string Text, float delay, UnityEngine.Vector3 offset)
 		{
-			UnityEngine.GameObject gameObject = TemporaryFontPool.GetSmallFont(Life);
-			gameObject.transform.position = this.WorldPosition + Offset;
+			UnityEngine.GameObject gameObject = TemporaryFontPool.GetSmallFont(delay);
+			gameObject.transform.position = this.WorldPosition + offset;
 			gameObject.GetComponent<exSpriteFont>().text = Text;
 			gameObject.GetComponent<exSpriteFont>().Commit();
 			gameObject.GetComponent<FontPoolTemporary>().A = this;
-			gameObject.GetComponent<FontPoolTemporary>().Offset = Offset;
-			LeanTween.alpha(gameObject, 0f, Life);
+			gameObject.GetComponent<FontPoolTemporary>().Offset = offset;
+			LeanTween.alpha(gameObject, 0f, delay);
 		}
 
 		/// <summary>
 		/// The overlay is a separate actor with a one-shot animation part that follows this actor
 		/// at Offset.
 		/// </summary>
-		public void PlayOneoffOverlayAnimation(string Animation, float Delay, UnityEngine.Vector3 Offset, Action AfterAnimation, bool bFlip = false, bool bHold = false)
+		public void PlayOneoffOverlayAnimation(string Animation, float delay, UnityEngine.Vector3 offset, Action AfterAnimation = null, bool bFlip = false, bool bHold = false)
 		{
 			Actor actor = ActorFactory.Factory.CreateObject("Object");
 			actor.Visible = true;
-			actor.AddPart(new QualeVel.Parts.AnimationOneshot(Animation, Delay, AfterAnimation, bHold, bFlip));
-			actor.Follow(this, Offset);
+			actor.AddPart(new QualeVel.Parts.AnimationOneshot(Animation, delay, AfterAnimation, bHold, bFlip));
+			actor.Follow(this, offset);
 		}
 
 		/// <summary>

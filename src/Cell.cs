@@ -11,6 +11,11 @@ namespace QualeVel
 	public class Cell
 	{
 		/// <summary>
+		/// Named Wall codes: 0 is open floor; a column (5) blocks walking but not sight.
+		/// </summary>
+		public enum WallType { Empty = 0, Column = 5 }
+
+		/// <summary>
 		/// GetOrdinalAdjacentEnemies already shuffles its cells, so the first entry is a random
 		/// pick.
 		/// </summary>
@@ -378,7 +383,7 @@ namespace QualeVel
 		/// The effect is a new "Object" actor carrying an AnimationOneshot part. It is placed in
 		/// world space but is not added to this cell's Actors.
 		/// </summary>
-		public void PlayOneoffAnimation(string Animation, float Delay, Vector3 Offset, Action AfterAnimation, bool bFlip = false)
+		public void PlayOneoffAnimation(string Animation, float Delay, Vector3 Offset, Action AfterAnimation = null, bool bFlip = false)
 		{
 			Actor var_O = ActorFactory.Factory.CreateObject("Object");
 			var_O.WorldPosition = Center + Offset;

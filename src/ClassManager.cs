@@ -155,12 +155,11 @@ public static class ClassManager
 	}
 
 	/// <summary>
-	/// Reads only the in-memory temporary set, not the saved pref written by SetAbility, and that
-	/// set is emptied on every Init.
+	/// A temporary grant or one saved by SetAbility.
 	/// </summary>
 	public static bool HasAbility(string ID)
 	{
-		return TempAbilities.ContainsKey(ID);
+		return TempAbilities.ContainsKey(ID) || Rules.GetPrefInt(ID, 0) != 0;
 	}
 
 	public static void IncrementClassLevel(string Class)

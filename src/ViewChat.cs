@@ -374,7 +374,7 @@ namespace QualeVel
 			if (!string.IsNullOrEmpty(Dialog.Chat[Stage].Emote))
 			{
 				string e = Dialog.Chat[Stage].Emote;
-				if (e == "Spencer" && QualeVel.Rules.IsMerryChristmas)
+				if (e == "Spencer" && Rules.IsMerryChristmas)
 				{
 					e = "spencer_hat";
 				}
@@ -388,7 +388,7 @@ namespace QualeVel
 			else
 			{
 				string s = Dialog.Chat[Stage].Speaker;
-				if (s == "Spencer" && QualeVel.Rules.IsMerryChristmas)
+				if (s == "Spencer" && Rules.IsMerryChristmas)
 				{
 					s = "spencer_hat";
 				}
@@ -412,7 +412,7 @@ namespace QualeVel
 			if (!string.IsNullOrEmpty(Dialog.Chat[Stage].DisplayName))
 			{
 				string n = Dialog.Chat[Stage].DisplayName;
-				if (n == "Spencer" && QualeVel.Rules.IsMerryChristmas)
+				if (n == "Spencer" && Rules.IsMerryChristmas)
 				{
 					n = "Merry Spencer";
 				}
@@ -428,7 +428,7 @@ namespace QualeVel
 			else
 			{
 				string s = Dialog.Chat[Stage].Speaker;
-				if (s == "Spencer" && QualeVel.Rules.IsMerryChristmas)
+				if (s == "Spencer" && Rules.IsMerryChristmas)
 				{
 					s = "Merry Spencer";
 				}

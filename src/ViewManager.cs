@@ -385,7 +385,7 @@ namespace QualeVel
 					{
 						ViewPanel p = v as ViewPanel;
 						
-						if (p.Scrolling != ScrollingModes.None)
+						if (p.Scrolling != ViewPanelScrolling.None)
 						{
 							Scrolling = p;
 							Scrolling.BeginScroll(FingerPos);

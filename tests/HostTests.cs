@@ -14,6 +14,25 @@ public class HostTests
 		return dir;
 	}
 
+	/// <summary>Runs the program itself, as a restart would, on the typed commands; returns what it printed.</summary>
+	public static string RunProgram(string dataFolder, params string[] commands)
+	{
+		var start = new System.Diagnostics.ProcessStartInfo("dotnet", "\"" + typeof(Program).Assembly.Location + "\" \"" + dataFolder + "\"")
+		{
+			RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false
+		};
+		using (var p = System.Diagnostics.Process.Start(start))
+		{
+			p.ErrorDataReceived += (s, e) => { };
+			p.BeginErrorReadLine();
+			foreach (string c in commands) p.StandardInput.WriteLine(c);
+			p.StandardInput.WriteLine("quit");
+			string output = p.StandardOutput.ReadToEnd();
+			p.WaitForExit();
+			return output;
+		}
+	}
+
 	[Fact]
 	public void StartOpensTheTownAndAnswersShow()
 	{

@@ -59,6 +59,16 @@ public class exPlane : MonoBehaviour
 		if (helper != null && helper.autoResizeCollision) helper.UpdateCollider();
 	}
 
+	/// <summary>The host: whether the plane would be seen (renderer on, object active, not hidden on layer 2, not faded out).</summary>
+	public bool Drawn
+	{
+		get
+		{
+			Renderer r = gameObject.renderer;
+			return r != null && r.enabled && gameObject.activeInHierarchy && gameObject.layer != 2 && (ColorCount == 0 || GetColor(0).a > 0);
+		}
+	}
+
 	// The colours a tween fades or tints (a sprite's colour; a font's top and bottom colours).
 	internal virtual int ColorCount { get { return 0; } }
 	internal virtual Color GetColor(int i) { return Color.white; }

@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace QualeVel
+{
+    /// <summary>
+    /// Ultimate: a magic arrow flies to a chosen enemy along a path that bends towards other
+    /// enemies (FindPath.MagicArrow), hitting each one it passes once.
+    /// </summary>
+    class ClassArcherAbilityMagicArrow : BaseTargetedAbility
+    {
+        public ClassArcherAbilityMagicArrow()
+        {
+            bUltimate = true;
+        }
+
+        public override string GetName()
+        {
+            return "Magic Arrow";
+        }
+
+        public override string GetID()
+        {
+            return "UA_A_MA";
+        }
+
+        public override string GetCommand()
+        {
+            return "MagicArrow";
+        }
+
+        public override string GetSprite()
+        {
+            return "ArcherAbilityAtlas,icon_skill_magic_arrow_highlight";
+        }
+
+        public override int GetStaminaCost()
+        {
+            return 3;
+        }
+
+        public override int GetRange()
+        {
+            return 8;
+        }
+
+        public override TargetedAbilityShape GetShape()
+        {
+            return TargetedAbilityShape.Cell;
+        }
+
+        /// <summary>
+        /// A square without an enemy is refused and the targeting view stays open.
+        /// </summary>
+        public override ViewTargetedAbility._OnSelected GetOnSelected()
+        {
+            return delegate(int x, int y)
+            {
+                Map M = Player.CurrentCell.ParentMap;
+                Cell Target = M.GetCell(x, y);
+                if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
+                {
+                    ViewEffects.FloatingBannerText("Choose an enemy.");
+                    SoundManager.PlaySound("AbilityFail");
+                    return;
+                }
+                FindPath Path = new FindPath();
+                Path.PerformPathfind2(M, Player.CurrentCell.x, Player.CurrentCell.y, x, y, FindPath.MagicArrow, false);
+                List<Actor> Hit = new List<Actor>();
+                Cell C = Player.CurrentCell;
+                float Dly = 0;
+                foreach (string D in Path.Directions)
+                {
+                    C = C.GetCellFromDirection(D);
+                    if (C == null)
+                    {
+                        break;
+                    }
+                    C.PlayOneoffAnimation("spells/magic_arrow", Dly, new Vector3(0, 0, -50));
+                    Dly += 0.05f;
+                    if (C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
+                    {
+                        Hit.Add(C.CombatObject);
+                    }
+                }
+                if (!Hit.Contains(Target.CombatObject))
+                {
+                    Hit.Add(Target.CombatObject);
+                }
+                Player.PlaySound("Bow");
+                foreach (Actor A in Hit)
+                {
+                    Player.pPhysics.AttackActor(this, A, 0, null, "Magic", 0);
+                }
+                Player.pPhysics.bActed = true;
+                AdventureController.Controller.Stamina -= GetStaminaCost();
+                AdventureController.Controller.Views.SetView("Dungeon");
+            };
+        }
+    }
+}

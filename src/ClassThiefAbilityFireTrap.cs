@@ -1,0 +1,63 @@
+using UnityEngine;
+
+namespace QualeVel
+{
+    /// <summary>
+    /// Sets a fire trap on the free cell next to the player in a chosen direction; it burns the
+    /// first enemy that steps on it (Parts.FireTrap).
+    /// </summary>
+    class ClassThiefAbilityFireTrap : BaseActivatedDirectionalAbility
+    {
+        public override string GetName()
+        {
+            return "Fire Trap";
+        }
+
+        public override string GetID()
+        {
+            return "UA_T_FT";
+        }
+
+        public override string GetCommand()
+        {
+            return "FireTrap";
+        }
+
+        public override string GetSprite()
+        {
+            return "ThiefAbilityAtlas,icon_skill_fire_trap_highlight";
+        }
+
+        public override string GetDescription()
+        {
+            return "Press icon to use, then press arrow to choose direction.";
+        }
+
+        public override int GetStaminaCost()
+        {
+            return 2;
+        }
+
+        public override bool OnBeforeMove(string Direction)
+        {
+            if (!IsSelected || AdventureController.Controller.Stamina < GetStaminaCost())
+            {
+                return false;
+            }
+            Cell TrapCell = Player.CurrentCell.GetCellFromDirection(Direction);
+            if (TrapCell == null || !TrapCell.IsWalkable() || !TrapCell.IsEmpty() || TrapCell.HasActor("FireTrap"))
+            {
+                ViewEffects.FloatingBannerText("There's something blocking the way.");
+                SoundManager.PlaySound("AbilityFail");
+                return false;
+            }
+            AdventureController.Controller.Stamina -= GetStaminaCost();
+            TrapCell.AddActor("FireTrap");
+            Player.PlaySound("poof");
+            Player.pPhysics.Skeleton.PlaySpriterAnimation("blockhead/throw2", null);
+            Player.pPhysics.bActed = true;
+            AdventureController.Controller.SelectDefaultMelee();
+            return false;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace QualeVel
+{
+    /// <summary>
+    /// Ultimate: a whirling spin that strikes every enemy in the eight surrounding cells twice.
+    /// </summary>
+    class ClassWarriorDervish : BaseActivatedAbility
+    {
+        public ClassWarriorDervish()
+        {
+            bUltimate = true;
+        }
+
+        public override string GetName()
+        {
+            return "Dervish";
+        }
+
+        public override string GetID()
+        {
+            return "UA_W_Der";
+        }
+
+        public override string GetCommand()
+        {
+            return "Dervish";
+        }
+
+        public override string GetSprite()
+        {
+            return "WarriorAbilityAtlas,icon_skill_dervish_highlight";
+        }
+
+        public override string GetDescription()
+        {
+            return "Press icon to use.";
+        }
+
+        public override int GetStaminaCost()
+        {
+            return 3;
+        }
+
+        public override bool OnActivated()
+        {
+            List<Actor> Hit = new List<Actor>();
+            foreach (Cell C in Player.CurrentCell.GetFullAdjacentCells())
+            {
+                if (C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
+                {
+                    Hit.Add(C.CombatObject);
+                }
+            }
+            Player.PlaySpriterAnimation("whirlwind/whirlwind");
+            Player.PlaySound("cleave");
+            // The second blow is skipped for enemies the first one killed (AttackActor ignores the
+            // dead).
+            for (int i = 0; i < 2; i++)
+            {
+                foreach (Actor A in Hit)
+                {
+                    Player.pPhysics.AttackActor(this, A, 0, null, string.Empty, 0);
+                }
+            }
+            AdventureController.Controller.Stamina -= GetStaminaCost();
+            Player.pPhysics.bActed = true;
+            return false;
+        }
+    }
+}

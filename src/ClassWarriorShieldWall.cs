@@ -1,0 +1,62 @@
+using UnityEngine;
+using QualeVel.Parts;
+
+namespace QualeVel
+{
+    /// <summary>
+    /// Raises a shield wall for 3 turns (the Shielded effect): the player takes no damage while it
+    /// lasts.
+    /// </summary>
+    class ClassWarriorShieldWall : BaseActivatedAbility
+    {
+        public override string GetName()
+        {
+            return "Shield Wall";
+        }
+
+        public override string GetID()
+        {
+            return "UA_W_SW";
+        }
+
+        public override string GetCommand()
+        {
+            return "ShieldWall";
+        }
+
+        public override string GetSprite()
+        {
+            return "WarriorAbilityAtlas,icon_skill_shield_wall_highlight";
+        }
+
+        public override string GetDescription()
+        {
+            return "Press icon to use.";
+        }
+
+        public override int GetStaminaCost()
+        {
+            return 2;
+        }
+
+        /// <summary>
+        /// A wall already up gets 3 more turns.
+        /// </summary>
+        public override bool OnActivated()
+        {
+            if (!Player.HasEffect("Shielded"))
+            {
+                Player.ApplyEffect(new Shielded(3));
+            }
+            else
+            {
+                Player.GetEffect("Shielded").Duration += 3;
+                Player.UpdateEffectImages();
+            }
+            Player.PlaySound("ShieldWall");
+            AdventureController.Controller.Stamina -= GetStaminaCost();
+            Player.pPhysics.bActed = true;
+            return false;
+        }
+    }
+}

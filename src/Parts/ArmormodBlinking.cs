@@ -1,0 +1,26 @@
+using UnityEngine;
+
+namespace QualeVel.Parts
+{
+	/// <summary>
+	/// The blinking armour mod: the blink moves an actor at once to a random empty cell nearby.
+	/// </summary>
+	public class ArmormodBlinking : IPart
+	{
+		/// <summary>
+		/// Moves A to a random empty cell within Range, if there is one.
+		/// </summary>
+		public static void BlinkObject(Actor A, int Range)
+		{
+			Cell Target = A.CurrentCell.GetReallyEmptyCellWithin(Range);
+			if (Target == null)
+			{
+				return;
+			}
+			A.CurrentCell.PlayOneoffAnimation("blockhead/wizard_teleport", 0, new Vector3(0, -54, -100));
+			Target.AddActor(A);
+			A.pPhysics.HurryWalk();
+			A.PlaySound("teleport");
+		}
+	}
+}

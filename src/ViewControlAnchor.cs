@@ -1,0 +1,4 @@
+namespace QualeVel
+{
+	public enum ViewControlAnchor { MidCenter, TopLeft, TopRight, BotLeft, BotRight, MidLeft, MidRight, TopCenter, BotCenter }
+}

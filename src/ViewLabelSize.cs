@@ -1,0 +1,4 @@
+namespace QualeVel
+{
+	public enum ViewLabelSize { Tiny, Small, Medium }
+}

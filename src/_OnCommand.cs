@@ -1,0 +1,4 @@
+namespace QualeVel
+{
+	public delegate void _OnCommand(string Command);
+}
