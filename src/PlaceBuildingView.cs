@@ -1,13 +1,15 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace QualeVel
 {
 	/// <summary>
-	/// Placing on the town map, a tap on a tile at a time. From decorating: the building just put
-	/// down, or one being moved (Moving), goes to each tapped tile its footprint fits; Done keeps
-	/// it, Cancel takes a new one away again or puts a moved one back. From the building shop
-	/// (Buying): the tapped tile becomes the site where the bought building goes up.
+	/// Placing on the town map, a tap on a tile at a time; the footprint at the tapped tile shows
+	/// free or blocked. From decorating: the building just put down, or one being moved (Moving),
+	/// goes to each tapped tile its footprint fits; Done keeps it, Cancel takes a new one away again
+	/// or puts a moved one back. From the building shop (Buying): the tapped tile becomes the site
+	/// where the bought building goes up.
 	/// </summary>
 	class PlaceBuildingView : View
 	{
@@ -20,6 +22,7 @@ namespace QualeVel
 		public string Buying;
 
 		private Cell Start;
+		private List<GameObject> Footprint = new List<GameObject>();
 
 		public override void CreateControls()
 		{
@@ -39,19 +42,36 @@ namespace QualeVel
 		}
 
 		/// <summary>
-		/// True when every cell of the blueprint's footprint ("TownSize" x,y) at x,y is free.
+		/// Shows the cells the blueprint's footprint ("TownSize" x,y) covers at x,y, green where free and red where
+		/// something is in the way; true when every cell is free.
 		/// </summary>
-		public static bool FootprintClear(string Blueprint, int x, int y)
+		private bool ShowFootprint(string Blueprint, int x, int y)
 		{
+			ClearFootprint();
+			bool bClear = true;
 			string[] Size = ActorFactory.Factory.Blueprints[Blueprint].GetTag("TownSize", "0,0").Split(',');
 			foreach (TownCell Cell in TownController.Instance.Map.GetCell(x, y).GetIsoBlock(Convert.ToInt32(Size[0]), Convert.ToInt32(Size[1])))
 			{
-				if (!Cell.Kosher())
-				{
-					return false;
-				}
+				bClear &= Cell.Kosher();
+				GameObject Tile = SpriteManager.Instance.CreateSprite(Cell.Kosher() ? "TownBaseAtlas1,greentile" : "TownBaseAtlas1,redtile");
+				Tile.transform.position = Cell.Center + new Vector3(0, 0, -400);
+				Footprint.Add(Tile);
 			}
-			return true;
+			return bClear;
+		}
+
+		private void ClearFootprint()
+		{
+			foreach (GameObject Tile in Footprint)
+			{
+				GameObject.Destroy(Tile);
+			}
+			Footprint.Clear();
+		}
+
+		public override void LeaveView()
+		{
+			ClearFootprint();
 		}
 
 		private void Blocked()
@@ -69,7 +89,7 @@ namespace QualeVel
 			Cell From = BuildingToPlace.CurrentCell;
 			From.RemoveActor(BuildingToPlace);
 			Cell To = TownController.Instance.Map.GetCell(x, y);
-			if (!FootprintClear(BuildingToPlace.Blueprint, x, y))
+			if (!ShowFootprint(BuildingToPlace.Blueprint, x, y))
 			{
 				Blocked();
 				To = From;
@@ -87,7 +107,7 @@ namespace QualeVel
 
 			if (Buying != null)
 			{
-				if (!FootprintClear(Buying, Tile.x, Tile.y))
+				if (!ShowFootprint(Buying, Tile.x, Tile.y))
 				{
 					Blocked();
 					return true;

@@ -57,6 +57,7 @@ public class TownController : GameController
 		MapCamera = MainCamera.GetComponent<Camera>();
 		UICamera = GameObject.Find("_UICamera").GetComponent<Camera>();
 
+		NewGame();
 		LoadData();
 		LoadTown();
 
@@ -66,7 +67,7 @@ public class TownController : GameController
 		Views.OnCommand += Views_OnCommand;
 		FingerGestures.OnFingerDown += Views.OnFingerDown;
 		FingerGestures.OnFingerUp += Views.OnFingerUp;
-		FingerGestures.OnTap += Views.OnTap;
+		FingerGestures.OnTap += OnTap;
 		FingerGestures.OnDragBegin += Views.OnDragBegin;
 		FingerGestures.OnDragMove += Views.OnDragMove;
 		FingerGestures.OnDragEnd += Views.OnDragEnd;
@@ -75,6 +76,19 @@ public class TownController : GameController
 
 		SoundManager.FadeToMusic(TownMusic);
 		bStarted = true;
+	}
+
+	/// <summary>
+	/// A first start (no "Game1" marker yet): the new game's prefs (Rules.ClearPrefs: the starting equipment, the
+	/// Cottage for sale, the marker) and the class a new game plays, the Farmer.
+	/// </summary>
+	static void NewGame()
+	{
+		if (!Rules.HasPref("Game1"))
+		{
+			Rules.ClearPrefs();
+			ClassManager.UnlockClass("Farmer");
+		}
 	}
 
 	/// <summary>
@@ -100,6 +114,19 @@ public class TownController : GameController
 		Views.AddView("Bindings", 3, new ViewBindings());
 		Views.AddView("Blank", 4, new ViewBlank());
 		Views.AddView("FadeToBlack", 5, new ViewFadeToBlack());
+		Views.AddView("Worldmap", 10, new WorldmapView());
+		Views.AddView("PickClass", 11, new PickClassView());
+		Views.AddView("PickEquipment", 12, new PickEquipmentView());
+		Views.AddView("PickReward", 13, new ViewPickReward());
+		Views.AddView("Decorate", 14, new ViewDecorate());
+		Views.AddView("PlaceBuilding", 15, new PlaceBuildingView());
+		Views.AddView("PickClassAbility", 16, new PickClassAbilityView());
+		Views.AddView("BuildingShop", 17, new ViewBuildingShop());
+		Views.AddView("AbilityShop", 18, new ViewAbilityShop());
+		Views.AddView("ConsumableShop", 19, new ViewConsumableShop());
+		Views.AddView("HeroUpgrades", 20, new ViewHeroUpgrades());
+		Views.AddView("Achivements", 21, new ViewAchivements());
+		Views.AddView("Jobs", 22, new ViewJobs());
 	}
 
 	/// <summary>
@@ -176,7 +203,7 @@ public class TownController : GameController
 		{
 			FingerGestures.OnFingerDown -= Views.OnFingerDown;
 			FingerGestures.OnFingerUp -= Views.OnFingerUp;
-			FingerGestures.OnTap -= Views.OnTap;
+			FingerGestures.OnTap -= OnTap;
 			FingerGestures.OnDragBegin -= Views.OnDragBegin;
 			FingerGestures.OnDragMove -= Views.OnDragMove;
 			FingerGestures.OnDragEnd -= Views.OnDragEnd;
@@ -204,8 +231,7 @@ public class TownController : GameController
 	{
 		if (Command == "Collect")
 		{
-			Vector3 Point = Views.Camera.GetComponent<Camera>().ScreenToWorldPoint(Input.mousePosition);
-			foreach (RaycastHit Hit in Physics.RaycastAll(new Vector3(Point.x, Point.y, -10000f), new Vector3(0f, 0f, 1f)))
+			foreach (RaycastHit Hit in MapHits(Input.mousePosition))
 			{
 				foreach (Actor Building in Map.BuildingsByID.Values)
 				{
@@ -233,17 +259,102 @@ public class TownController : GameController
 	}
 
 	/// <summary>
-	/// A tap on the town that no button took: a villager (or its bubble) under the finger is told.
+	/// What lies on the town map under a screen point, nearest first.
+	/// </summary>
+	RaycastHit[] MapHits(Vector3 ScreenPoint)
+	{
+		Vector3 Point = MainCamera.GetComponent<Camera>().ScreenToWorldPoint(ScreenPoint);
+		return Physics.RaycastAll(new Vector3(Point.x, Point.y, -10000f), new Vector3(0f, 0f, 1f));
+	}
+
+	/// <summary>
+	/// A button standing on the town map (a collect marker, a radial menu's item) is pressed: its command is fired.
+	/// </summary>
+	bool PressMapButton(RaycastHit Hit)
+	{
+		string Name = Hit.collider.name;
+		if (Name.StartsWith("Command-") || Name.StartsWith("Command{"))
+		{
+			Views.FireCommand(Name.Split('-')[1]);
+			return true;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// A tap no view's button took. The decorate screen has no tap handling of its own: there the tap goes to the
+	/// map as its cursor's click would (ClickBuilding, ClickTile).
+	/// </summary>
+	bool OnTap(Vector2 FingerPos)
+	{
+		if (Views.OnTap(FingerPos))
+		{
+			return true;
+		}
+		ViewDecorate Decorate = Views.CurrentView as ViewDecorate;
+		if (Decorate == null)
+		{
+			return false;
+		}
+		foreach (RaycastHit Hit in MapHits(FingerPos))
+		{
+			if (PressMapButton(Hit))
+			{
+				return true;
+			}
+			HitTestTag Tag = Hit.collider.GetComponent<HitTestTag>();
+			if (Tag != null && Tag.ParentActor != null && Tag.ParentActor.HasPart("Building"))
+			{
+				// The menu is made afresh, with what the building offers now.
+				Decorate.ClickBuilding(null);
+				Decorate.ClickBuilding(Tag.ParentActor);
+				return true;
+			}
+		}
+		Decorate.ClickBuilding(null);
+		Vector2i Tile = CheckTileHit(FingerPos);
+		Decorate.ClickTile(Tile.x, Tile.y);
+		return true;
+	}
+
+	/// <summary>
+	/// A tap on the town that no button took: a button on the map is pressed, a villager (or its bubble) is told,
+	/// and a building with jobs opens its jobs.
 	/// </summary>
 	public bool TapTown(Vector2 FingerPos)
 	{
-		Vector3 Point = MainCamera.GetComponent<Camera>().ScreenToWorldPoint(FingerPos);
-		foreach (RaycastHit Hit in Physics.RaycastAll(new Vector3(Point.x, Point.y, -10000f), new Vector3(0f, 0f, 1f)))
+		foreach (RaycastHit Hit in MapHits(FingerPos))
 		{
+			if (PressMapButton(Hit))
+			{
+				return true;
+			}
 			HitTestTag Tag = Hit.collider.GetComponent<HitTestTag>();
-			if (Tag != null && Tag.ParentActor != null && Tag.ParentActor.HasPart("TownBrain"))
+			if (Tag == null || Tag.ParentActor == null)
+			{
+				continue;
+			}
+			if (Tag.ParentActor.HasPart("TownBrain"))
 			{
 				Tag.ParentActor.GetPart<TownBrain>().Tapped();
+				return true;
+			}
+			if (HasJobs(Tag.ParentActor))
+			{
+				ViewJobs.BuildingID = Tag.ParentActor.ID;
+				Views.SetView("Jobs");
+				return true;
+			}
+		}
+		return false;
+	}
+
+	static bool HasJobs(Actor Building)
+	{
+		foreach (string Key in Building.GetBlueprint().Properties.Keys)
+		{
+			if (Key.StartsWith("Job"))
+			{
 				return true;
 			}
 		}

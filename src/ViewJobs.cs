@@ -39,13 +39,13 @@ namespace QualeVel
 			AddControl("Background", new ViewBackground("TownUIAtlas1,BackDark", 0, 1));
 			AddControl("BackButton", new ButtonControl("TownUIAtlas1,button_arrow", "BaseAtlas1,cr_button_arrow_highlight", ViewControlAnchor.TopLeft, new Vector3(2, -2, -5), "Command-Back", Scale));
 
-			// The view is made before any building has been chosen.
-			if (BuildingID == null)
+			// The view is made before any building has been chosen, and again when the town is entered anew, when the
+			// building last chosen may be gone (a tree chopped down).
+			Actor Building = BuildingID == null ? null : TownController.Instance.FindBuildingByID(BuildingID);
+			if (Building == null)
 			{
 				return;
 			}
-
-			Actor Building = TownController.Instance.FindBuildingByID(BuildingID);
 			ActorBlueprint Blueprint = Building.GetBlueprint();
 			AddControl("Title", new ViewLabel(Blueprint.GetTag("DisplayName", Building.Blueprint), ViewLabelSize.Medium, ViewControlAnchor.TopCenter, new Vector3(0, -40, -1)));
 
