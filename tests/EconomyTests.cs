@@ -143,10 +143,7 @@ public class EconomyTests
 		Program.Run("tap Command-OK");
 		Program.Run("tap Command-Back");
 
-		// The job's time is up.
-		JobStatus Job = TownController.Instance.FindBuilding("Farm").GetPart<QualeVel.Parts.JobProgressBar>().Job;
-		typeof(JobStatus).Assembly.GetType("QualeVel.JobController").GetMethod("UpdateJobEndtime").Invoke(null, new object[] { Job, Job.EndTime - DateTime.Now.Ticks });
-		Program.Run("frames 2");
+		TimeUp("Farm");
 		Assert.Contains("button Command-Collect", Program.Run("show"));
 		Program.Run("tap Command-Collect");
 		Assert.Contains("You collected 500 gold!", Program.Run("show"));
@@ -155,6 +152,33 @@ public class EconomyTests
 		Program.Run("tap Command-OK");
 		Program.Run("frames 2");
 		Assert.DoesNotContain("Command-Collect", Program.Run("show"));
+	}
+
+	/// <summary>The job's time is up (JobController.UpdateJobEndtime, as the code offers it).</summary>
+	static void TimeUp(string Building)
+	{
+		JobStatus Job = TownController.Instance.FindBuilding(Building).GetPart<QualeVel.Parts.JobProgressBar>().Job;
+		typeof(JobStatus).Assembly.GetType("QualeVel.JobController").GetMethod("UpdateJobEndtime").Invoke(null, new object[] { Job, Job.EndTime - DateTime.Now.Ticks });
+		Program.Run("frames 2");
+	}
+
+	[Fact]
+	public void AChoppedTreeIsGoneAndTheTownOpensAgainWithoutIt()
+	{
+		string Data = NewGame(0);
+		Rules.SetResource("Lumber", 0);
+		TownController.Instance.BuildBuilding("Tree1", 8, 8, false, false);
+		Program.Run("tap " + Cell(8, 8));
+		Program.Run("tap Command-JobTile:TreeChop");
+		Program.Run("frames 2");
+		TimeUp("Tree1");
+		Program.Run("tap Command-Collect");
+		Assert.Equal(1, Rules.GetResource("Lumber"));
+		Assert.DoesNotContain("Tree1", PlayerPrefs.GetString("TownBuildings"));
+
+		PlayerPrefs.Save();
+		Program.Start(Data);
+		Assert.Contains("view Town", Program.Run("show"));
 	}
 
 	[Fact]
