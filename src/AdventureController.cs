@@ -236,6 +236,7 @@ namespace QualeVel
 			Views.AddView("TargetedAbility", 6, new ViewTargetedAbility());
 			Views.AddView("UseItem", 7, new ViewUseItem());
 			Views.AddView("AdventureDebug", 8, new ViewAdventureDebug());
+			Views.AddView("BuyKeys", 9, new ViewBuyKeys());
 			Views.SetView("Blank");
 
 			FingerGestures.OnFingerDown += Views.OnFingerDown;
@@ -367,6 +368,11 @@ namespace QualeVel
 			if (Input.anyKeyDown)
 			{
 				Views.AnyKeyDown();
+			}
+			// K opens the key shop (the gold chest's dialog) over the dungeon.
+			if (Input.GetKeyDown(KeyCode.K) && Views.CurrentView.ViewID == "Dungeon")
+			{
+				Views.SetView("BuyKeys");
 			}
 			float Wheel = Input.GetAxis("Mouse ScrollWheel");
 			if (Wheel != 0)

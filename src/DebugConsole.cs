@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// The in-game console: keeps the last lines logged to it and, while open, shows them as text at the top left
-/// of the UI camera's view.
+/// of the UI camera's view. Opening it also opens the scene's debug screen.
 /// </summary>
 public static class DebugConsole
 {
@@ -22,8 +22,35 @@ public static class DebugConsole
 		}
 		set
 		{
+			bool bOpening = value && !_IsOpen;
 			_IsOpen = value;
 			Refresh();
+			if (bOpening)
+			{
+				OpenDebugScreen();
+			}
+		}
+	}
+
+	/// <summary>
+	/// The console is opened in secret (the options screen's eighth Volume+ at full volume): the scene's debug
+	/// screen comes up with it, the town's or the dungeon's. From a debug screen itself (its Debug button) the console
+	/// only opens.
+	/// </summary>
+	static void OpenDebugScreen()
+	{
+		ViewManager Views = ViewManager.Manager;
+		if (Views == null)
+		{
+			return;
+		}
+		foreach (string Screen in new string[] { "TownDebug", "AdventureDebug" })
+		{
+			if (Views.HasView(Screen) && Views.CurrentView.ViewID != Screen)
+			{
+				Views.SetView(Screen);
+				return;
+			}
 		}
 	}
 

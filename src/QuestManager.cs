@@ -18,30 +18,14 @@ namespace QualeVel
 
 		public static Queue<string> CompletedQuestsMessages = new Queue<string>();
 
-		private static List<string> _ActiveQuests;
-		private static List<string> _CompletedQuests;
-
+		/// <summary>
+		/// The quests taken and not yet done, read from the prefs.
+		/// </summary>
 		public static List<string> ActiveQuests
 		{
 			get
 			{
-				if (_ActiveQuests == null)
-				{
-					_ActiveQuests = LoadList("ActiveQuests");
-				}
-				return _ActiveQuests;
-			}
-		}
-
-		private static List<string> CompletedQuests
-		{
-			get
-			{
-				if (_CompletedQuests == null)
-				{
-					_CompletedQuests = LoadList("CompletedQuests");
-				}
-				return _CompletedQuests;
+				return LoadList("ActiveQuests");
 			}
 		}
 
@@ -58,10 +42,9 @@ namespace QualeVel
 			return Ret;
 		}
 
-		private static void Save()
+		private static void SaveList(string Pref, List<string> IDs)
 		{
-			Rules.SetPrefString("ActiveQuests", String.Join(",", ActiveQuests.ToArray()));
-			Rules.SetPrefString("CompletedQuests", String.Join(",", CompletedQuests.ToArray()));
+			Rules.SetPrefString(Pref, String.Join(",", IDs.ToArray()));
 		}
 
 		/// <summary>
@@ -74,8 +57,9 @@ namespace QualeVel
 				return;
 			}
 			Debug.Log("Quest taken: " + ID);
-			ActiveQuests.Add(ID);
-			Save();
+			List<string> Active = ActiveQuests;
+			Active.Add(ID);
+			SaveList("ActiveQuests", Active);
 		}
 
 		/// <summary>
@@ -96,7 +80,7 @@ namespace QualeVel
 
 		public static bool CompletedQuest(string ID)
 		{
-			return CompletedQuests.Contains(ID);
+			return LoadList("CompletedQuests").Contains(ID);
 		}
 
 		/// <summary>
@@ -113,9 +97,12 @@ namespace QualeVel
 					continue;
 				}
 				Debug.Log("Quest complete: " + ID);
-				ActiveQuests.Remove(ID);
-				CompletedQuests.Add(ID);
-				Save();
+				List<string> Active = ActiveQuests;
+				Active.Remove(ID);
+				SaveList("ActiveQuests", Active);
+				List<string> Completed = LoadList("CompletedQuests");
+				Completed.Add(ID);
+				SaveList("CompletedQuests", Completed);
 				if (QuestFactory.Factory.Quests.ContainsKey(ID))
 				{
 					ViewEffects.FloatingBannerText("Quest complete: " + QuestFactory.Factory.Quests[ID].Text);

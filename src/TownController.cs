@@ -100,6 +100,8 @@ public class TownController : GameController
 		Views.AddView("Bindings", 3, new ViewBindings());
 		Views.AddView("Blank", 4, new ViewBlank());
 		Views.AddView("FadeToBlack", 5, new ViewFadeToBlack());
+		Views.AddView("Achivements", 21, new ViewAchivements());
+		Views.AddView("TownDebug", 30, new ViewTownDebug());
 	}
 
 	/// <summary>

@@ -17,6 +17,8 @@ namespace QualeVel
 
 			AddControl("Options", new ViewGenericButton("Options", (int)(200 * Scale), (int)(80 * Scale), ViewControlAnchor.TopRight,
 				new Vector3(-10, -10, 0), "Command-Options", string.Empty));
+			AddControl("Achivements", new ViewGenericButton("Achievements", (int)(200 * Scale), 70, ViewControlAnchor.TopRight,
+				new Vector3(-10, -20 - 80 * Scale, 0), "Command-Achivements", string.Empty));
 
 			SetNavGrid(new string[,] { { "Options" } });
 		}
@@ -40,6 +42,11 @@ namespace QualeVel
 			{
 				ViewSystem.Mode = "Town";
 				Manager.SetView("System");
+				return true;
+			}
+			if (Command == "Achivements")
+			{
+				Manager.SetView(Command);
 				return true;
 			}
 			return false;
