@@ -97,12 +97,16 @@ public class StoryTests
 	}
 
 	[Fact]
-	public void AVillagerWithNoBubbleSaysOneOfItsSayingsAndADoneQuestShowsNoBubble()
+	public void AQuestBubbleWithoutAChatGivesItsQuestThenTheVillagerSaysItsSayings()
 	{
 		Program.Start(HostTests.NewDataFolder());
 		TownCell at = TownController.Instance.Map.GetRandomKosherCell();
 		TownController.Instance.AddVillager("Bertha", at.x, at.y);
 		Program.Run("frames 2");
+		TapShown("TownUIAtlas1,quest_bubble");
+		Assert.True(QuestManager.QuestActive("B1"));
+		Program.Run("frames 70");
+		Assert.DoesNotContain("_bubble", Program.Run("show"));
 		TapShown("TownVillagerAtlas1,bertha");
 		Assert.Matches("text \"\"(Nice little town you have here.|I came all the way from the woods, you know.)\"\"", Program.Run("show"));
 
