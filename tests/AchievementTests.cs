@@ -6,7 +6,7 @@ using Xunit;
 public class AchievementTests
 {
 	/// <summary>The hidden console: eight Volume+ at full volume on the options screen open it and the town's debug screen.</summary>
-	public static readonly string[] OpenTownDebug = new[] { "tap Command-Options" }.Concat(Enumerable.Repeat("tap Command-VolumeUp", 8)).ToArray();
+	internal static readonly string[] OpenTownDebug = new[] { "tap Command-Options" }.Concat(Enumerable.Repeat("tap Command-VolumeUp", 8)).ToArray();
 
 	[Fact]
 	public void TheListShowsDoneAndOpenAchievementsAndMeetingThemUnlocksTheirVillagers()

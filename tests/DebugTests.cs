@@ -56,7 +56,7 @@ public class DebugTests
 		Program.Start(HostTests.NewDataFolder());
 		DebugConsole.IsOpen = false;
 		// A site as the building shop leaves it (PlaceBuildingView): a plot with its construction end.
-		TownCell at = TownController.Instance.Map.GetRandomKosherCell();
+		TownCell at = StoryTests.MiddleCell();
 		string site = TownController.Instance.BuildBuilding("Plot_Cottage", at.x, at.y, false, false);
 		Rules.SetBuildingConstructionEnd(site, System.DateTime.Now.AddMinutes(5));
 		Program.Run("frames 2");

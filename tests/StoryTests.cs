@@ -8,11 +8,26 @@ using Xunit;
 public class StoryTests
 {
 	/// <summary>Taps the screen where `show` draws the sprite or text.</summary>
-	public static void TapShown(string drawn)
+	internal static void TapShown(string drawn)
 	{
 		Match m = Regex.Match(Program.Run("show"), Regex.Escape(drawn) + ".* @(-?\\d+),(-?\\d+)");
 		Assert.True(m.Success, drawn + " is not shown");
 		Program.Run("tap " + m.Groups[1] + " " + m.Groups[2]);
+	}
+
+	/// <summary>A free town cell near the middle of the screen, away from the town's buttons.</summary>
+	internal static TownCell MiddleCell()
+	{
+		TownMap map = TownController.Instance.Map;
+		Camera cam = GameObject.Find("Main Camera").GetComponent<Camera>();
+		TownCell best = null;
+		float bestDistance = float.MaxValue;
+		foreach (TownCell c in map.Cells)
+		{
+			float d = c == null || !c.Kosher() ? float.MaxValue : Vector2.Distance(cam.WorldToScreenPoint(map.CellCenter(c.x, c.y)), new Vector2(512, 300));
+			if (d < bestDistance) { best = c; bestDistance = d; }
+		}
+		return best;
 	}
 
 	/// <summary>Accept on each stage, a frame apart (a stage takes no key before its first letter is typed).</summary>
@@ -59,7 +74,7 @@ public class StoryTests
 	{
 		Program.Start(HostTests.NewDataFolder());
 		TownController.DelayQuestComplete = 0f;
-		TownCell at = TownController.Instance.Map.GetRandomKosherCell();
+		TownCell at = MiddleCell();
 		TownController.Instance.AddVillager("Spencer", at.x, at.y);
 		Program.Run("frames 2");
 		TapShown("TownUIAtlas1,quest_bubble");
@@ -100,7 +115,7 @@ public class StoryTests
 	public void AQuestBubbleWithoutAChatGivesItsQuestThenTheVillagerSaysItsSayings()
 	{
 		Program.Start(HostTests.NewDataFolder());
-		TownCell at = TownController.Instance.Map.GetRandomKosherCell();
+		TownCell at = MiddleCell();
 		TownController.Instance.AddVillager("Bertha", at.x, at.y);
 		Program.Run("frames 2");
 		TapShown("TownUIAtlas1,quest_bubble");
