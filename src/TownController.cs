@@ -127,6 +127,7 @@ public class TownController : GameController
 		Views.AddView("HeroUpgrades", 20, new ViewHeroUpgrades());
 		Views.AddView("Achivements", 21, new ViewAchivements());
 		Views.AddView("Jobs", 22, new ViewJobs());
+		Views.AddView("TownDebug", 30, new ViewTownDebug());
 	}
 
 	/// <summary>
