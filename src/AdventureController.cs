@@ -91,6 +91,7 @@ namespace QualeVel
 		List<Actor> TurnActors = new List<Actor>();
 		HashSet<Actor> SeenActors = new HashSet<Actor>();
 		int TurnIndex = 0;
+		bool bHastedMoveTaken = false;
 		Actor ActingActor = null;
 		float DoorCountdown = 2.0f;
 		float LevelTextCountdown = 0;
@@ -374,6 +375,7 @@ namespace QualeVel
 				Views.CurrentView.OnWheel(Wheel);
 			}
 
+			SoundManager.Update();
 			ParticleManager.Update();
 			if (Phase != TurnPhase.Loading)
 			{
@@ -491,6 +493,17 @@ namespace QualeVel
 						}
 						Player.FireEvent("EndTurn");
 						CheckSeen();
+						// A hasted hero moves twice before the others take their turns.
+						if (Player.HasEffect("Hasted") && !bHastedMoveTaken)
+						{
+							bHastedMoveTaken = true;
+							Player.pPhysics.bActed = false;
+							Player.pPhysics.bMoved = false;
+							Player.pPhysics.bWaited = false;
+							Phase = TurnPhase.Player;
+							break;
+						}
+						bHastedMoveTaken = false;
 						ActiveActors.AddRange(NextTurnActors);
 						NextTurnActors.Clear();
 						TurnActors = new List<Actor>(ActiveActors);

@@ -46,7 +46,7 @@ namespace QualeVel
 					Scale = 0.75f;
 				}
 				float Step = 80 * Scale;
-				Vector3 Middle = new Vector3(Side * -(40 + Step * 1.5f), 40 + Step * 1.5f, -5);
+				Vector3 Middle = new Vector3(Side * (40 + Step * 1.5f), 40 + Step * 1.5f, -5);
 				AddControl("North", new ButtonControl("AdventureUIAtlas1,compass_north", CompassCorner, Middle + new Vector3(0, Step, 0), "Command-North", Scale));
 				AddControl("South", new ButtonControl("AdventureUIAtlas1,compass_south", CompassCorner, Middle + new Vector3(0, -Step, 0), "Command-South", Scale));
 				AddControl("East", new ButtonControl("AdventureUIAtlas1,compass_east", CompassCorner, Middle + new Vector3(Step, 0, 0), "Command-East", Scale));
