@@ -18,7 +18,7 @@ public class DungeonTests
 	/// A fresh game in a new data folder, then a run as PickEquipmentView's Start sets out on it: the class and
 	/// equipment picked, the dungeon from its first level, the town unloaded and the "Adventure" scene loaded.
 	/// </summary>
-	public static AdventureController Enter(string Class = "Farmer", string Weapon = null, string Armor = null, string Accessory = null, string Consumable = null, int Seed = 7)
+	public static AdventureController Enter(string Class = "Farmer", string Weapon = null, string Armor = null, string Accessory = null, string Consumable = null, int Seed = 7, string[] Abilities = null)
 	{
 		// The game's in-process caches of the prefs start empty, as in a new process.
 		foreach (string Cache in new[] { "PrefInts", "ResourceCache" })
@@ -30,6 +30,11 @@ public class DungeonTests
 			typeof(Rules).GetField(List, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
 		Program.Start(HostTests.NewDataFolder());
+		// Abilities owned as the shop leaves them when bought.
+		foreach (string ID in Abilities ?? new string[0])
+		{
+			ClassManager.SetAbility(ID);
+		}
 		Rules._Rnd = new System.Random(Seed);
 		Assembly Game = typeof(AdventureController).Assembly;
 		Game.GetType("QualeVel.PickClassView").GetField("SelectedClass").SetValue(null, Class);
@@ -61,6 +66,32 @@ public class DungeonTests
 			if (C != null && C.IsWalkable() && C.IsReallyEmpty()) return i;
 		}
 		throw new Exception("the hero is walled in");
+	}
+
+	/// <summary>The first of N, S, E, W along which the hero has Length free floor cells.</summary>
+	public static int FreeLine(int Length)
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			Cell C = Hero.CurrentCell;
+			int n = 0;
+			while (n < Length && (C = C.GetCellFromDirection(Directions[i])) != null && C.IsWalkable() && C.IsReallyEmpty()) n++;
+			if (n == Length) return i;
+		}
+		throw new Exception("no free line of " + Length);
+	}
+
+	/// <summary>The cell Distance steps from the hero towards side i.</summary>
+	public static Cell Along(int i, int Distance)
+	{
+		return Hero.CurrentCell.GetCellFromDirection(Directions[i], Distance);
+	}
+
+	/// <summary>The host's tap on a map cell: its screen point through the map camera.</summary>
+	public static string TapOn(Cell C)
+	{
+		Vector3 S = AdventureController.Controller.MapCamera.WorldToScreenPoint(C.Center);
+		return Program.Run("tap " + S.x.ToString("0") + " " + S.y.ToString("0"));
 	}
 
 	/// <summary>A new actor of the blueprint on a free cell beside the hero; its side.</summary>
