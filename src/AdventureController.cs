@@ -65,8 +65,25 @@ namespace QualeVel
 		/// Items that flew to the hero ("Equipment:ID" or "Consumable:ID"), handed out in Update.
 		/// </summary>
 		public Queue<string> ItemQueue = new Queue<string>();
-		public string ItemSlot = string.Empty;
+		string _ItemSlot = string.Empty;
 		public int UsesLeft = 1;
+
+		/// <summary>
+		/// The potion or scroll the hero carries (empty for none). A new one lasts one use, or
+		/// two with the alchemist's vial.
+		/// </summary>
+		public string ItemSlot
+		{
+			get { return _ItemSlot; }
+			set
+			{
+				if (value != _ItemSlot && value != string.Empty)
+				{
+					UsesLeft = Player.HasPart("AccessorymodAlchemistsVial") ? 2 : 1;
+				}
+				_ItemSlot = value;
+			}
+		}
 
 		public GameObject LevelText;
 		string _LoadingStatus = string.Empty;

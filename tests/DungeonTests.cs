@@ -25,7 +25,7 @@ public class DungeonTests
 		{
 			((System.Collections.IDictionary)typeof(Rules).GetField(Cache, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		}
-		foreach (string List in new[] { "_UnlockedVillagers", "_UnlockedItems", "_ConsumableInventory" })
+		foreach (string List in new[] { "_UnlockedVillagers", "_UnlockedItems", "_ConsumableInventory", "_Handedness" })
 		{
 			typeof(Rules).GetField(List, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
