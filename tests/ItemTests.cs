@@ -1,0 +1,257 @@
+using System;
+using System.Linq;
+using QualeVel;
+using QualeVel.Parts;
+using UnityEngine;
+using Xunit;
+using static DungeonTests;
+
+/// <summary>Items in a run (issue 9): potions and scrolls, equipment, and the abilities the Identity Crisis potion hands out.</summary>
+public class ItemTests
+{
+	static AdventureController C { get { return AdventureController.Controller; } }
+
+	static string View() { return ViewManager.Manager.CurrentView.ViewID; }
+
+	/// <summary>Uses the item from the item slot, as its button does.</summary>
+	static void UseFromSlot(string Item)
+	{
+		C.ItemSlot = Item;
+		Program.Run("tap Command-UseItem");
+		Assert.Equal("UseItem", View());
+		Program.Run("tap Command-Use");
+	}
+
+	/// <summary>Lets the others take their turn and refills the hero's stamina.</summary>
+	static void NextTurn()
+	{
+		Program.Run("frames 40");
+		C.Stamina = C.MaxStamina;
+	}
+
+	/// <summary>Puts the abilities in slots 1 to 4, as the Identity Crisis potion does, and rebuilds the HUD.</summary>
+	static void Slot(params string[] Abilities)
+	{
+		for (int i = 0; i < Abilities.Length; i++)
+		{
+			C.PlayerClass._Abilites[i + 1] = (BaseAdventuringAbility)Activator.CreateInstance(typeof(AdventureController).Assembly.GetType("QualeVel." + Abilities[i]));
+		}
+		C.PlayerClass.FinalizeAbilities();
+		ViewManager.Manager["Dungeon"].Recreate();
+		Program.Run("frames 2");
+	}
+
+	static Actor Put(int i, int Distance, string Blueprint = "MushroomGuy_SAVAGE")
+	{
+		return Along(i, Distance).AddActor(Blueprint);
+	}
+
+	static void Clear(params Actor[] Actors)
+	{
+		foreach (Actor A in Actors)
+		{
+			if (!A.bDestroyed) A.Destroy();
+		}
+		Program.Run("frames 2");
+	}
+
+	[Fact]
+	public void AFoundPotionIsKeptCashedOrUsedAndAKeptOneIsUsedFromTheItemButton()
+	{
+		Enter();
+		Hero.GetPart<Combat>().Health = 3;
+		C.SpawnLoot(Hero.CurrentCell, 0, "AlwaysHeart");
+		Program.Run("frames 60");
+		string Shown = Program.Run("show");
+		Assert.Contains("view UseItem", Shown);
+		Assert.Contains("text \"Health Potion\"", Shown);
+		Assert.Contains("text \"Cash\"", Shown);
+		Program.Run("tap Command-Keep");
+		Assert.Equal("HealthPotion", C.ItemSlot);
+		Assert.Contains("text \"Health Potion\" @110,586", Program.Run("show"));
+
+		int Gold = Rules.GetResource("Gold");
+		C.SpawnLoot(Hero.CurrentCell, 0, "AlwaysHeart");
+		Program.Run("frames 60");
+		Program.Run("tap Command-Discard");
+		Program.Run("frames 60");
+		Assert.Equal(Gold + 3, Rules.GetResource("Gold"));
+		Assert.Equal("HealthPotion", C.ItemSlot);
+
+		C.SpawnLoot(Hero.CurrentCell, 0, "AlwaysHeart");
+		Program.Run("frames 60");
+		Program.Run("tap Command-Use");
+		Assert.Equal(10, Health(Hero));
+		Assert.Equal("HealthPotion", C.ItemSlot);
+
+		Hero.GetPart<Combat>().Health = 3;
+		Program.Run("tap Command-UseItem");
+		Program.Run("tap Command-Use");
+		Assert.Equal("Dungeon", View());
+		Assert.Equal(10, Health(Hero));
+		Assert.Equal(string.Empty, C.ItemSlot);
+	}
+
+	[Fact]
+	public void EachPotionDoesWhatItsCodeSays()
+	{
+		Enter();
+		Combat Hp = Hero.GetPart<Combat>();
+		Hp.Health = 3;
+		C.Stamina = 1;
+		UseFromSlot("GoatsMilk");
+		Assert.Equal(10, Hp.Health);
+		Assert.Equal(5, C.Stamina);
+		C.Stamina = 1;
+		UseFromSlot("StaminaPotion");
+		Assert.Equal(5, C.Stamina);
+		UseFromSlot("StoneskinPotion");
+		Assert.Equal(6, Hp.StoneHealth);
+		UseFromSlot("BeserkerPotion");
+		Assert.True(Hero.HasEffect("Beserk"));
+
+		// Hasted, the hero moves twice before a monster two cells off takes its step.
+		UseFromSlot("HastePotion");
+		Assert.Equal(30, Hero.GetEffect("Hasted").Duration);
+		int i = FreeLine(2);
+		Actor M = Put(i, 2);
+		Program.Run("key Period");
+		Program.Run("frames 30");
+		Assert.Same(Along(i, 2), M.CurrentCell);
+		Program.Run("key Period");
+		Program.Run("frames 30");
+		Assert.Same(Along(i, 1), M.CurrentCell);
+
+		// The berserk hero hits for double: 2-4 doubled.
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.Contains(Health(M), new[] { 4, 6, 8 });
+
+		UseFromSlot("InvisibilityPotion");
+		Assert.Equal(50, Hero.GetEffect("Hidden").Duration);
+	}
+
+	[Fact]
+	public void EachScrollWithoutATargetDoesWhatItsCodeSays()
+	{
+		Enter();
+		int i = FreeLine(1);
+		Actor M = Put(i, 1);
+		UseFromSlot("FrostyConeScroll");
+		Assert.True(M.HasEffect("Frozen"));
+		UseFromSlot("ScrollEnthrallment");
+		Assert.False(M.IsHostile());
+		UseFromSlot("PotteryScroll");
+		Assert.True(M.bDestroyed);
+		Assert.NotNull(Along(i, 1).GetActorWithBlueprint("Jar"));
+
+		int Friends = C.CurrentMap.AllCells.Count(X => X.CombatObject != null && !X.CombatObject.IsPlayer() && !X.CombatObject.IsHostile());
+		UseFromSlot("ScrollSummoning");
+		Assert.InRange(C.CurrentMap.AllCells.Count(X => X.CombatObject != null && !X.CombatObject.IsPlayer() && !X.CombatObject.IsHostile()), Friends + 2, Friends + 3);
+
+		int Things = C.CurrentMap.AllCells.Sum(X => X.Actors.Count);
+		UseFromSlot("ScrollWonder");
+		Assert.InRange(C.CurrentMap.AllCells.Sum(X => X.Actors.Count), Things + 8, Things + 12);
+
+		Cell Chest = C.CurrentMap.AllCells.First(X => X.IsWalkable() && X.IsReallyEmpty() && !X.Visible);
+		Chest.AddActor("Chest");
+		UseFromSlot("TreasureFindScroll");
+		Assert.True(Chest.Visible);
+		Assert.Equal("Dungeon", View());
+	}
+
+	[Fact]
+	public void FireballAndTeleportScrollsAreAimedInTheTargetingView()
+	{
+		Enter();
+		int i = FreeLine(3);
+		Actor M = Put(i, 3);
+		UseFromSlot("FireballScroll");
+		Assert.Equal("TargetedAbility", View());
+		Program.Run("key " + Keys[i]);
+		Program.Run("key Return");
+		Program.Run("frames 30");
+		Assert.Equal("Dungeon", View());
+		Assert.InRange(Health(M), 12 - 8, 12 - 4);
+		Assert.Equal(string.Empty, C.ItemSlot);
+
+		NextTurn();
+		Clear(M);
+		Cell To = Along(i, 2);
+		UseFromSlot("TeleportScroll");
+		TapOn(To);
+		Assert.Same(To, Hero.CurrentCell);
+		Assert.Equal("Dungeon", View());
+		Assert.Equal(string.Empty, C.ItemSlot);
+
+		// A found scroll put back from the targeting view flies back to be offered again.
+		C.ItemQueue.Enqueue("Consumable:TeleportScroll");
+		Program.Run("frames 2");
+		Program.Run("tap Command-Use");
+		Program.Run("tap Command-Back");
+		Program.Run("frames 60");
+		Assert.Equal("UseItem", View());
+	}
+
+	[Fact]
+	public void TheIdentityCrisisPotionSwapsTheAbilitySlotsForOtherClassesOnes()
+	{
+		Enter();
+		UseFromSlot("IdentityCrisisPotion");
+		Assert.Equal("Dungeon", View());
+		BaseAdventuringAbility[] Slots = C.PlayerClass._Abilites;
+		Assert.Equal("BaseMeleeAbility", Slots[0].GetType().Name);
+		Assert.All(Slots.Skip(1), A => Assert.Matches("^Class(Archer|Thief|Warrior|Wizard|Vampire)", A.GetType().Name));
+		Assert.True(Slots[4].bUltimate);
+		Assert.Equal(3, Slots.Skip(1).Take(3).Select(A => A.GetType()).Distinct().Count(X => !((BaseAdventuringAbility)Activator.CreateInstance(X)).bUltimate));
+		string Shown = Program.Run("show");
+		foreach (BaseAdventuringAbility A in Slots.Skip(1))
+		{
+			Assert.Contains("button Command-Ability_" + A.GetCommand(), Shown);
+		}
+	}
+
+	static bool Free(int i, int Length)
+	{
+		return Enumerable.Range(1, Length).All(n => Along(i, n) != null && Along(i, n).IsWalkable() && Along(i, n).IsReallyEmpty());
+	}
+
+	[Fact]
+	public void EquipmentPickedBeforeTheRunActsInIt()
+	{
+		// The many-headed fork throws the Pitch Fork all four ways; the vial makes the potion carried in last two uses.
+		Enter("Farmer", "Pitchfork_Manyheads", "FarmerArmor1", "Accessory_AlchemistsVial", "HealthPotion");
+		Assert.True(Hero.HasPart("WeaponmodManyheads") && Hero.HasPart("AccessorymodAlchemistsVial"));
+		int[] Sides = Enumerable.Range(0, 4).Where(d => Free(d, 2)).Take(2).ToArray();
+		Actor A = Put(Sides[0], 2);
+		Actor B = Put(Sides[1], 2);
+		Program.Run("tap Command-Ability_FarmerHook");
+		Program.Run("key " + Keys[Sides[0]]);
+		Program.Run("frames 30");
+		Assert.InRange(Health(A), 8, 10);
+		Assert.InRange(Health(B), 8, 10);
+
+		Hero.GetPart<Combat>().Health = 3;
+		Program.Run("tap Command-UseItem");
+		Program.Run("tap Command-Use");
+		Assert.Equal(10, Health(Hero));
+		Assert.Equal("HealthPotion", C.ItemSlot);
+		Assert.Contains("text \"Health Potion (1 sips)\"", Program.Run("show"));
+		Program.Run("tap Command-UseItem");
+		Program.Run("tap Command-Use");
+		Assert.Equal(string.Empty, C.ItemSlot);
+	}
+
+	[Fact]
+	public void AFreezingWeaponFreezesWhatThePitchForkHits()
+	{
+		Enter("Farmer", "Pitchfork_Freezing");
+		int i = FreeLine(3);
+		Actor M = Put(i, 3);
+		Program.Run("tap Command-Ability_FarmerHook");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.True(M.HasEffect("Frozen"));
+		Assert.Equal("Freezes your pitchfork's targets.", Rules.GetItemDescription("Pitchfork_Freezing"));
+	}
+}
