@@ -838,9 +838,10 @@ namespace QualeVel
 			string Item = Entry.Substring(Entry.IndexOf(':') + 1);
 			if (Entry.StartsWith("Equipment:"))
 			{
+				string Name = ActorFactory.Factory.Blueprints[Item].GetTag("DisplayName", Item);
 				Rules.AddItem(Item);
-				ItemEntries.Add(new CollectionEntry(Item));
-				ViewEffects.FloatingBannerText("You found " + ActorFactory.Factory.Blueprints[Item].GetTag("DisplayName", Item) + "!");
+				ItemEntries.Add(new CollectionEntry(Name));
+				ViewEffects.FloatingBannerText("You found " + Name + "!");
 			}
 			else if (Entry.StartsWith("Consumable:"))
 			{

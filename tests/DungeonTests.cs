@@ -230,6 +230,8 @@ public class DungeonTests
 		Assert.Contains("view DungeonComplete", Shown);
 		Assert.Contains("text \"You defeated the dungeon!\"", Shown);
 		Assert.Contains("text \"New villager: Bertha\"", Shown);
+		// A first win's boss chest gives a piece of the dungeon's loot tier.
+		Assert.Matches("text \"(Flaming Pitchfork|Alchemist's Vial)\"", Shown);
 		Assert.Contains("text \"Jewels: 1\\n1 for beating Woods I\"", Shown);
 		Assert.Equal(Jewels + 1, Rules.GetResource("Jewel"));
 		Assert.True(Rules.WonDungeon("Woods1_Easy"));

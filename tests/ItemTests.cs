@@ -22,11 +22,16 @@ public class ItemTests
 		Program.Run("tap Command-Use");
 	}
 
-	/// <summary>Lets the others take their turn and refills the hero's stamina.</summary>
+	/// <summary>Lets the others take their turn, then refills the hero's health and stamina.</summary>
 	static void NextTurn()
 	{
-		Program.Run("frames 40");
+		Program.Run("frames 10");
+		for (int n = 0; n < 60 && !(C.IsPlayerTurn() && Hero.AllowedToAct()); n++)
+		{
+			Program.Run("frames 5");
+		}
 		C.Stamina = C.MaxStamina;
+		Hero.GetPart<Combat>().Health = 10;
 	}
 
 	/// <summary>Puts the abilities in slots 1 to 4, as the Identity Crisis potion does, and rebuilds the HUD.</summary>
@@ -37,8 +42,9 @@ public class ItemTests
 			C.PlayerClass._Abilites[i + 1] = (BaseAdventuringAbility)Activator.CreateInstance(typeof(AdventureController).Assembly.GetType("QualeVel." + Abilities[i]));
 		}
 		C.PlayerClass.FinalizeAbilities();
+		C.Views.SetView("Blank");
 		ViewManager.Manager["Dungeon"].Recreate();
-		Program.Run("frames 2");
+		C.Views.SetView("Dungeon");
 	}
 
 	static Actor Put(int i, int Distance, string Blueprint = "MushroomGuy_SAVAGE")
@@ -253,5 +259,208 @@ public class ItemTests
 		Program.Run("frames 30");
 		Assert.True(M.HasEffect("Frozen"));
 		Assert.Equal("Freezes your pitchfork's targets.", Rules.GetItemDescription("Pitchfork_Freezing"));
+	}
+
+	// The twenty abilities of the other classes, each put in a slot as the Identity Crisis potion puts them and used
+	// from its button.
+
+	[Fact]
+	public void TheArchersAbilitiesShootRollPierceAndSeek()
+	{
+		Enter();
+		Slot("ClassArcherAbilityShootArrow", "ClassArcherAbilityRoll", "ClassArcherAbilityPiercingShot", "ClassArcherAbilityMagicArrow");
+		int i = FreeLine(3);
+		Actor A = Put(i, 3);
+		Program.Run("tap Command-Ability_ShootArrow");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.InRange(Health(A), 8, 10);
+		Assert.Equal(4, C.Stamina);
+
+		NextTurn();
+		Clear(A);
+		A = Put(i, 2);
+		Actor B = Put(i, 3);
+		Program.Run("tap Command-Ability_PiercingShot");
+		Program.Run("key " + Keys[i]);
+		Program.Run("key Return");
+		Program.Run("frames 30");
+		Assert.InRange(Health(A), 8, 10);
+		Assert.InRange(Health(B), 8, 10);
+		Assert.Equal(3, C.Stamina);
+
+		NextTurn();
+		Program.Run("tap Command-Ability_MagicArrow");
+		TapOn(B.CurrentCell);
+		Program.Run("frames 30");
+		Assert.InRange(Health(A), 4, 8);
+		Assert.InRange(Health(B), 4, 8);
+		Assert.Equal(2, C.Stamina);
+
+		NextTurn();
+		Clear(A, B);
+		Cell From = Hero.CurrentCell;
+		Program.Run("tap Command-Ability_ArcherRoll");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.Same(From.GetCellFromDirection(Directions[i], 2), Hero.CurrentCell);
+		Assert.Equal(4, C.Stamina);
+	}
+
+	[Fact]
+	public void TheThiefsAbilitiesJukeHideSetATrapAndBackstab()
+	{
+		Enter();
+		Slot("ClassThiefAbilityJuke", "ClassThiefAbilityHideInShadows", "ClassThiefAbilityFireTrap", "ClassThiefAbilityBackstab");
+		int i = FreeLine(3);
+		Actor A = Put(i, 1);
+		Cell Behind = Along(i, 2);
+		Program.Run("tap Command-Ability_Juke");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.Same(Behind, Hero.CurrentCell);
+		Assert.Equal(4, C.Stamina);
+
+		NextTurn();
+		Clear(A);
+		Program.Run("tap Command-Ability_HideInShadows");
+		Assert.True(Hero.HasEffect("Hidden"));
+		Assert.Equal(3, C.Stamina);
+
+		NextTurn();
+		i = FreeLine(2);
+		Program.Run("tap Command-Ability_FireTrap");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.NotNull(Along(i, 1).GetActorWithBlueprint("FireTrap"));
+		Assert.Equal(3, C.Stamina);
+
+		NextTurn();
+		int j = FreeSide();
+		A = Put(j, 1, "TreeBoss_EASY");
+		Program.Run("tap Command-Ability_Backstab");
+		Program.Run("key " + Keys[j]);
+		Program.Run("frames 30");
+		Assert.Contains(Health(A), new[] { 30 - 6, 30 - 9, 30 - 12 });
+		Assert.Equal(2, C.Stamina);
+	}
+
+	[Fact]
+	public void TheWarriorsAbilitiesChargeCleaveRaiseAShieldAndSpin()
+	{
+		Enter();
+		Slot("ClassWarriorCharge", "ClassWarriorActivatedCleave", "ClassWarriorShieldWall", "ClassWarriorDervish");
+		int i = FreeLine(4);
+		Actor A = Put(i, 4, "Yeti");
+		Program.Run("tap Command-Ability_Charge");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.Same(A.CurrentCell.GetCellFromDirection(Rules.GetOppositeDirection(Directions[i])), Hero.CurrentCell);
+		Assert.InRange(Health(A), 14, 16);
+		Assert.Equal(4, C.Stamina);
+
+		NextTurn();
+		Actor B = Hero.CurrentCell.GetAdjacentCells().Where(X => X.IsWalkable() && X.IsReallyEmpty()).First().AddActor("MushroomGuy_SAVAGE");
+		int HealthA = Health(A);
+		Program.Run("tap Command-Ability_Cleave");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.InRange(HealthA - Health(A), 2, 4);
+		Assert.InRange(Health(B), 8, 10);
+		Assert.Equal(3, C.Stamina);
+
+		NextTurn();
+		HealthA = Health(A);
+		int HealthB = Health(B);
+		Program.Run("tap Command-Ability_Dervish");
+		Program.Run("frames 30");
+		Assert.InRange(HealthA - Health(A), 4, 8);
+		Assert.InRange(HealthB - Health(B), 4, 8);
+		Assert.Equal(2, C.Stamina);
+
+		NextTurn();
+		Program.Run("tap Command-Ability_ShieldWall");
+		Assert.True(Hero.HasEffect("Shielded"));
+		int Hp = Health(Hero);
+		Program.Run("frames 40");
+		Assert.Equal(Hp, Health(Hero));
+	}
+
+	[Fact]
+	public void TheWizardsAbilitiesStrikeTeleportSummonAndBurn()
+	{
+		Enter();
+		Slot("ClassWizardMagicMissile", "ClassWizardTeleport", "ClassWizardSummonYeti", "ClassWizardFireball");
+		int i = FreeLine(4);
+		Actor A = Put(i, 4);
+		Program.Run("tap Command-Ability_MagicMissile");
+		TapOn(A.CurrentCell);
+		Program.Run("frames 30");
+		Assert.InRange(Health(A), 8, 10);
+		Assert.Equal(4, C.Stamina);
+
+		NextTurn();
+		Actor B = Put(i, 2);
+		Program.Run("tap Command-Ability_Fireball");
+		TapOn(Along(i, 3));
+		Program.Run("frames 30");
+		Assert.True(Health(A) < 10 && Health(B) < 12);
+		Assert.Equal(2, C.Stamina);
+
+		NextTurn();
+		Clear(A, B);
+		Program.Run("tap Command-Ability_SummonYeti");
+		Actor Yeti = Hero.CurrentCell.GetAdjacentCells().Select(X => X.GetActorWithBlueprint("Yeti")).First(Y => Y != null);
+		Assert.False(Yeti.IsHostile());
+		Assert.Equal(2, C.Stamina);
+
+		NextTurn();
+		Cell To = Along(i, 3);
+		Program.Run("tap Command-Ability_WizardTeleport");
+		TapOn(To);
+		Assert.Same(To, Hero.CurrentCell);
+		Assert.Equal(3, C.Stamina);
+	}
+
+	[Fact]
+	public void TheVampiresAbilitiesDrainSpinEnthrallAndBehead()
+	{
+		Enter();
+		Slot("ClassVampireAbilityDrainLife", "ClassVampireAbilityCapeSpin", "ClassVampireAbilityEnthrall", "ClassVampireAbilityDecapitate");
+		int i = FreeLine(3);
+		Actor A = Put(i, 3);
+		Hero.GetPart<Combat>().Health = 5;
+		Program.Run("tap Command-Ability_DrainLife");
+		TapOn(A.CurrentCell);
+		Program.Run("frames 30");
+		Assert.InRange(Health(A), 8, 10);
+		Assert.Equal(8, Health(Hero));
+		Assert.Equal(3, C.Stamina);
+
+		NextTurn();
+		Program.Run("tap Command-Ability_Enthrall");
+		TapOn(A.CurrentCell);
+		Assert.True(A.HasEffect("Enthralled"));
+		Assert.Equal(3, C.Stamina);
+
+		NextTurn();
+		Clear(A);
+		A = Put(i, 1);
+		// Frozen, it stays where it is thrown.
+		A.ApplyEffect(new Frozen(3));
+		Program.Run("tap Command-Ability_CapeSpin");
+		Program.Run("frames 30");
+		Assert.Same(Along(i, 2), A.CurrentCell);
+		Assert.InRange(Health(A), 8, 10);
+		Assert.Equal(4, C.Stamina);
+
+		NextTurn();
+		Clear(A);
+		A = Put(i, 1);
+		Program.Run("tap Command-Ability_Decapitate");
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames 30");
+		Assert.True(A.Dead);
+		Assert.Equal(2, C.Stamina);
 	}
 }
