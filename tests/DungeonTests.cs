@@ -253,7 +253,7 @@ public class DungeonTests
 	[Fact]
 	public void ReturnKeepsTheGoldInTownAndTryAgainStartsOverWithTheStartingEquipment()
 	{
-		AdventureController C = Enter("Farmer", "Pitchfork", null, null, "HealthPotion");
+		AdventureController C = Enter("Farmer", "Pitchfork_Flaming", null, null, "HealthPotion");
 		Actor Monster;
 		int i = Spawn("MushroomGuy", out Monster);
 		Monster.GetPart<Combat>().Health = 1;
@@ -267,6 +267,7 @@ public class DungeonTests
 		Assert.NotSame(C, AdventureController.Controller);
 		Assert.Equal(1, AdventureController._CurrentLevel);
 		Assert.Equal("HealthPotion", AdventureController.Controller.ItemSlot);
+		Assert.True(Hero.HasPart("WeaponmodFlaming"));
 		Assert.Equal(0, AdventureController.Controller.XP);
 		Assert.Contains("view Dungeon", Program.Run("show"));
 
@@ -279,5 +280,22 @@ public class DungeonTests
 		Assert.Equal(1, Rules.GetResource("Gold"));
 		Assert.Contains("text \"1\" @120,716", Shown);
 		Assert.Null(AdventureController.OriginalWeapon);
+	}
+
+	[Fact]
+	public void TheMonstersWaitWhileAnotherScreenIsOpen()
+	{
+		Enter();
+		Actor Monster;
+		Spawn("MushroomGuy", out Monster);
+		Program.Run("tap Command-Options");
+		Program.Run("key Period");
+		Program.Run("frames 90");
+		Assert.Equal(10, Health(Hero));
+		Program.Run("tap Command-Back");
+		Assert.Contains("view Dungeon", Program.Run("show"));
+		Program.Run("key Period");
+		Program.Run("frames 60");
+		Assert.InRange(Health(Hero), 8, 9);
 	}
 }
