@@ -65,8 +65,25 @@ namespace QualeVel
 		/// Items that flew to the hero ("Equipment:ID" or "Consumable:ID"), handed out in Update.
 		/// </summary>
 		public Queue<string> ItemQueue = new Queue<string>();
-		public string ItemSlot = string.Empty;
+		string _ItemSlot = string.Empty;
 		public int UsesLeft = 1;
+
+		/// <summary>
+		/// The potion or scroll the hero carries (empty for none). A new one lasts one use, or
+		/// two with the alchemist's vial.
+		/// </summary>
+		public string ItemSlot
+		{
+			get { return _ItemSlot; }
+			set
+			{
+				if (value != _ItemSlot && value != string.Empty)
+				{
+					UsesLeft = Player.HasPart("AccessorymodAlchemistsVial") ? 2 : 1;
+				}
+				_ItemSlot = value;
+			}
+		}
 
 		public GameObject LevelText;
 		string _LoadingStatus = string.Empty;
@@ -91,6 +108,7 @@ namespace QualeVel
 		List<Actor> TurnActors = new List<Actor>();
 		HashSet<Actor> SeenActors = new HashSet<Actor>();
 		int TurnIndex = 0;
+		bool bHastedMoveTaken = false;
 		Actor ActingActor = null;
 		float DoorCountdown = 2.0f;
 		float LevelTextCountdown = 0;
@@ -380,6 +398,7 @@ namespace QualeVel
 				Views.CurrentView.OnWheel(Wheel);
 			}
 
+			SoundManager.Update();
 			ParticleManager.Update();
 			if (Phase != TurnPhase.Loading)
 			{
@@ -497,6 +516,17 @@ namespace QualeVel
 						}
 						Player.FireEvent("EndTurn");
 						CheckSeen();
+						// A hasted hero moves twice before the others take their turns.
+						if (Player.HasEffect("Hasted") && !bHastedMoveTaken)
+						{
+							bHastedMoveTaken = true;
+							Player.pPhysics.bActed = false;
+							Player.pPhysics.bMoved = false;
+							Player.pPhysics.bWaited = false;
+							Phase = TurnPhase.Player;
+							break;
+						}
+						bHastedMoveTaken = false;
 						ActiveActors.AddRange(NextTurnActors);
 						NextTurnActors.Clear();
 						TurnActors = new List<Actor>(ActiveActors);
@@ -814,9 +844,10 @@ namespace QualeVel
 			string Item = Entry.Substring(Entry.IndexOf(':') + 1);
 			if (Entry.StartsWith("Equipment:"))
 			{
+				string Name = ActorFactory.Factory.Blueprints[Item].GetTag("DisplayName", Item);
 				Rules.AddItem(Item);
-				ItemEntries.Add(new CollectionEntry(Item));
-				ViewEffects.FloatingBannerText("You found " + ActorFactory.Factory.Blueprints[Item].GetTag("DisplayName", Item) + "!");
+				ItemEntries.Add(new CollectionEntry(Name));
+				ViewEffects.FloatingBannerText("You found " + Name + "!");
 			}
 			else if (Entry.StartsWith("Consumable:"))
 			{
