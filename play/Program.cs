@@ -65,15 +65,20 @@ public static class Program
 				for (int i = int.Parse(w[1]); i > 1; i--) Engine.Frame();
 				break;
 			case "key":
+				// A key code, or an input's name ("North", "Accept", ...): its first bound key.
+				string name = string.Join(" ", w.Skip(1));
+				int input = Enumerable.Range(0, cInput.length).FirstOrDefault(i => cInput.GetText(i, 0) == name, -1);
 				KeyCode k;
-				if (!Enum.TryParse(w[1], out k)) { o.WriteLine("no key " + w[1]); break; }
+				if (!Enum.TryParse(input < 0 ? name : cInput.GetText(input, 1), out k)) { o.WriteLine("no key " + name); break; }
 				Input.Press(k);
 				break;
 			case "tap":
-				if (w.Length == 3) { FingerGestures.Tap(new Vector2(float.Parse(w[1]), float.Parse(w[2]))); break; }
-				Collider c = Engine.AllObjects.Where(g => g.name == w[1] && g.activeInHierarchy && g.layer != 2)
+				float x, y;
+				if (w.Length == 3 && float.TryParse(w[1], out x) && float.TryParse(w[2], out y)) { FingerGestures.Tap(new Vector2(x, y)); break; }
+				string button = string.Join(" ", w.Skip(1));
+				Collider c = Engine.AllObjects.Where(g => g.name == button && g.activeInHierarchy && g.layer != 2)
 					.Select(g => g.collider).FirstOrDefault(x => x != null && x.enabled);
-				if (c == null) { o.WriteLine("nothing to tap named " + w[1]); break; }
+				if (c == null) { o.WriteLine("nothing to tap named " + button); break; }
 				FingerGestures.Tap(ScreenPoint(c.transform.position));
 				break;
 			case "show":

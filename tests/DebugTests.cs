@@ -84,13 +84,9 @@ public class DebugTests
 
 	static void EnterDungeon()
 	{
-		Program.Start(HostTests.NewDataFolder());
+		DungeonTests.Enter();
 		DebugConsole.IsOpen = false;
 		Rules.SetPrefInt("CompassSize", 0);
-		AdventureController._CurrentDungeon = "Woods1_Easy";
-		AdventureController._CurrentLevel = 1;
-		Application.LoadLevel("Adventure");
-		for (int i = 0; i < 100 && !Program.Run("show").Contains("view Dungeon"); i++) { }
 	}
 
 	[Fact]

@@ -89,6 +89,8 @@ public class StoryTests
 
 		// The Hills I boss level: the boss greets the hero once it is seen (once a process: reset here).
 		typeof(QualeVel.Parts.BossMushroom).GetField("bChat1", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+		foreach (string Slot in new[] { "Weapon", "Armor", "Accessory", "Consumable" })
+			typeof(AdventureController).Assembly.GetType("QualeVel.PickEquipmentView").GetField(Slot).SetValue(null, null);
 		AdventureController._CurrentDungeon = "Hills1_Easy";
 		AdventureController._CurrentLevel = 3;
 		Application.LoadLevel("Adventure");
