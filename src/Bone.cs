@@ -69,7 +69,6 @@ namespace QualeVel
 			if (this.BoneObject != null)
 			{
 				Object.Destroy(this.BoneObject);
-				this.BoneObject = null;
 			}
 		}
 	}

@@ -46,7 +46,7 @@ namespace QualeVel.Parts
 					if (ParentObject.CurrentCell != null)
 					{
 						A = null;
-						if (ParentObject.CurrentCell.CombatObject != null)
+						if (ParentObject.CurrentCell.CombatObject != null && ParentObject.CurrentCell.CombatObject != ParentObject)
 						{
 							// When the cell is occupied the growth is delayed, not skipped: Count
 							// stays at zero or below, so it tries again on the next action.
