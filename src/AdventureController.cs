@@ -319,6 +319,7 @@ namespace QualeVel
 			CurrentMap_ = M;
 			Cell Start = LevelBuilder.Build(M, CurrentDungeonBlueprint, _CurrentLevel);
 			yield return M.Create();
+			LevelBuilder.Script(M, CurrentDungeonBlueprint, Player);
 
 			FogManager.CreateFogObject(M.Width, M.Height, -50, "Textures/fogofwar", FogLayerType.FogOfWar);
 			foreach (Cell C in M.AllCells)

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace QualeVel
 {
 	/// <summary>
@@ -5,6 +7,10 @@ namespace QualeVel
 	/// its title, how many levels deep it goes, the size and look of each level (wall code, floor
 	/// image, Map.Builders flags), the encounters that fill its rooms, the boss blueprint of the
 	/// last level, the tier of its equipment loot and the jewels for beating it.
+	/// A scripted dungeon (the tutorials, the council's moot) has one fixed level instead: its
+	/// Layout rows, top row first ('#' wall, '.' floor, '@' the hero's start, any other character
+	/// the blueprint its Legend gives), and the part its hero carries (PlayerPart), whose fields
+	/// named in Fields are given the objects standing on those characters.
 	/// </summary>
 	public class DungeonBlueprint
 	{
@@ -21,5 +27,9 @@ namespace QualeVel
 		public string Boss;
 		public int LootTier;
 		public DiceString WinJewel;
+		public string PlayerPart;
+		public List<string> Layout = new List<string>();
+		public Dictionary<char, string> Legend = new Dictionary<char, string>();
+		public Dictionary<char, string> Fields = new Dictionary<char, string>();
 	}
 }

@@ -7,7 +7,8 @@ using UnityEngine;
 namespace QualeVel
 {
 	/// <summary>
-	/// The dungeon blueprints, loaded from Data/Dungeons on first use, by full dungeon ID.
+	/// The dungeon blueprints, loaded from Data/Dungeons on first use, by full dungeon ID: a
+	/// "dungeon" element each, with the "row" and "key" elements of a scripted one after it.
 	/// </summary>
 	public class DungeonFactory
 	{
@@ -37,11 +38,30 @@ namespace QualeVel
 				return;
 			}
 			XmlReader Reader = XmlReader.Create(new StringReader(TA.text));
+			DungeonBlueprint D = null;
 			while (Reader.Read())
 			{
-				if (Reader.Name == "dungeon" && Reader.NodeType == XmlNodeType.Element)
+				if (Reader.NodeType != XmlNodeType.Element)
 				{
-					DungeonBlueprint D = new DungeonBlueprint();
+					continue;
+				}
+				// A scripted dungeon's rows and legend follow it.
+				if (Reader.Name == "row")
+				{
+					D.Layout.Add(Reader.GetAttribute("Cells"));
+				}
+				if (Reader.Name == "key")
+				{
+					char Code = Reader.GetAttribute("Char")[0];
+					D.Legend[Code] = Reader.GetAttribute("Blueprint");
+					if (Reader.GetAttribute("Field") != null)
+					{
+						D.Fields[Code] = Reader.GetAttribute("Field");
+					}
+				}
+				if (Reader.Name == "dungeon")
+				{
+					D = new DungeonBlueprint();
 					D.Name = Reader.GetAttribute("Name");
 					D.Title = Reader.GetAttribute("Title");
 					D.Levels = Convert.ToInt32(Reader.GetAttribute("Levels"));
@@ -55,6 +75,7 @@ namespace QualeVel
 					D.Boss = Reader.GetAttribute("Boss");
 					D.LootTier = Convert.ToInt32(Reader.GetAttribute("LootTier"));
 					D.WinJewel = new DiceString(Reader.GetAttribute("WinJewel"));
+					D.PlayerPart = Reader.GetAttribute("PlayerPart");
 					Dungeons[D.Name] = D;
 				}
 			}

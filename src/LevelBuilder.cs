@@ -8,6 +8,7 @@ namespace QualeVel
 	/// wall code everywhere, rooms carved out and joined by corridors, the room contents as cell
 	/// startup objects (monsters rolled from the dungeon's encounter and up to two of its
 	/// features), the stairs down in the last room, or the dungeon's boss there on the last level.
+	/// A scripted dungeon's level is laid out as its layout draws it.
 	/// </summary>
 	public static class LevelBuilder
 	{
@@ -16,6 +17,10 @@ namespace QualeVel
 		/// </summary>
 		public static Cell Build(Map M, DungeonBlueprint D, int Level)
 		{
+			if (D.Layout.Count > 0)
+			{
+				return BuildLayout(M, D);
+			}
 			M.Init(D.Width, D.Height);
 			M.Depth = Level;
 			M.Builders = D.Builders;
@@ -80,6 +85,66 @@ namespace QualeVel
 
 			M.Simplify();
 			return Start;
+		}
+
+		/// <summary>
+		/// A scripted dungeon's one level, cell by cell from its layout.
+		/// </summary>
+		static Cell BuildLayout(Map M, DungeonBlueprint D)
+		{
+			M.Init(D.Layout[0].Length, D.Layout.Count);
+			M.Depth = 1;
+			M.Builders = D.Builders;
+			M.FloorImage = D.FloorImage;
+			Cell Start = null;
+			for (int Row = 0; Row < D.Layout.Count; Row++)
+			{
+				for (int x = 0; x < M.Width; x++)
+				{
+					char Code = D.Layout[Row][x];
+					Cell C = M.Cells[x, M.Height - 1 - Row];
+					if (Code == '#')
+					{
+						C.Wall = D.Wall;
+					}
+					else if (Code == '@')
+					{
+						Start = C;
+					}
+					else if (D.Legend.ContainsKey(Code))
+					{
+						C.StartupObject = D.Legend[Code];
+					}
+				}
+			}
+			M.Simplify();
+			return Start;
+		}
+
+		/// <summary>
+		/// Once the map is made: the hero of a scripted dungeon takes on its part, and the part's
+		/// fields named in the legend are given the objects standing on their characters.
+		/// </summary>
+		public static void Script(Map M, DungeonBlueprint D, Actor Hero)
+		{
+			if (string.IsNullOrEmpty(D.PlayerPart))
+			{
+				return;
+			}
+			Hero.AddPart(D.PlayerPart);
+			IPart Part = Hero.GetPart(D.PlayerPart);
+			for (int Row = 0; Row < D.Layout.Count; Row++)
+			{
+				for (int x = 0; x < M.Width; x++)
+				{
+					char Code = D.Layout[Row][x];
+					if (D.Fields.ContainsKey(Code))
+					{
+						Actor A = M.Cells[x, M.Height - 1 - Row].GetActorWithBlueprint(D.Legend[Code]);
+						Part.GetType().GetField(D.Fields[Code]).SetValue(Part, A);
+					}
+				}
+			}
 		}
 
 		static bool Overlaps(List<MapRoom> Rooms, MapRoom Room)
