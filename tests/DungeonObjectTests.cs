@@ -12,22 +12,11 @@ static class DungeonRun
 {
 	internal static void Enter(string Dungeon, int Level = 1)
 	{
-		Program.Start(HostTests.NewDataFolder());
-		// Settings other tests left in the game's caches go back to a new game's.
-		Rules.ClearPrefs();
-		Rules.SetHandedness("Right");
-		// The rolls (map, loot, blows) are seeded, so a run goes the same way every time.
-		Rules._Rnd = new System.Random(1);
 		Brain.Scary = 0;
 		Brain.Rage = 0;
-		ClassManager.Init();
-		AdventureController._CurrentDungeon = Dungeon;
-		AdventureController._CurrentLevel = Level;
-		typeof(AdventureController).Assembly.GetType("QualeVel.PickEquipmentView").GetField("Dungeon").SetValue(null, Dungeon);
-		TownController.Instance.bStarted = false;
-		TownController.Instance.Unload();
-		Application.LoadLevel("Adventure");
+		DungeonTests.Enter(Seed: 1, Dungeon: Dungeon, Level: Level);
 		for (int i = 0; i < 100 && !Program.Run("show").Contains("view Dungeon"); i++) { }
+		for (int i = 0; i < 150 && (!Controller.IsPlayerTurn() || Hero.IsWaiting()); i++) Program.Run("frames 1");
 	}
 
 	internal static AdventureController Controller { get { return AdventureController.Controller; } }
@@ -109,8 +98,8 @@ public class DungeonObjectTests
 		// Chests stand in the way; the tutorial and accessory chests' items flew to the hero and are kept.
 		Assert.Same(Start, DungeonRun.Hero.CurrentCell);
 		string[] Found = DungeonRun.Controller.ItemEntries.Select(E => E.Message).ToArray();
-		Assert.Contains("Pitchfork_Flaming", Found);
-		Assert.Contains("Accessory_AlchemistsVial", Found);
+		Assert.Contains("Flaming Pitchfork", Found);
+		Assert.Contains("Alchemist's Vial", Found);
 		Assert.Contains("Pitchfork_Flaming", Rules.UnlockedItems);
 	}
 

@@ -18,7 +18,7 @@ public class DungeonTests
 	/// A fresh game in a new data folder, then a run as PickEquipmentView's Start sets out on it: the class and
 	/// equipment picked, the dungeon from its first level, the town unloaded and the "Adventure" scene loaded.
 	/// </summary>
-	public static AdventureController Enter(string Class = "Farmer", string Weapon = null, string Armor = null, string Accessory = null, string Consumable = null, int Seed = 7, string[] Abilities = null)
+	public static AdventureController Enter(string Class = "Farmer", string Weapon = null, string Armor = null, string Accessory = null, string Consumable = null, int Seed = 7, string[] Abilities = null, string Dungeon = "Woods1_Easy", int Level = 1)
 	{
 		// The game's in-process caches of the prefs start empty, as in a new process.
 		foreach (string Cache in new[] { "PrefInts", "ResourceCache" })
@@ -39,13 +39,13 @@ public class DungeonTests
 		Assembly Game = typeof(AdventureController).Assembly;
 		Game.GetType("QualeVel.PickClassView").GetField("SelectedClass").SetValue(null, Class);
 		Type Pick = Game.GetType("QualeVel.PickEquipmentView");
-		Pick.GetField("Dungeon").SetValue(null, "Woods1_Easy");
+		Pick.GetField("Dungeon").SetValue(null, Dungeon);
 		Pick.GetField("Weapon").SetValue(null, Weapon);
 		Pick.GetField("Armor").SetValue(null, Armor);
 		Pick.GetField("Accessory").SetValue(null, Accessory);
 		Pick.GetField("Consumable").SetValue(null, Consumable);
-		AdventureController._CurrentDungeon = "Woods1_Easy";
-		AdventureController._CurrentLevel = 1;
+		AdventureController._CurrentDungeon = Dungeon;
+		AdventureController._CurrentLevel = Level;
 		TownController.Instance.bStarted = false;
 		TownController.Instance.Unload();
 		Application.LoadLevel("Adventure");

@@ -109,7 +109,10 @@ namespace UnityEngine
 				Methods[key] = m;
 			}
 			if (m == null) return;
-			object result = m.Invoke(b, null);
+			// As in the engine, a script's exception is logged and the frame goes on.
+			object result;
+			try { result = m.Invoke(b, null); }
+			catch (TargetInvocationException e) { Debug.LogError(e.InnerException); return; }
 			if (result is IEnumerator) b.StartCoroutine((IEnumerator)result);
 		}
 
@@ -148,7 +151,11 @@ namespace UnityEngine
 			while (Stack.Count > 0)
 			{
 				IEnumerator top = Stack.Peek();
-				if (!top.MoveNext()) { Stack.Pop(); continue; }
+				bool more;
+				// A coroutine that throws is logged and ends, as in the engine.
+				try { more = top.MoveNext(); }
+				catch (Exception e) { Debug.LogError(e); bDone = true; return; }
+				if (!more) { Stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is IEnumerator) { Stack.Push((IEnumerator)y); continue; }
 				if (y is WaitForSeconds) WaitUntil = Time.time + ((WaitForSeconds)y).Seconds;
