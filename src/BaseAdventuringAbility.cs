@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace QualeVel
@@ -114,6 +115,43 @@ namespace QualeVel
 				return false;
 			}
 			return true;
+		}
+
+		/// <summary>Tells the player why the ability cannot be used there, with the fail sound.</summary>
+		protected void Refuse(string Text)
+		{
+			ViewEffects.FloatingBannerText(Text);
+			SoundManager.PlaySound("AbilityFail");
+		}
+
+		/// <summary>Pays the stamina and ends the player's move.</summary>
+		protected void Spend()
+		{
+			AdventureController.Controller.Stamina -= GetStaminaCost();
+			Player.pPhysics.bActed = true;
+		}
+
+		/// <summary>Adds the enemy standing in C (not the player) to Hit, once.</summary>
+		protected static void AddEnemy(List<Actor> Hit, Cell C)
+		{
+			if (C != null && C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
+				Hit.Add(C.CombatObject);
+		}
+
+		/// <summary>One attack of this ability on each actor in Hit, with the given damage kind.</summary>
+		protected void AttackAll(List<Actor> Hit, string Kind)
+		{
+			foreach (Actor A in Hit)
+				Player.pPhysics.AttackActor(this, A, 0, null, Kind, 0);
+		}
+
+		/// <summary>A sprite flying from the player's cell to Target.</summary>
+		protected void ThrowAt(string Sprite, Actor Target)
+		{
+			Throw T = SpriteManager.Instance.CreateSprite(Sprite).AddComponent<Throw>();
+			T.P1 = Player.CurrentCell.Center + new Vector3(0, 0, -500);
+			T.P2 = Target;
+			T.Update();
 		}
 
 		/// <summary>Selects this ability, or goes back to the plain attack if it already is.</summary>

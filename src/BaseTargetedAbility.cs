@@ -12,6 +12,25 @@ namespace QualeVel
 		public virtual ViewTargetedAbility._OnSelected GetOnSelected() { return null; }
 		public override BaseAdventuringAbilityType GetAbilityType() { return BaseAdventuringAbilityType.Targeted; }
 
+		/// <summary>The cell at x, y when an enemy stands in it; otherwise refuses and gives null.</summary>
+		protected Cell EnemyCell(int x, int y)
+		{
+			Cell Target = Player.CurrentCell.ParentMap.GetCell(x, y);
+			if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
+			{
+				Refuse("Choose an enemy.");
+				return null;
+			}
+			return Target;
+		}
+
+		/// <summary>Pays, ends the move and closes the targeting view.</summary>
+		protected void Finish()
+		{
+			Spend();
+			AdventureController.Controller.Views.SetView("Dungeon");
+		}
+
 		public override void OnPressed()
 		{
 			if (!CanUse())

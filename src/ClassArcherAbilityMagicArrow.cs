@@ -44,11 +44,6 @@ namespace QualeVel
             return 8;
         }
 
-        public override TargetedAbilityShape GetShape()
-        {
-            return TargetedAbilityShape.Cell;
-        }
-
         /// <summary>
         /// A square without an enemy is refused and the targeting view stays open.
         /// </summary>
@@ -56,16 +51,13 @@ namespace QualeVel
         {
             return delegate(int x, int y)
             {
-                Map M = Player.CurrentCell.ParentMap;
-                Cell Target = M.GetCell(x, y);
-                if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
+                Cell Target = EnemyCell(x, y);
+                if (Target == null)
                 {
-                    ViewEffects.FloatingBannerText("Choose an enemy.");
-                    SoundManager.PlaySound("AbilityFail");
                     return;
                 }
                 FindPath Path = new FindPath();
-                Path.PerformPathfind2(M, Player.CurrentCell.x, Player.CurrentCell.y, x, y, FindPath.MagicArrow, false);
+                Path.PerformPathfind2(Player.CurrentCell.ParentMap, Player.CurrentCell.x, Player.CurrentCell.y, x, y, FindPath.MagicArrow, false);
                 List<Actor> Hit = new List<Actor>();
                 Cell C = Player.CurrentCell;
                 float Dly = 0;
@@ -78,23 +70,15 @@ namespace QualeVel
                     }
                     C.PlayOneoffAnimation("spells/magic_arrow", Dly, new Vector3(0, 0, -50));
                     Dly += 0.05f;
-                    if (C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
-                    {
-                        Hit.Add(C.CombatObject);
-                    }
+                    AddEnemy(Hit, C);
                 }
                 if (!Hit.Contains(Target.CombatObject))
                 {
                     Hit.Add(Target.CombatObject);
                 }
                 Player.PlaySound("Bow");
-                foreach (Actor A in Hit)
-                {
-                    Player.pPhysics.AttackActor(this, A, 0, null, "Magic", 0);
-                }
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
+                AttackAll(Hit, "Magic");
+                Finish();
             };
         }
     }

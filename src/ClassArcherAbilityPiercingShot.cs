@@ -33,11 +33,6 @@ namespace QualeVel
             return 2;
         }
 
-        public override int GetRadius()
-        {
-            return 0;
-        }
-
         public override int GetRange()
         {
             return 7;
@@ -55,20 +50,11 @@ namespace QualeVel
                 List<Actor> Hit = new List<Actor>();
                 foreach (Vector2i V in ViewTargetedAbility.SelectedSquares)
                 {
-                    Cell C = Player.CurrentCell.ParentMap.GetCell(V.x, V.y);
-                    if (C != null && C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
-                    {
-                        Hit.Add(C.CombatObject);
-                    }
+                    AddEnemy(Hit, Player.CurrentCell.ParentMap.GetCell(V.x, V.y));
                 }
                 Player.PlaySound("Bow");
-                foreach (Actor A in Hit)
-                {
-                    Player.pPhysics.AttackActor(this, A, 0, null, "arrow", 0);
-                }
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
+                AttackAll(Hit, "arrow");
+                Finish();
             };
         }
     }

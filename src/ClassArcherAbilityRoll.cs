@@ -27,11 +27,6 @@ namespace QualeVel
             return "ArcherAbilityAtlas,icon_skill_roll_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use, then press arrow to choose direction.";
-        }
-
         public override int GetStaminaCost()
         {
             return 1;
@@ -57,17 +52,10 @@ namespace QualeVel
             }
             if (Dest == null)
             {
-                ViewEffects.FloatingBannerText("There's something blocking the way.");
-                SoundManager.PlaySound("AbilityFail");
+                Refuse("There's something blocking the way.");
                 return false;
             }
-            AdventureController.Controller.Stamina -= GetStaminaCost();
-            Dest.AddActor(Player);
-            Player.pPhysics.HurryWalkSpeed = 1500;
-            Player.PlaySound("leaves");
-            Player.pPhysics.bActed = true;
-            AdventureController.Controller.SelectDefaultMelee();
-            return false;
+            return DashTo(Dest);
         }
     }
 }

@@ -27,11 +27,6 @@ namespace QualeVel
             return "ArcherAbilityAtlas,icon_skill_arrow_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use, then press arrow to choose direction.";
-        }
-
         public override int GetStaminaCost()
         {
             return 1;
@@ -59,25 +54,18 @@ namespace QualeVel
                 if (Enemy != null && LineCell.Visible)
                 {
                     AdventureController.Controller.Stamina -= GetStaminaCost();
-                    GameObject Arrow = SpriteManager.Instance.CreateSprite("BaseItemAtlas1,arrow");
-                    Throw T = Arrow.AddComponent<Throw>();
-                    T.P1 = Player.CurrentCell.Center + new Vector3(0, 0, -500);
-                    T.P2 = Enemy;
-                    T.Update();
+                    ThrowAt("BaseItemAtlas1,arrow", Enemy);
                     Player.PlaySound("Bow");
-                    Player.pPhysics.bActed = true;
                     // The hit waits for the arrow's flight.
                     Player.After(0.2f, delegate()
                     {
                         Player.pPhysics.AttackActor(this, Enemy, 0, null, "arrow", 0);
                     });
-                    AdventureController.Controller.SelectDefaultMelee();
-                    return false;
+                    return EndMove();
                 }
                 LineCell = LineCell.GetCellFromDirection(Direction);
             }
-            ViewEffects.FloatingBannerText("There's no enemy in that direction.");
-            SoundManager.PlaySound("AbilityFail");
+            Refuse("There's no enemy in that direction.");
             return false;
         }
     }

@@ -28,11 +28,6 @@ namespace QualeVel
             return "ThiefAbilityAtlas,icon_skill_fire_trap_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use, then press arrow to choose direction.";
-        }
-
         public override int GetStaminaCost()
         {
             return 2;
@@ -47,17 +42,14 @@ namespace QualeVel
             Cell TrapCell = Player.CurrentCell.GetCellFromDirection(Direction);
             if (TrapCell == null || !TrapCell.IsWalkable() || !TrapCell.IsEmpty() || TrapCell.HasActor("FireTrap"))
             {
-                ViewEffects.FloatingBannerText("There's something blocking the way.");
-                SoundManager.PlaySound("AbilityFail");
+                Refuse("There's something blocking the way.");
                 return false;
             }
             AdventureController.Controller.Stamina -= GetStaminaCost();
             TrapCell.AddActor("FireTrap");
             Player.PlaySound("poof");
             Player.pPhysics.Skeleton.PlaySpriterAnimation("blockhead/throw2", null);
-            Player.pPhysics.bActed = true;
-            AdventureController.Controller.SelectDefaultMelee();
-            return false;
+            return EndMove();
         }
     }
 }

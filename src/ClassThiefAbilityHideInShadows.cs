@@ -51,8 +51,7 @@ namespace QualeVel
             }
             Player.CurrentCell.PlayOneoffAnimation("blockhead/smoke_puff", 0f, new Vector3(0, -24, -100));
             Player.PlaySound("poof");
-            AdventureController.Controller.Stamina -= GetStaminaCost();
-            Player.pPhysics.bActed = true;
+            Spend();
             return false;
         }
     }

@@ -28,11 +28,6 @@ namespace QualeVel
             return "ThiefAbilityAtlas,icon_skill_juke_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use, then press arrow to choose direction.";
-        }
-
         public override int GetStaminaCost()
         {
             return 1;
@@ -47,24 +42,16 @@ namespace QualeVel
             Cell EnemyCell = Player.CurrentCell.GetCellFromDirection(Direction);
             if (EnemyCell == null || EnemyCell.CombatObject == null)
             {
-                ViewEffects.FloatingBannerText("There's no enemy to get past.");
-                SoundManager.PlaySound("AbilityFail");
+                Refuse("There's no enemy to get past.");
                 return false;
             }
             Cell Dest = EnemyCell.GetCellFromDirection(Direction);
             if (Dest == null || !Dest.IsWalkable() || !Dest.IsEmpty())
             {
-                ViewEffects.FloatingBannerText("There's something blocking the way.");
-                SoundManager.PlaySound("AbilityFail");
+                Refuse("There's something blocking the way.");
                 return false;
             }
-            AdventureController.Controller.Stamina -= GetStaminaCost();
-            Dest.AddActor(Player);
-            Player.pPhysics.HurryWalkSpeed = 1500;
-            Player.PlaySound("leaves");
-            Player.pPhysics.bActed = true;
-            AdventureController.Controller.SelectDefaultMelee();
-            return false;
+            return DashTo(Dest);
         }
     }
 }

@@ -55,8 +55,7 @@ namespace QualeVel
                     }
                 }
             }
-            AdventureController.Controller.Stamina -= GetStaminaCost();
-            Player.pPhysics.bActed = true;
+            Spend();
             return false;
         }
     }

@@ -39,11 +39,6 @@ namespace QualeVel
             return 4;
         }
 
-        public override TargetedAbilityShape GetShape()
-        {
-            return TargetedAbilityShape.Cell;
-        }
-
         /// <summary>
         /// A square without an enemy is refused and the targeting view stays open.
         /// </summary>
@@ -51,11 +46,9 @@ namespace QualeVel
         {
             return delegate(int x, int y)
             {
-                Cell Target = Player.CurrentCell.ParentMap.GetCell(x, y);
-                if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
+                Cell Target = EnemyCell(x, y);
+                if (Target == null)
                 {
-                    ViewEffects.FloatingBannerText("Choose an enemy.");
-                    SoundManager.PlaySound("AbilityFail");
                     return;
                 }
                 Actor Enemy = Target.CombatObject;
@@ -67,9 +60,7 @@ namespace QualeVel
                     ParticleManager.AddSpliner("BaseAtlas1,splat" + Rules.Random(1, 3) + "grey", new Vector3(Target.Center.x, Target.Center.y + 32.0f, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32.0f, 5), 0.35f + Rules.Random(1, 10) / 50.0f, null, 1.0f, null, new Color(0.722f, 0.074f, 0.203f));
                 }
                 Player.PlaySound("slurp");
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
+                Finish();
             };
         }
     }

@@ -38,11 +38,6 @@ namespace QualeVel
             return 4;
         }
 
-        public override TargetedAbilityShape GetShape()
-        {
-            return TargetedAbilityShape.Cell;
-        }
-
         /// <summary>
         /// A square without a hostile enemy, or with a boss, is refused and the targeting view stays
         /// open.
@@ -54,21 +49,17 @@ namespace QualeVel
                 Cell Target = Player.CurrentCell.ParentMap.GetCell(x, y);
                 if (Target == null || Target.CombatObject == null || !Target.CombatObject.IsHostile())
                 {
-                    ViewEffects.FloatingBannerText("Choose an enemy.");
-                    SoundManager.PlaySound("AbilityFail");
+                    Refuse("Choose an enemy.");
                     return;
                 }
                 if (Target.CombatObject.IsBoss())
                 {
-                    ViewEffects.FloatingBannerText("It resists your will.");
-                    SoundManager.PlaySound("AbilityFail");
+                    Refuse("It resists your will.");
                     return;
                 }
                 Target.CombatObject.ApplyEffect(new Enthralled(6));
                 Player.PlaySound("Enthrall");
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
+                Finish();
             };
         }
     }

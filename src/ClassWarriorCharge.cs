@@ -28,11 +28,6 @@ namespace QualeVel
             return "WarriorAbilityAtlas,icon_skill_charge_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use, then press arrow to choose direction.";
-        }
-
         public override int GetStaminaCost()
         {
             return 1;
@@ -79,8 +74,7 @@ namespace QualeVel
             }
             if (Enemy == null)
             {
-                ViewEffects.FloatingBannerText("There's no enemy in that direction.");
-                SoundManager.PlaySound("AbilityFail");
+                Refuse("There's no enemy in that direction.");
                 return false;
             }
             AdventureController.Controller.Stamina -= GetStaminaCost();
@@ -90,14 +84,12 @@ namespace QualeVel
                 Player.pPhysics.HurryWalkSpeed = 1500;
             }
             Player.PlaySound("Charge");
-            Player.pPhysics.bActed = true;
             // The blow lands once the run is over.
             Player.After(0.2f, delegate()
             {
                 Player.pPhysics.AttackActor(this, Enemy, GetDamageModifier(), "*Animation_Melee", string.Empty, 0);
             });
-            AdventureController.Controller.SelectDefaultMelee();
-            return false;
+            return EndMove();
         }
     }
 }

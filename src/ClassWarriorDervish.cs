@@ -48,10 +48,7 @@ namespace QualeVel
             List<Actor> Hit = new List<Actor>();
             foreach (Cell C in Player.CurrentCell.GetFullAdjacentCells())
             {
-                if (C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
-                {
-                    Hit.Add(C.CombatObject);
-                }
+                AddEnemy(Hit, C);
             }
             Player.PlaySpriterAnimation("whirlwind/whirlwind");
             Player.PlaySound("cleave");
@@ -59,13 +56,9 @@ namespace QualeVel
             // dead).
             for (int i = 0; i < 2; i++)
             {
-                foreach (Actor A in Hit)
-                {
-                    Player.pPhysics.AttackActor(this, A, 0, null, string.Empty, 0);
-                }
+                AttackAll(Hit, string.Empty);
             }
-            AdventureController.Controller.Stamina -= GetStaminaCost();
-            Player.pPhysics.bActed = true;
+            Spend();
             return false;
         }
     }

@@ -54,8 +54,7 @@ namespace QualeVel
                 Player.UpdateEffectImages();
             }
             Player.PlaySound("ShieldWall");
-            AdventureController.Controller.Stamina -= GetStaminaCost();
-            Player.pPhysics.bActed = true;
+            Spend();
             return false;
         }
     }

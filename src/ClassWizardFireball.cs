@@ -67,20 +67,12 @@ namespace QualeVel
                         continue;
                     }
                     C.Flames();
-                    if (C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
-                    {
-                        Hit.Add(C.CombatObject);
-                    }
+                    AddEnemy(Hit, C);
                 }
                 Player.PlaySpriterAnimation("blockhead/staff_attack");
                 Player.PlaySound("Blast1");
-                foreach (Actor A in Hit)
-                {
-                    Player.pPhysics.AttackActor(this, A, 0, null, "Fire", 0);
-                }
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
+                AttackAll(Hit, "Fire");
+                Finish();
             };
         }
     }

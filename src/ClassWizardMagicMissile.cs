@@ -37,11 +37,6 @@ namespace QualeVel
             return 6;
         }
 
-        public override TargetedAbilityShape GetShape()
-        {
-            return TargetedAbilityShape.Cell;
-        }
-
         /// <summary>
         /// A square without an enemy is refused and the targeting view stays open.
         /// </summary>
@@ -49,25 +44,17 @@ namespace QualeVel
         {
             return delegate(int x, int y)
             {
-                Cell Target = Player.CurrentCell.ParentMap.GetCell(x, y);
-                if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
+                Cell Target = EnemyCell(x, y);
+                if (Target == null)
                 {
-                    ViewEffects.FloatingBannerText("Choose an enemy.");
-                    SoundManager.PlaySound("AbilityFail");
                     return;
                 }
                 Actor Enemy = Target.CombatObject;
-                GameObject Missile = SpriteManager.Instance.CreateSprite("AdventureUIAtlas1,magic_missile");
-                Throw T = Missile.AddComponent<Throw>();
-                T.P1 = Player.CurrentCell.Center + new Vector3(0, 0, -500);
-                T.P2 = Enemy;
-                T.Update();
+                ThrowAt("AdventureUIAtlas1,magic_missile", Enemy);
                 Player.PlaySpriterAnimation("blockhead/staff_attack");
                 Player.PlaySound("Blast1");
                 Player.pPhysics.AttackActor(this, Enemy, 0, null, "Magic", 0);
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
+                Finish();
             };
         }
     }

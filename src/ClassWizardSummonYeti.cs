@@ -53,13 +53,11 @@ namespace QualeVel
                     C.PlayOneoffAnimation("blockhead/smoke_puff", 0f, new Vector3(0, -54, -100));
                     Player.PlaySpriterAnimation("blockhead/staff_attack");
                     Player.PlaySound("teleport");
-                    AdventureController.Controller.Stamina -= GetStaminaCost();
-                    Player.pPhysics.bActed = true;
+                    Spend();
                     return false;
                 }
             }
-            ViewEffects.FloatingBannerText("There's no room for a yeti.");
-            SoundManager.PlaySound("AbilityFail");
+            Refuse("There's no room for a yeti.");
             return false;
         }
     }

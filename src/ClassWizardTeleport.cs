@@ -37,11 +37,6 @@ namespace QualeVel
             return 6;
         }
 
-        public override TargetedAbilityShape GetShape()
-        {
-            return TargetedAbilityShape.Cell;
-        }
-
         /// <summary>
         /// A blocked square is refused and the targeting view stays open.
         /// </summary>
@@ -52,8 +47,7 @@ namespace QualeVel
                 Cell NewCell = Player.CurrentCell.ParentMap.GetCell(x, y);
                 if (NewCell == null || NewCell.CombatObject != null || !NewCell.IsWalkable())
                 {
-                    ViewEffects.FloatingBannerText("You can only teleport to visible, empty tiles.");
-                    SoundManager.PlaySound("AbilityFail");
+                    Refuse("You can only teleport to visible, empty tiles.");
                     return;
                 }
                 NewCell.AddActor(Player);
@@ -63,9 +57,7 @@ namespace QualeVel
                 Player.FireEvent("AfterWizardTeleport");
                 iTween.ScaleFrom(Player.pPhysics.Skeleton.SkeletonRoot, new Vector3(0, 0, 1), 0.5f);
                 NewCell.PlayOneoffAnimation("blockhead/wizard_teleport", 0f, new Vector3(0, -54, -100));
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
+                Finish();
             };
         }
     }
