@@ -7,18 +7,12 @@ namespace QualeVel
 	/// its unlocked abilities with no parent, listing the upgrades of that ability under it.
 	/// Buying pays the ability's cost and keeps it (ClassManager.SetAbility).
 	/// </summary>
-	class ViewAbilityShop : View
+	class ViewAbilityShop : TownMenuView
 	{
 		public override void CreateControls()
 		{
-			float Scale = Rules.IsSmallFormFactor() ? 1.5f : 1f;
-
-			AddControl("Background", new ViewBackground("TownUIAtlas1,BackDark", 0, 1));
-			AddControl("BackButton", new ButtonControl("TownUIAtlas1,button_arrow", "BaseAtlas1,cr_button_arrow_highlight", ViewControlAnchor.TopLeft, new Vector3(2, -2, -5), "Command-Back", Scale));
-			AddControl("Title", new ViewLabel("Skills", ViewLabelSize.Medium, ViewControlAnchor.TopCenter, new Vector3(0, -40, -1)));
-			AddControl("TilePanel", new ViewPanel(ViewPanelScrolling.Vertical, ViewControlAnchor.TopLeft));
-			(this["TilePanel"] as ViewPanel).ScrollMin = -10000;
-			(this["TilePanel"] as ViewPanel).ScrollMax = 10000;
+			AddFrame("Skills");
+			ViewControl Tiles = AddTilePanel("TilePanel", ViewControlAnchor.TopLeft);
 
 			// The tiles stack downwards, each class under a heading.
 			float y = -100;
@@ -28,7 +22,7 @@ namespace QualeVel
 				{
 					continue;
 				}
-				this["TilePanel"].AddChild("Heading:" + Class.ID, new ViewLabel(Class.DisplayName, ViewLabelSize.Medium, ViewControlAnchor.TopLeft, new Vector3(120, y, -1)));
+				Tiles.AddChild("Heading:" + Class.ID, new ViewLabel(Class.DisplayName, ViewLabelSize.Medium, ViewControlAnchor.TopLeft, new Vector3(120, y, -1)));
 				y -= 60;
 				foreach (string ID in Class.AbilityIDs)
 				{
@@ -37,7 +31,7 @@ namespace QualeVel
 					{
 						continue;
 					}
-					ViewControl Tile = this["TilePanel"].AddChild("Ability:" + ID, new BuyAbilityTileControl(Class.ID, ID, ViewControlAnchor.TopLeft, new Vector3(120, y, 0)));
+					ViewControl Tile = Tiles.AddChild("Ability:" + ID, new BuyAbilityTileControl(Class.ID, ID, ViewControlAnchor.TopLeft, new Vector3(120, y, 0)));
 					y -= Tile.Height + 20;
 				}
 			}
@@ -59,21 +53,13 @@ namespace QualeVel
 				{
 					Rules.UseResources(Cost);
 					ClassManager.SetAbility(ID);
-					Rules.FlushPrefs();
-					SoundManager.PlaySound("Coin");
 					// The bought ability now shows as owned.
-					Recreate();
-					Panel.Enable();
+					Bought();
 				}
 				return true;
 			}
 
-			if (Command == "Back")
-			{
-				Manager.SetView(WorldmapView.BackTo);
-				return true;
-			}
-			return false;
+			return base.OnCommand(Command);
 		}
 	}
 }

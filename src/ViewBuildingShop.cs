@@ -8,7 +8,7 @@ namespace QualeVel
 	/// the Cottage of a new game, then those each finished building opens up). Buying one checks
 	/// its cost and goes on to place its site on the town map.
 	/// </summary>
-	class ViewBuildingShop : View
+	class ViewBuildingShop : TownMenuView
 	{
 		/// <summary>
 		/// The price from the blueprint's GoldCost and JewelCost tags, as "Gold:N,Jewel:N".
@@ -30,14 +30,8 @@ namespace QualeVel
 
 		public override void CreateControls()
 		{
-			float Scale = Rules.IsSmallFormFactor() ? 1.5f : 1f;
-
-			AddControl("Background", new ViewBackground("TownUIAtlas1,BackDark", 0, 1));
-			AddControl("BackButton", new ButtonControl("TownUIAtlas1,button_arrow", "BaseAtlas1,cr_button_arrow_highlight", ViewControlAnchor.TopLeft, new Vector3(2, -2, -5), "Command-Back", Scale));
-			AddControl("Title", new ViewLabel("Buildings", ViewLabelSize.Medium, ViewControlAnchor.TopCenter, new Vector3(0, -40, -1)));
-			AddControl("TilePanel", new ViewPanel(ViewPanelScrolling.Vertical, ViewControlAnchor.TopCenter));
-			(this["TilePanel"] as ViewPanel).ScrollMin = -10000;
-			(this["TilePanel"] as ViewPanel).ScrollMax = 10000;
+			AddFrame("Buildings");
+			ViewControl Tiles = AddTilePanel("TilePanel", ViewControlAnchor.TopCenter);
 
 			// Three tiles to a row.
 			int i = 0;
@@ -45,7 +39,7 @@ namespace QualeVel
 			{
 				if (Blueprint.Inherits == "Building" && Rules.HasPref("U_" + Blueprint.Name))
 				{
-					this["TilePanel"].AddChild("Tile:" + Blueprint.Name, new BuyBuildingTile(Blueprint.Name, ViewControlAnchor.TopCenter, new Vector3(-290 + 290 * (i % 3), -110 - 310 * (i / 3), 0)));
+					Tiles.AddChild("Tile:" + Blueprint.Name, new BuyBuildingTile(Blueprint.Name, ViewControlAnchor.TopCenter, new Vector3(-290 + 290 * (i % 3), -110 - 310 * (i / 3), 0)));
 					i++;
 				}
 			}
@@ -74,12 +68,7 @@ namespace QualeVel
 				return true;
 			}
 
-			if (Command == "Back")
-			{
-				Manager.SetView(WorldmapView.BackTo);
-				return true;
-			}
-			return false;
+			return base.OnCommand(Command);
 		}
 	}
 }

@@ -7,18 +7,12 @@ namespace QualeVel
 	/// price in gold that the hero upgrades can bring down. A bought item is counted in the
 	/// consumable inventory and can be taken along from the equipment pick.
 	/// </summary>
-	class ViewConsumableShop : View
+	class ViewConsumableShop : TownMenuView
 	{
 		public override void CreateControls()
 		{
-			float Scale = Rules.IsSmallFormFactor() ? 1.5f : 1f;
-
-			AddControl("Background", new ViewBackground("TownUIAtlas1,BackDark", 0, 1));
-			AddControl("BackButton", new ButtonControl("TownUIAtlas1,button_arrow", "BaseAtlas1,cr_button_arrow_highlight", ViewControlAnchor.TopLeft, new Vector3(2, -2, -5), "Command-Back", Scale));
-			AddControl("Title", new ViewLabel("Potions and Scrolls", ViewLabelSize.Medium, ViewControlAnchor.TopCenter, new Vector3(0, -40, -1)));
-			AddControl("TilePanel", new ViewPanel(ViewPanelScrolling.Vertical, ViewControlAnchor.TopCenter));
-			(this["TilePanel"] as ViewPanel).ScrollMin = -10000;
-			(this["TilePanel"] as ViewPanel).ScrollMax = 10000;
+			AddFrame("Potions and Scrolls");
+			ViewControl Tiles = AddTilePanel("TilePanel", ViewControlAnchor.TopCenter);
 
 			// Three tiles to a row.
 			int i = 0;
@@ -26,7 +20,7 @@ namespace QualeVel
 			{
 				if (Blueprint.HasTag("StorePrice"))
 				{
-					this["TilePanel"].AddChild("Tile:" + Blueprint.Name, new BuyConsumableTileControl(Blueprint.Name, ViewControlAnchor.TopCenter, new Vector3(-290 + 290 * (i % 3), -110 - 310 * (i / 3), 0)));
+					Tiles.AddChild("Tile:" + Blueprint.Name, new BuyConsumableTileControl(Blueprint.Name, ViewControlAnchor.TopCenter, new Vector3(-290 + 290 * (i % 3), -110 - 310 * (i / 3), 0)));
 					i++;
 				}
 			}
@@ -51,12 +45,7 @@ namespace QualeVel
 				return true;
 			}
 
-			if (Command == "Back")
-			{
-				Manager.SetView(WorldmapView.BackTo);
-				return true;
-			}
-			return false;
+			return base.OnCommand(Command);
 		}
 	}
 }

@@ -9,17 +9,13 @@ namespace QualeVel
 	/// (BuyHeroUpgradeControl) for each, five levels bought one at a time for gold at the prices
 	/// in BuyHeroUpgradeControl.Costs.
 	/// </summary>
-	class ViewHeroUpgrades : View
+	class ViewHeroUpgrades : TownMenuView
 	{
 		public const int MaxLevel = 5;
 
 		public override void CreateControls()
 		{
-			float Scale = Rules.IsSmallFormFactor() ? 1.5f : 1f;
-
-			AddControl("Background", new ViewBackground("TownUIAtlas1,BackDark", 0, 1));
-			AddControl("BackButton", new ButtonControl("TownUIAtlas1,button_arrow", "BaseAtlas1,cr_button_arrow_highlight", ViewControlAnchor.TopLeft, new Vector3(2, -2, -5), "Command-Back", Scale));
-			AddControl("Title", new ViewLabel("Hero Upgrades", ViewLabelSize.Medium, ViewControlAnchor.TopCenter, new Vector3(0, -40, -1)));
+			AddFrame("Hero Upgrades");
 
 			float y = -100;
 			XmlReader Reader = XmlReader.Create(new StringReader((Resources.Load("Data/HeroUpgrades") as TextAsset).text));
@@ -55,21 +51,13 @@ namespace QualeVel
 				{
 					Rules.UseResources(Cost);
 					Rules.SetUpgradeLevel(ID, Level + 1);
-					Rules.FlushPrefs();
-					SoundManager.PlaySound("Coin");
 					// The tile shows the new level.
-					Recreate();
-					Panel.Enable();
+					Bought();
 				}
 				return true;
 			}
 
-			if (Command == "Back")
-			{
-				Manager.SetView(WorldmapView.BackTo);
-				return true;
-			}
-			return false;
+			return base.OnCommand(Command);
 		}
 	}
 }

@@ -8,7 +8,7 @@ namespace QualeVel
 	/// the job running there, if any, with its time left and a button to stop it or, once it is
 	/// done, to collect it.
 	/// </summary>
-	class ViewJobs : View
+	class ViewJobs : TownMenuView
 	{
 		/// <summary>
 		/// The ID of the building whose jobs are shown.
@@ -34,10 +34,7 @@ namespace QualeVel
 
 		public override void CreateControls()
 		{
-			float Scale = Rules.IsSmallFormFactor() ? 1.5f : 1f;
-
-			AddControl("Background", new ViewBackground("TownUIAtlas1,BackDark", 0, 1));
-			AddControl("BackButton", new ButtonControl("TownUIAtlas1,button_arrow", "BaseAtlas1,cr_button_arrow_highlight", ViewControlAnchor.TopLeft, new Vector3(2, -2, -5), "Command-Back", Scale));
+			AddFrame(null);
 
 			// The view is made before any building has been chosen, and again when the town is entered anew, when the
 			// building last chosen may be gone (a tree chopped down).
@@ -90,8 +87,7 @@ namespace QualeVel
 			// Once the job is done, Stop makes way for Collect.
 			if (Running.Complete && HasChild("StopButton"))
 			{
-				Recreate();
-				Panel.Enable();
+				Refresh();
 				return;
 			}
 			(this["Status"] as ViewLabel).Text = Running.Properties["Text"] + ": " + Running.TimeRemaining;
@@ -123,17 +119,11 @@ namespace QualeVel
 			if (Command == "StopJob")
 			{
 				JobController.StopJob(Running.JobTypeID, BuildingID);
-				Recreate();
-				Panel.Enable();
+				Refresh();
 				return true;
 			}
 
-			if (Command == "Back")
-			{
-				Manager.SetView(WorldmapView.BackTo);
-				return true;
-			}
-			return false;
+			return base.OnCommand(Command);
 		}
 	}
 }
