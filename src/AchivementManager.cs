@@ -43,13 +43,7 @@ namespace QualeVel
 			_Achivements = new List<AchivementInfo>();
 			_AchivementsByID = new Dictionary<string, AchivementInfo>();
 
-			TextAsset Asset = Resources.Load("Data/Achivements") as TextAsset;
-			if (Asset == null)
-			{
-				Debug.LogError("Could not load Achivements.xml...");
-			}
-			XmlDocument Doc = new XmlDocument();
-			Doc.LoadXml(Asset.text);
+			XmlDocument Doc = DialogFactory.LoadData("Achivements");
 
 			foreach (XmlElement Node in Doc.DocumentElement.GetElementsByTagName("achivement"))
 			{

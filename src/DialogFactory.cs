@@ -26,15 +26,22 @@ namespace QualeVel
 
 		public Dictionary<string, DialogBlueprint> Dialogs = new Dictionary<string, DialogBlueprint>();
 
-		private void Load()
+		/// <summary>Resources Data/Name as an XML document (the loaders of the quests and achievements use it too).</summary>
+		public static XmlDocument LoadData(string Name)
 		{
-			TextAsset Asset = Resources.Load("Data/Dialogs") as TextAsset;
+			TextAsset Asset = Resources.Load("Data/" + Name) as TextAsset;
 			if (Asset == null)
 			{
-				Debug.LogError("Could not load Dialogs.xml...");
+				Debug.LogError("Could not load " + Name + ".xml...");
 			}
 			XmlDocument Doc = new XmlDocument();
 			Doc.LoadXml(Asset.text);
+			return Doc;
+		}
+
+		private void Load()
+		{
+			XmlDocument Doc = LoadData("Dialogs");
 
 			foreach (XmlElement DialogNode in Doc.DocumentElement.GetElementsByTagName("dialog"))
 			{

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml;
-using UnityEngine;
 
 namespace QualeVel
 {
@@ -27,13 +26,7 @@ namespace QualeVel
 
 		private void Load()
 		{
-			TextAsset Asset = Resources.Load("Data/Quests") as TextAsset;
-			if (Asset == null)
-			{
-				Debug.LogError("Could not load Quests.xml...");
-			}
-			XmlDocument Doc = new XmlDocument();
-			Doc.LoadXml(Asset.text);
+			XmlDocument Doc = DialogFactory.LoadData("Quests");
 
 			foreach (XmlElement QuestNode in Doc.DocumentElement.GetElementsByTagName("quest"))
 			{
