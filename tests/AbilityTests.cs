@@ -8,8 +8,6 @@ using static DungeonTests;
 /// <summary>The Farmer's six abilities (issue 8), each used from its button on the dungeon's HUD.</summary>
 public class AbilityTests
 {
-	static string View() { return ViewManager.Manager.CurrentView.ViewID; }
-
 	[Fact]
 	public void PitchForkHitsTheFirstEnemyInTheChosenDirectionAndIsRefusedWithNoEnemyOrStamina()
 	{
@@ -17,9 +15,7 @@ public class AbilityTests
 		int i = FreeLine(3);
 		Actor M = Along(i, 3).AddActor("MushroomGuy");
 		Cell At = Hero.CurrentCell;
-		Program.Run("tap Command-Ability_FarmerHook");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("FarmerHook", i);
 		Assert.InRange(Health(M), 2, 4);
 		Assert.Equal(4, C.Stamina);
 		Assert.Same(At, Hero.CurrentCell);
@@ -29,9 +25,7 @@ public class AbilityTests
 		Program.Run("key Period");
 		Program.Run("frames 30");
 		int j = Enumerable.Range(0, 4).First(d => d != i && Enumerable.Range(1, 6).All(n => Along(d, n).CombatObject == null));
-		Program.Run("tap Command-Ability_FarmerHook");
-		Program.Run("key " + Keys[j]);
-		Program.Run("frames 5");
+		UseAbility("FarmerHook", j, 5);
 		Assert.Contains("There's no enemy in that direction.", Program.Run("show"));
 		Assert.Equal(4, C.Stamina);
 		Assert.Same(At, Hero.CurrentCell);
@@ -105,17 +99,13 @@ public class AbilityTests
 	{
 		AdventureController C = Enter("Farmer", Abilities: new[] { "UA_F_Pum" });
 		int i = FreeLine(3);
-		Program.Run("tap Command-Ability_PumpkinBomb");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("PumpkinBomb", i);
 		Actor Bomb = Along(i, 1).GetActorWithBlueprint("PumpkinBomb");
 		Assert.NotNull(Bomb);
 		Assert.Equal(3, C.Stamina);
 
 		// A second bomb on the same cell is refused.
-		Program.Run("tap Command-Ability_PumpkinBomb");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 5");
+		UseAbility("PumpkinBomb", i, 5);
 		Assert.Contains("There's something blocking the way.", Program.Run("show"));
 		Assert.Equal(3, C.Stamina);
 		C.SelectDefaultMelee();

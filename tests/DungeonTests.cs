@@ -116,12 +116,22 @@ public class DungeonTests
 		return n;
 	}
 
+	public static string View() { return ViewManager.Manager.CurrentView.ViewID; }
+
+	/// <summary>Taps the ability's button, then the arrow key of direction i, and lets Frames frames pass.</summary>
+	public static void UseAbility(string Command, int i, int Frames = 30)
+	{
+		Program.Run("tap Command-Ability_" + Command);
+		Program.Run("key " + Keys[i]);
+		Program.Run("frames " + Frames);
+	}
+
 	/// <summary>Runs frames while a found item is being offered, keeping each one.</summary>
 	public static void KeepFound()
 	{
 		for (int i = 0; i < 20; i++)
 		{
-			Program.Run(ViewManager.Manager.CurrentView.ViewID == "UseItem" ? "tap Command-Keep" : "frames 10");
+			Program.Run(View() == "UseItem" ? "tap Command-Keep" : "frames 10");
 		}
 	}
 

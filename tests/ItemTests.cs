@@ -11,8 +11,6 @@ public class ItemTests
 {
 	static AdventureController C { get { return AdventureController.Controller; } }
 
-	static string View() { return ViewManager.Manager.CurrentView.ViewID; }
-
 	/// <summary>Uses the item from the item slot, as its button does.</summary>
 	static void UseFromSlot(string Item)
 	{
@@ -254,9 +252,7 @@ public class ItemTests
 		Enter("Farmer", "Pitchfork_Freezing");
 		int i = FreeLine(3);
 		Actor M = Put(i, 3);
-		Program.Run("tap Command-Ability_FarmerHook");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("FarmerHook", i);
 		Assert.True(M.HasEffect("Frozen"));
 		Assert.Equal("Freezes your pitchfork's targets.", Rules.GetItemDescription("Pitchfork_Freezing"));
 	}
@@ -271,9 +267,7 @@ public class ItemTests
 		Slot("ClassArcherAbilityShootArrow", "ClassArcherAbilityRoll", "ClassArcherAbilityPiercingShot", "ClassArcherAbilityMagicArrow");
 		int i = FreeLine(3);
 		Actor A = Put(i, 3);
-		Program.Run("tap Command-Ability_ShootArrow");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("ShootArrow", i);
 		Assert.InRange(Health(A), 8, 10);
 		Assert.Equal(4, C.Stamina);
 
@@ -300,9 +294,7 @@ public class ItemTests
 		NextTurn();
 		Clear(A, B);
 		Cell From = Hero.CurrentCell;
-		Program.Run("tap Command-Ability_ArcherRoll");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("ArcherRoll", i);
 		Assert.Same(From.GetCellFromDirection(Directions[i], 2), Hero.CurrentCell);
 		Assert.Equal(4, C.Stamina);
 	}
@@ -315,9 +307,7 @@ public class ItemTests
 		int i = FreeLine(3);
 		Actor A = Put(i, 1);
 		Cell Behind = Along(i, 2);
-		Program.Run("tap Command-Ability_Juke");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("Juke", i);
 		Assert.Same(Behind, Hero.CurrentCell);
 		Assert.Equal(4, C.Stamina);
 
@@ -329,18 +319,14 @@ public class ItemTests
 
 		NextTurn();
 		i = FreeLine(2);
-		Program.Run("tap Command-Ability_FireTrap");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("FireTrap", i);
 		Assert.NotNull(Along(i, 1).GetActorWithBlueprint("FireTrap"));
 		Assert.Equal(3, C.Stamina);
 
 		NextTurn();
 		int j = FreeSide();
 		A = Put(j, 1, "TreeBoss_EASY");
-		Program.Run("tap Command-Ability_Backstab");
-		Program.Run("key " + Keys[j]);
-		Program.Run("frames 30");
+		UseAbility("Backstab", j);
 		Assert.Contains(Health(A), new[] { 30 - 6, 30 - 9, 30 - 12 });
 		Assert.Equal(2, C.Stamina);
 	}
@@ -352,9 +338,7 @@ public class ItemTests
 		Slot("ClassWarriorCharge", "ClassWarriorActivatedCleave", "ClassWarriorShieldWall", "ClassWarriorDervish");
 		int i = FreeLine(4);
 		Actor A = Put(i, 4, "Yeti");
-		Program.Run("tap Command-Ability_Charge");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("Charge", i);
 		Assert.Same(A.CurrentCell.GetCellFromDirection(Rules.GetOppositeDirection(Directions[i])), Hero.CurrentCell);
 		Assert.InRange(Health(A), 14, 16);
 		Assert.Equal(4, C.Stamina);
@@ -362,9 +346,7 @@ public class ItemTests
 		NextTurn();
 		Actor B = Hero.CurrentCell.GetAdjacentCells().Where(X => X.IsWalkable() && X.IsReallyEmpty()).First().AddActor("MushroomGuy_SAVAGE");
 		int HealthA = Health(A);
-		Program.Run("tap Command-Ability_Cleave");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("Cleave", i);
 		Assert.InRange(HealthA - Health(A), 2, 4);
 		Assert.InRange(Health(B), 8, 10);
 		Assert.Equal(3, C.Stamina);
@@ -457,9 +439,7 @@ public class ItemTests
 		NextTurn();
 		Clear(A);
 		A = Put(i, 1);
-		Program.Run("tap Command-Ability_Decapitate");
-		Program.Run("key " + Keys[i]);
-		Program.Run("frames 30");
+		UseAbility("Decapitate", i);
 		Assert.True(A.Dead);
 		Assert.Equal(2, C.Stamina);
 	}
