@@ -1,3 +1,5 @@
+using System;
+
 namespace QualeVel
 {
 	/// <summary>
@@ -12,16 +14,22 @@ namespace QualeVel
 		public virtual ViewTargetedAbility._OnSelected GetOnSelected() { return null; }
 		public override BaseAdventuringAbilityType GetAbilityType() { return BaseAdventuringAbilityType.Targeted; }
 
-		/// <summary>The cell at x, y when an enemy stands in it; otherwise refuses and gives null.</summary>
-		protected Cell EnemyCell(int x, int y)
+		/// <summary>
+		/// A handler of the chosen square that acts only where an enemy stands; any other square is
+		/// refused and the targeting view stays open.
+		/// </summary>
+		protected ViewTargetedAbility._OnSelected AtEnemy(Action<Cell> Act)
 		{
-			Cell Target = Player.CurrentCell.ParentMap.GetCell(x, y);
-			if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
+			return delegate(int x, int y)
 			{
-				Refuse("Choose an enemy.");
-				return null;
-			}
-			return Target;
+				Cell Target = Player.CurrentCell.ParentMap.GetCell(x, y);
+				if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
+				{
+					Refuse("Choose an enemy.");
+					return;
+				}
+				Act(Target);
+			};
 		}
 
 		/// <summary>Pays, ends the move and closes the targeting view.</summary>

@@ -44,20 +44,12 @@ namespace QualeVel
             return 8;
         }
 
-        /// <summary>
-        /// A square without an enemy is refused and the targeting view stays open.
-        /// </summary>
         public override ViewTargetedAbility._OnSelected GetOnSelected()
         {
-            return delegate(int x, int y)
+            return AtEnemy(delegate(Cell Target)
             {
-                Cell Target = EnemyCell(x, y);
-                if (Target == null)
-                {
-                    return;
-                }
                 FindPath Path = new FindPath();
-                Path.PerformPathfind2(Player.CurrentCell.ParentMap, Player.CurrentCell.x, Player.CurrentCell.y, x, y, FindPath.MagicArrow, false);
+                Path.PerformPathfind2(Player.CurrentCell.ParentMap, Player.CurrentCell.x, Player.CurrentCell.y, Target.x, Target.y, FindPath.MagicArrow, false);
                 List<Actor> Hit = new List<Actor>();
                 Cell C = Player.CurrentCell;
                 float Dly = 0;
@@ -79,7 +71,7 @@ namespace QualeVel
                 Player.PlaySound("Bow");
                 AttackAll(Hit, "Magic");
                 Finish();
-            };
+            });
         }
     }
 }

@@ -39,18 +39,10 @@ namespace QualeVel
             return 4;
         }
 
-        /// <summary>
-        /// A square without an enemy is refused and the targeting view stays open.
-        /// </summary>
         public override ViewTargetedAbility._OnSelected GetOnSelected()
         {
-            return delegate(int x, int y)
+            return AtEnemy(delegate(Cell Target)
             {
-                Cell Target = EnemyCell(x, y);
-                if (Target == null)
-                {
-                    return;
-                }
                 Actor Enemy = Target.CombatObject;
                 Player.pPhysics.AttackActor(this, Enemy, 0, null, "Vampric", 0);
                 Player.GetPart<Combat>().Health += 3;
@@ -61,7 +53,7 @@ namespace QualeVel
                 }
                 Player.PlaySound("slurp");
                 Finish();
-            };
+            });
         }
     }
 }

@@ -37,25 +37,17 @@ namespace QualeVel
             return 6;
         }
 
-        /// <summary>
-        /// A square without an enemy is refused and the targeting view stays open.
-        /// </summary>
         public override ViewTargetedAbility._OnSelected GetOnSelected()
         {
-            return delegate(int x, int y)
+            return AtEnemy(delegate(Cell Target)
             {
-                Cell Target = EnemyCell(x, y);
-                if (Target == null)
-                {
-                    return;
-                }
                 Actor Enemy = Target.CombatObject;
                 ThrowAt("AdventureUIAtlas1,magic_missile", Enemy);
                 Player.PlaySpriterAnimation("blockhead/staff_attack");
                 Player.PlaySound("Blast1");
                 Player.pPhysics.AttackActor(this, Enemy, 0, null, "Magic", 0);
                 Finish();
-            };
+            });
         }
     }
 }
