@@ -28,11 +28,6 @@ namespace QualeVel
             return "ThiefAbilityAtlas,icon_skill_hide_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use.";
-        }
-
         public override int GetStaminaCost()
         {
             return 2;
@@ -40,15 +35,7 @@ namespace QualeVel
 
         public override bool OnActivated()
         {
-            if (!Player.HasEffect("Hidden"))
-            {
-                Player.ApplyEffect(new QualeVel.Effects.Hidden(8));
-            }
-            else
-            {
-                Player.GetEffect("Hidden").Duration += 8;
-                Player.UpdateEffectImages();
-            }
+            ApplyOrExtend("Hidden", new QualeVel.Effects.Hidden(8));
             Player.CurrentCell.PlayOneoffAnimation("blockhead/smoke_puff", 0f, new Vector3(0, -24, -100));
             Player.PlaySound("poof");
             Spend();

@@ -28,11 +28,6 @@ namespace QualeVel
             return "VampireAbilityAtlas,icon_skill_cape_spin_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use.";
-        }
-
         public override int GetStaminaCost()
         {
             return 1;

@@ -33,11 +33,6 @@ namespace QualeVel
             return "WarriorAbilityAtlas,icon_skill_dervish_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use.";
-        }
-
         public override int GetStaminaCost()
         {
             return 3;

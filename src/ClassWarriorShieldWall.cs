@@ -29,11 +29,6 @@ namespace QualeVel
             return "WarriorAbilityAtlas,icon_skill_shield_wall_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use.";
-        }
-
         public override int GetStaminaCost()
         {
             return 2;
@@ -44,15 +39,7 @@ namespace QualeVel
         /// </summary>
         public override bool OnActivated()
         {
-            if (!Player.HasEffect("Shielded"))
-            {
-                Player.ApplyEffect(new Shielded(3));
-            }
-            else
-            {
-                Player.GetEffect("Shielded").Duration += 3;
-                Player.UpdateEffectImages();
-            }
+            ApplyOrExtend("Shielded", new Shielded(3));
             Player.PlaySound("ShieldWall");
             Spend();
             return false;

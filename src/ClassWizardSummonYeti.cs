@@ -28,11 +28,6 @@ namespace QualeVel
             return "WizardAbilityAtlas,icon_skill_yeti_highlight";
         }
 
-        public override string GetDescription()
-        {
-            return "Press icon to use.";
-        }
-
         public override int GetStaminaCost()
         {
             return 3;
