@@ -39,25 +39,10 @@ namespace QualeVel
             return 4;
         }
 
-        public override TargetedAbilityShape GetShape()
-        {
-            return TargetedAbilityShape.Cell;
-        }
-
-        /// <summary>
-        /// A square without an enemy is refused and the targeting view stays open.
-        /// </summary>
         public override ViewTargetedAbility._OnSelected GetOnSelected()
         {
-            return delegate(int x, int y)
+            return AtEnemy(delegate(Cell Target)
             {
-                Cell Target = Player.CurrentCell.ParentMap.GetCell(x, y);
-                if (Target == null || Target.CombatObject == null || Target.CombatObject.IsPlayer())
-                {
-                    ViewEffects.FloatingBannerText("Choose an enemy.");
-                    SoundManager.PlaySound("AbilityFail");
-                    return;
-                }
                 Actor Enemy = Target.CombatObject;
                 Player.pPhysics.AttackActor(this, Enemy, 0, null, "Vampric", 0);
                 Player.GetPart<Combat>().Health += 3;
@@ -67,10 +52,8 @@ namespace QualeVel
                     ParticleManager.AddSpliner("BaseAtlas1,splat" + Rules.Random(1, 3) + "grey", new Vector3(Target.Center.x, Target.Center.y + 32.0f, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32.0f, 5), 0.35f + Rules.Random(1, 10) / 50.0f, null, 1.0f, null, new Color(0.722f, 0.074f, 0.203f));
                 }
                 Player.PlaySound("slurp");
-                Player.pPhysics.bActed = true;
-                AdventureController.Controller.Stamina -= GetStaminaCost();
-                AdventureController.Controller.Views.SetView("Dungeon");
-            };
+                Finish();
+            });
         }
     }
 }
