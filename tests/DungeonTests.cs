@@ -20,15 +20,6 @@ public class DungeonTests
 	/// </summary>
 	public static AdventureController Enter(string Class = "Farmer", string Weapon = null, string Armor = null, string Accessory = null, string Consumable = null, int Seed = 7, string[] Abilities = null, string Dungeon = "Woods1_Easy", int Level = 1)
 	{
-		// The game's in-process caches of the prefs start empty, as in a new process.
-		foreach (string Cache in new[] { "PrefInts", "ResourceCache" })
-		{
-			((System.Collections.IDictionary)typeof(Rules).GetField(Cache, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-		}
-		foreach (string List in new[] { "_UnlockedVillagers", "_UnlockedItems", "_ConsumableInventory", "_Handedness" })
-		{
-			typeof(Rules).GetField(List, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-		}
 		Program.Start(HostTests.NewDataFolder());
 		// Abilities owned as the shop leaves them when bought.
 		foreach (string ID in Abilities ?? new string[0])

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 // The engine stand-in is one static world: tests run one at a time.
@@ -7,8 +8,21 @@ using Xunit;
 /// <summary>Starts the program as play/ does, in a fresh data folder, and drives it with the host's typed input.</summary>
 public class HostTests
 {
+	/// <summary>
+	/// A new data folder for a new game. What the game keeps in memory across a start in one process (its caches of
+	/// the prefs, the quest completions waiting) starts empty, as in a new process.
+	/// </summary>
 	public static string NewDataFolder()
 	{
+		foreach (string Cache in new[] { "PrefInts", "ResourceCache" })
+		{
+			((System.Collections.IDictionary)typeof(Rules).GetField(Cache, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+		}
+		foreach (string List in new[] { "_UnlockedVillagers", "_UnlockedItems", "_ConsumableInventory", "_Handedness" })
+		{
+			typeof(Rules).GetField(List, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		}
+		QualeVel.QuestManager.CompletedQuestsMessages.Clear();
 		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dir);
 		return dir;

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Gesture events the game's scene controller subscribes to (the handlers' bool results say whether the gesture was
-/// used). The host makes the gestures with Tap, Drag and Swipe, at screen pixels.
+/// used). The host makes taps with Tap, at screen pixels.
 /// </summary>
 public static class FingerGestures
 {
@@ -41,29 +41,5 @@ public static class FingerGestures
 		bSkipTap = false;
 		if (!bSkip && OnTap != null) OnTap(screenPos);
 		if (OnFingerUp != null) OnFingerUp(0, screenPos, 0.1f);
-	}
-
-	/// <summary>The host: drag begin at from, four drag moves to to, drag end at to.</summary>
-	public static void Drag(Vector2 from, Vector2 to)
-	{
-		const int Steps = 4;
-		Input.mousePosition = from;
-		if (OnDragBegin != null) OnDragBegin(from);
-		Vector2 at = from, step = (to - from) / Steps;
-		for (int i = 1; i <= Steps; i++)
-		{
-			Vector2 next = i == Steps ? to : from + step * i;
-			Input.mousePosition = next;
-			if (OnDragMove != null) OnDragMove(next, next - at);
-			at = next;
-		}
-		if (OnDragEnd != null) OnDragEnd(to);
-	}
-
-	/// <summary>The host: a swipe starting at the point.</summary>
-	public static void Swipe(Vector2 at, SwipeDirection direction)
-	{
-		Input.mousePosition = at;
-		if (OnSwipe != null) OnSwipe(at, direction, 1000f);
 	}
 }

@@ -116,36 +116,23 @@ namespace UnityEngine
 			if (result is IEnumerator) b.StartCoroutine((IEnumerator)result);
 		}
 
-		/// <summary>Sends a message to every live script that has it (the engine's OnMouseEnter and the like).</summary>
-		public static void SendMessage(GameObject go, string message)
-		{
-			foreach (MonoBehaviour b in go.GetComponents<MonoBehaviour>()) if (Runs(b)) Call(b, message);
-		}
 	}
 
 	public class YieldInstruction { }
 	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForSeconds : YieldInstruction
-	{
-		internal float Seconds;
-		public WaitForSeconds(float seconds) { Seconds = seconds; }
-	}
 
-	/// <summary>A running coroutine: nested enumerators, null, WaitForSeconds, WaitForEndOfFrame and other coroutines.</summary>
+	/// <summary>A running coroutine: nested enumerators, null, WaitForEndOfFrame and other coroutines, a step a frame.</summary>
 	public class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour Owner;
 		internal bool bDone;
 		Stack<IEnumerator> Stack = new Stack<IEnumerator>();
-		float WaitUntil = -1;
 		Coroutine WaitFor;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine) { Owner = owner; Stack.Push(routine); }
 
 		internal void Step()
 		{
-			if (WaitUntil >= 0 && Time.time < WaitUntil - 1e-4f) return;
-			WaitUntil = -1;
 			if (WaitFor != null && !WaitFor.bDone) return;
 			WaitFor = null;
 			while (Stack.Count > 0)
@@ -158,7 +145,6 @@ namespace UnityEngine
 				if (!more) { Stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is IEnumerator) { Stack.Push((IEnumerator)y); continue; }
-				if (y is WaitForSeconds) WaitUntil = Time.time + ((WaitForSeconds)y).Seconds;
 				if (y is Coroutine) WaitFor = (Coroutine)y;
 				return;
 			}
@@ -172,8 +158,6 @@ namespace UnityEngine
 		public static float time;
 		public static int frameCount;
 		public static float fixedTime { get { return time; } }
-		public static float realtimeSinceStartup { get { return time; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 	}
 
 	public static class Screen
@@ -211,8 +195,6 @@ namespace UnityEngine
 
 		/// <summary>The host: the key goes down this frame and up the next.</summary>
 		public static void Press(KeyCode key) { Down.Add(key); Held.Add(key); }
-		/// <summary>The host: a mouse click at a screen point (down this frame, up the next).</summary>
-		public static void Click(int button, Vector3 at) { mousePosition = at; MouseDown.Add(button); }
 
 		internal static void EndFrame()
 		{
@@ -232,7 +214,6 @@ namespace UnityEngine
 		public static bool anyKeyDown { get { return Down.Count > 0 || MouseDown.Count > 0; } }
 		public static bool GetMouseButtonDown(int b) { return MouseDown.Contains(b); }
 		public static bool GetMouseButtonUp(int b) { return MouseUp.Contains(b); }
-		public static bool GetMouseButton(int b) { return MouseDown.Contains(b); }
 		public static float GetAxis(string name) { return name == "Mouse ScrollWheel" ? MouseWheel : 0; }
 	}
 
@@ -256,12 +237,6 @@ namespace UnityEngine
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
 		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction) { return RaycastAll(new Ray(origin, direction)); }
-		public static bool Raycast(Ray ray, out RaycastHit hit)
-		{
-			RaycastHit[] all = RaycastAll(ray);
-			hit = all.Length > 0 ? all[0] : new RaycastHit();
-			return all.Length > 0;
-		}
 
 		static bool Crosses(Ray r, Vector3 min, Vector3 max, out float t)
 		{
@@ -284,14 +259,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RuntimePlatform { LinuxPlayer, OSXPlayer, WindowsPlayer, IPhonePlayer, Android }
-
 	public static class Application
 	{
 		public static string loadedLevelName = "";
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-data");
-		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
-		public static bool isEditor = false;
 		public static bool Quitting;
 		/// <summary>Loads the named scene at the end of the frame: the old scene's objects go, the new one is built.</summary>
 		public static void LoadLevel(string name) { Engine.PendingLevel = name; }
@@ -330,19 +301,12 @@ namespace UnityEngine
 		public static void Reload() { Values = null; }
 
 		public static bool HasKey(string key) { return All.ContainsKey(key); }
-		public static void DeleteKey(string key) { All.Remove(key); }
 		public static void DeleteAll() { All.Clear(); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int def) { string v; int i; return All.TryGetValue(key, out v) && int.TryParse(v, out i) ? i : def; }
-		public static float GetFloat(string key, float def)
-		{
-			string v; float f;
-			return All.TryGetValue(key, out v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out f) ? f : def;
-		}
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string def) { string v; return All.TryGetValue(key, out v) ? v : def; }
 		public static void SetInt(string key, int value) { All[key] = value.ToString(); }
-		public static void SetFloat(string key, float value) { All[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
 		public static void SetString(string key, string value) { All[key] = value; }
 		public static void Save()
 		{

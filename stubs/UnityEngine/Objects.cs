@@ -27,7 +27,6 @@ namespace UnityEngine
 
 		/// <summary>Destroys the object at the end of the frame.</summary>
 		public static void Destroy(Object o) { if ((object)o != null) Engine.PendingDestroy.Add(o); }
-		public static void DestroyImmediate(Object o) { if ((object)o != null) Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o is Component ? ((Component)o).gameObject : null);
@@ -100,17 +99,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>() where T : class
 		{
 			return Components.Where(c => !c.bDestroyed).OfType<T>().ToArray();
-		}
-		public T GetComponentInChildren<T>() where T : class
-		{
-			T mine = GetComponent<T>();
-			if (mine != null) return mine;
-			foreach (Transform child in transform)
-			{
-				T c = child.gameObject.GetComponentInChildren<T>();
-				if (c != null) return c;
-			}
-			return null;
 		}
 
 		/// <summary>The first active object with this name ("a/b" looks for child b of a).</summary>
@@ -221,8 +209,6 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.bDone = true; }
-		public void StopAllCoroutines() { foreach (Coroutine c in Engine.Coroutines.Where(c => c.Owner == this)) c.bDone = true; }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -291,7 +277,6 @@ namespace UnityEngine
 		}
 		public void RotateAroundLocal(Vector3 axis, float angle) { localRotation = localRotation * Quaternion.AngleAxis(angle * Mathf.Rad2Deg, axis); }
 
-		public int childCount { get { return Children.Count; } }
 		public Transform GetChild(int i) { return Children[i]; }
 		public Transform Find(string name) { return Children.FirstOrDefault(c => c.name == name); }
 		public IEnumerator GetEnumerator() { return Children.ToList().GetEnumerator(); }
@@ -305,7 +290,6 @@ namespace UnityEngine
 		public bool enabled = true;
 		Material _material;
 		public Material material { get { return _material ?? (_material = new Material()); } set { _material = value; } }
-		public Material sharedMaterial { get { return material; } set { material = value; } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class MeshFilter : Component { public Mesh mesh = new Mesh(); }
@@ -364,9 +348,7 @@ namespace UnityEngine
 	{
 		public bool orthographic = true;
 		public float orthographicSize = 5;
-		public float nearClipPlane = 0.3f;
 		public float depth;
-		public Color backgroundColor = Color.black;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -383,13 +365,7 @@ namespace UnityEngine
 			return new Vector3((s.x - Screen.width / 2f) / (Screen.width / 2f) * halfW + c.x,
 				(s.y - Screen.height / 2f) / (Screen.height / 2f) * halfH + c.y, c.z + s.z);
 		}
-		public Ray ScreenPointToRay(Vector3 s)
-		{
-			return new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane)), Vector3.forward);
-		}
 	}
-
-	public class AudioListener : Behaviour { }
 
 	/// <summary>Plays nothing: keeps what is set on it, and how long the current clip is "playing".</summary>
 	public class AudioSource : Behaviour
@@ -402,7 +378,6 @@ namespace UnityEngine
 		public bool isPlaying { get { return EndTime >= 0 && (loop || Time.time < EndTime); } }
 		public void Play() { EndTime = clip == null ? -1 : Time.time + clip.length; }
 		public void Stop() { EndTime = -1; }
-		public void PlayOneShot(AudioClip c, float v) { }
 		public static void PlayClipAtPoint(AudioClip c, Vector3 at) { }
 		public static void PlayClipAtPoint(AudioClip c, Vector3 at, float v) { }
 	}
