@@ -223,8 +223,9 @@ public class ItemTests
 	[Fact]
 	public void EquipmentPickedBeforeTheRunActsInIt()
 	{
-		// The many-headed fork throws the Pitch Fork all four ways; the vial makes the potion carried in last two uses.
-		Enter("Farmer", "Pitchfork_Manyheads", "FarmerArmor1", "Accessory_AlchemistsVial", "HealthPotion");
+		// The many-headed fork throws the Pitch Fork all four ways; the vial makes the potion carried in last two uses;
+		// the blinking cloak takes the hero away from a blow.
+		Enter("Farmer", "Pitchfork_Manyheads", "Armor_Blinking", "Accessory_AlchemistsVial", "HealthPotion");
 		Assert.True(Hero.HasPart("WeaponmodManyheads") && Hero.HasPart("AccessorymodAlchemistsVial"));
 		int[] Sides = Enumerable.Range(0, 4).Where(d => Free(d, 2)).Take(2).ToArray();
 		Actor A = Put(Sides[0], 2);
@@ -235,7 +236,10 @@ public class ItemTests
 		Assert.InRange(Health(A), 8, 10);
 		Assert.InRange(Health(B), 8, 10);
 
+		Cell Struck = Hero.CurrentCell;
 		Hero.GetPart<Combat>().Health = 3;
+		Assert.NotSame(Struck, Hero.CurrentCell);
+		Program.Run("frames 30");
 		Program.Run("tap Command-UseItem");
 		Program.Run("tap Command-Use");
 		Assert.Equal(10, Health(Hero));
