@@ -6,7 +6,7 @@ namespace QualeVel
 {
 	/// <summary>
 	/// The world map: a marker (DungeonControl) for each dungeon of the dungeon data that has a
-	/// place on the map. An unlocked marker leads on to the class pick for that dungeon at the
+	/// place on the map, and one for each scripted level. An unlocked marker leads on to the class pick for that dungeon at the
 	/// difficulty set in the options.
 	/// </summary>
 	class WorldmapView : View
@@ -25,6 +25,10 @@ namespace QualeVel
 			new Vector3(160, -260, 0), new Vector3(300, -160, 0), new Vector3(200, -30, 0),
 			new Vector3(120, 170, 0)
 		};
+
+		// The scripted levels (the tutorials, the council's moot): always open, whatever is won.
+		private static readonly string[] Scripted = { "Tutorial2", "Tutorial3", "CouncilMoot" };
+		private static readonly Vector3[] ScriptedSpots = { new Vector3(-380, 120, 0), new Vector3(-250, 200, 0), new Vector3(-100, 260, 0) };
 
 		public override void CreateControls()
 		{
@@ -45,6 +49,11 @@ namespace QualeVel
 				AddControl(Places[i], new DungeonControl(Places[i], Previous, Spots[i], false, 0));
 				Shown.Add(Places[i]);
 				Previous = Places[i];
+			}
+			for (int i = 0; i < Scripted.Length; i++)
+			{
+				AddControl(Scripted[i], new DungeonControl(Scripted[i], null, ScriptedSpots[i], true, 0));
+				Shown.Add(Scripted[i]);
 			}
 
 			// One row: East and West step from marker to marker.
@@ -80,7 +89,12 @@ namespace QualeVel
 					SoundManager.PlaySound("AbilityFail");
 					return true;
 				}
+				// A scripted level has only its easy form.
 				PickEquipmentView.Dungeon = Dungeon + "_" + Rules.GetDifficulty();
+				if (!DungeonFactory.Factory.Dungeons.ContainsKey(PickEquipmentView.Dungeon))
+				{
+					PickEquipmentView.Dungeon = Dungeon + "_Easy";
+				}
 				Manager.SetView("PickClass");
 				return true;
 			}

@@ -16,7 +16,11 @@ public class ScriptedLevelTests
 	[Fact]
 	public void TheSlimeAmbushMakesTheHeroWaitThenFight()
 	{
-		DungeonRun.Enter("Tutorial2_Easy");
+		// From the world map's marker, as a player opens it.
+		Program.Start(HostTests.NewDataFolder());
+		Program.Run("frames 30");
+		foreach (string Command in new[] { "tap Command-Worldmap", "tap Command-SelectDungeon:Tutorial2", "tap Command-PickClass:Farmer", "tap Command-Start" }) Program.Run(Command);
+		Assert.Contains("The Meadow - 1/1", DungeonRun.Do("frames 60"));
 		Tutorial2Manager Script = DungeonRun.Hero.GetPart<Tutorial2Manager>();
 		Assert.Equal("TutorialSlime", Script.Slime1.Blueprint);
 		Assert.Equal("TutorialExitDoor", Script.Door.Blueprint);
@@ -77,7 +81,7 @@ public class ScriptedLevelTests
 	[Fact]
 	public void TheCouncilsMootUnmasksSproggiAndWakesTheTree()
 	{
-		DungeonRun.Enter("CouncilMoot");
+		DungeonRun.Enter("CouncilMoot_Easy");
 		SurmaSequenceManager Script = DungeonRun.Hero.GetPart<SurmaSequenceManager>();
 		Walk("North", 5);
 		Assert.Equal(SurmaSequenceStage.Start, Script.Stage);
