@@ -77,6 +77,23 @@ public class MonsterTests
 		Assert.Equal(1, Second.CellDistanceTo(DungeonRun.Hero));
 		Assert.Equal(BurrowSpawnPackState.Normal, Second.GetPart<BurrowSpawnPack>().State);
 
+		// A leaf pile's mushrooms are a pack of their own: another pack's loss leaves them be.
+		DungeonRun.Clear();
+		Rules.SetPrefInt("forcemushroom", 1);
+		Leaves Pile = DungeonRun.Put("Leaves", -1, 0).GetPart<Leaves>();
+		Pile.LootChance = 0;
+		Pile.SpawnChance = 100;
+		Pile.Number = "1";
+		DungeonRun.Do("tap Command-West");
+		DungeonRun.Settle();
+		Actor Popped = DungeonRun.Map.GetActors("MushroomGuy").Single();
+		Actor Victim;
+		int Side = DungeonTests.Spawn("MushroomGuy", out Victim);
+		Victim.GetPart<Combat>().Health = 1;
+		DungeonRun.Do("tap " + DungeonTests.Compass[Side]);
+		Assert.True(Victim.Dead);
+		Assert.Equal(BurrowSpawnPackState.Normal, Popped.GetPart<BurrowSpawnPack>().State);
+
 		DungeonRun.Enter("Hills1_Easy");
 		DungeonRun.Clear();
 		DungeonRun.Put("GoatWizard_EASY", 1, 0);

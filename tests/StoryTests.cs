@@ -86,6 +86,10 @@ public class StoryTests
 		Assert.Contains("TownUIAtlas1,wait_bubble", shown);
 		Assert.DoesNotContain("quest_bubble", shown);
 		Assert.True(QuestManager.QuestActive("A3"));
+		// Its wait bubble tells the chat again.
+		TapShown("TownUIAtlas1,wait_bubble");
+		Assert.Contains("text \"Spencer:", Program.Run("show"));
+		Advance(2);
 
 		// The Hills I boss level: the boss greets the hero once it is seen (once a process: reset here).
 		typeof(QualeVel.Parts.BossMushroom).GetField("bChat1", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);

@@ -174,7 +174,7 @@ namespace QualeVel.Parts
                                     // New mushrooms cannot attack on the turn they pop out.
                                     z.GetPart<Brain>().bAttackSurpressed = true;
                                     AdventureController.Controller.AddActiveActor(z, true);
-                                    z.Property.Add("SpawnerBatch", g);
+                                    z.Property.Add("SpawnBatch", g);
                                     LeanTween.scalefrom(z.pPhysics.Skeleton.Bones[0].BoneObject, new Vector3(0, 0, 0), 1);
                                     n--;
                                     if (n <= 0)

@@ -18,11 +18,11 @@ namespace QualeVel.Parts
 		{
 			Object.RegisterPartEvent(this, "Thinking");
 			Object.RegisterPartEvent(this, "QuestBubbleClicked");
+			Object.RegisterPartEvent(this, "WaitBubbleClicked");
 		}
 
 		public override bool FireEvent(ActorEvent E)
 		{
-			// This event is not among those registered here.
 			if (E.ID == "WaitBubbleClicked")
 			{
 				ViewManager.Manager.ShowChat(ChatID, () =>
