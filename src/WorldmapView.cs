@@ -6,8 +6,8 @@ namespace QualeVel
 {
 	/// <summary>
 	/// The world map: a marker (DungeonControl) for each dungeon of the dungeon data that has a
-	/// place on the map, and one for each scripted level. An unlocked marker leads on to the class pick for that dungeon at the
-	/// difficulty set in the options.
+	/// place on the map, and one for each scripted level. An unlocked marker leads on to the class
+	/// pick for that dungeon at the difficulty set in the options.
 	/// </summary>
 	class WorldmapView : View
 	{

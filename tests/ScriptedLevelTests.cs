@@ -16,7 +16,9 @@ public class ScriptedLevelTests
 	[Fact]
 	public void TheSlimeAmbushMakesTheHeroWaitThenFight()
 	{
-		// From the world map's marker, as a player opens it.
+		// From the world map's marker, as a player opens it (no crow's fright or rage left from another test).
+		Brain.Scary = 0;
+		Brain.Rage = 0;
 		Program.Start(HostTests.NewDataFolder());
 		Program.Run("frames 30");
 		foreach (string Command in new[] { "tap Command-Worldmap", "tap Command-SelectDungeon:Tutorial2", "tap Command-PickClass:Farmer", "tap Command-Start" }) Program.Run(Command);
