@@ -255,6 +255,7 @@ namespace QualeVel
 			Views.AddView("UseItem", 7, new ViewUseItem());
 			Views.AddView("AdventureDebug", 8, new ViewAdventureDebug());
 			Views.AddView("BuyKeys", 9, new ViewBuyKeys());
+			Views.AddView("Bindings", 10, new ViewBindings());
 			Views.SetView("Blank");
 
 			FingerGestures.OnFingerDown += Views.OnFingerDown;

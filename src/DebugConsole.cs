@@ -22,10 +22,9 @@ public static class DebugConsole
 		}
 		set
 		{
-			bool bOpening = value && !_IsOpen;
 			_IsOpen = value;
 			Refresh();
-			if (bOpening)
+			if (value)
 			{
 				OpenDebugScreen();
 			}

@@ -414,6 +414,14 @@ namespace QualeVel
 
             Dictionary<string, string> Job = Jobs[ID];
 
+            // A handler's IsAvailable, where it has one, must answer true (it may take the building's ID).
+            MethodInfo Available = typeof(JobHandlers).GetMethod(Job["Handler"] + "IsAvailable", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            if (Available != null && !(bool)Available.Invoke(null, Available.GetParameters().Length == 1 ? new object[] { BuildingID } : null))
+            {
+                ViewManager.Manager.ShowDialog("This job can't be started right now.", "Job Message");
+                return;
+            }
+
             string MethodName = Job["Handler"] + "Start";
             MethodInfo mi = typeof(JobHandlers).GetMethod(MethodName, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
 

@@ -65,6 +65,7 @@ namespace QualeVel
 		public override void LeaveView()
 		{
 			Remapping = -1;
+			cInput.scanning = false;
 			(this["Prompt"] as ViewLabel).Text = string.Empty;
 		}
 

@@ -101,8 +101,9 @@ namespace QualeVel
 				// Too little shows the "Insufficent Resources" dialog, another job here a message.
 				if (JobController.CheckJobResources(ID))
 				{
+					bool bBusy = JobController.IsAnyJobRunningForBuilding(BuildingID);
 					JobController.StartJob(ID, BuildingID);
-					if (JobController.IsJobRunning(ID, BuildingID))
+					if (!bBusy && JobController.IsJobRunning(ID, BuildingID))
 					{
 						Manager.SetView(WorldmapView.BackTo);
 					}

@@ -145,6 +145,9 @@ public class DebugTests
 		string shown = Program.Run("show");
 		Assert.Contains("view TownDebug", shown);
 		Assert.Contains("FireCommand - Debug", shown);
+		// While the console stays open, the secret entrance opens the debug screen again.
+		Program.Run("tap Command-Back");
+		Assert.Contains("view TownDebug", OpenAdventureDebug());
 		DebugConsole.IsOpen = false;
 	}
 

@@ -136,12 +136,13 @@ public class EconomyTests
 		Assert.Contains("text \"4 minutes 59 seconds\"", shown);
 		Assert.Equal(300, Rules.GetResource("Gold"));
 
-		// A second job at the same building waits for this one.
+		// Another start at the same building, even of this job, waits for this one.
 		Program.Run("tap " + Cell(2, 2));
-		Program.Run("tap Command-JobTile:FarmPumpkin");
+		Program.Run("tap Command-JobTile:FarmHarvest");
 		Assert.Contains("You already have another job running", Program.Run("show"));
 		Program.Run("tap Command-OK");
 		Program.Run("tap Command-Back");
+		Assert.DoesNotContain("Command-StopJob", Program.Run("show"));
 
 		TimeUp("Farm");
 		Assert.Contains("button Command-Collect", Program.Run("show"));
@@ -152,6 +153,24 @@ public class EconomyTests
 		Program.Run("tap Command-OK");
 		Program.Run("frames 2");
 		Assert.DoesNotContain("Command-Collect", Program.Run("show"));
+	}
+
+	[Fact]
+	public void AJobWhoseHandlerIsNotAvailableIsRefused()
+	{
+		NewGame(0);
+		Rules.SetResource("Lumber", 3);
+		TownController.Instance.BuildBuilding("Woodmill", 2, 2, true, false);
+		Program.Run("tap " + Cell(2, 2));
+		Program.Run("tap Command-JobTile:WoodmillSaw");
+		Assert.Contains("This job can't be started right now.", Program.Run("show"));
+		Assert.Equal(3, Rules.GetResource("Lumber"));
+		Program.Run("tap Command-OK");
+
+		Rules.SetResource("Lumber", 5);
+		Program.Run("tap Command-JobTile:WoodmillSaw");
+		Assert.Equal(0, Rules.GetResource("Lumber"));
+		Assert.Contains("WoodmillSaw:", PlayerPrefs.GetString("RunningJobs"));
 	}
 
 	/// <summary>The job's time is up (JobController.UpdateJobEndtime, as the code offers it).</summary>

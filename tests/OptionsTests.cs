@@ -62,4 +62,19 @@ public class OptionsTests
 		Assert.Contains("view Bindings", shown);
 		Assert.Contains("text \"F5\" @502,598", shown);
 	}
+
+	[Fact]
+	public void EditControlsOpensInADungeonAndLeavingItEndsTheWaitForAKey()
+	{
+		DungeonTests.Enter();
+		Program.Run("tap Command-Options");
+		Program.Run("tap Command-Keybinds");
+		Assert.Contains("view Bindings", Program.Run("show"));
+		Program.Run("tap Command-Remap:1:0");
+		Program.Run("tap Command-Back");
+		Program.Run("key Escape");
+		Program.Run("frames 2");
+		Assert.Contains("view Dungeon", Program.Run("show"));
+		Assert.Equal("UpArrow", cInput.GetText(0, 1));
+	}
 }

@@ -25,8 +25,8 @@ public static class cInput
 
 	/// <summary>How many inputs are defined.</summary>
 	public static int length { get { return Inputs.Count; } }
-	/// <summary>True while ChangeKey(name, column) waits for the next key.</summary>
-	public static bool scanning { get { return Waiting != null; } }
+	/// <summary>True while ChangeKey(name, column) waits for the next key; set false, the wait ends and binds nothing.</summary>
+	public static bool scanning { get { return Waiting != null; } set { if (!value) Waiting = null; } }
 
 	/// <summary>Defines an input with its default keys; a binding saved earlier wins. An input already defined is left alone.</summary>
 	public static void SetKey(string name, string primary, string secondary = "")
