@@ -66,17 +66,24 @@ namespace QualeVel
 		/// </summary>
 		public Queue<string> ItemQueue = new Queue<string>();
 		string _ItemSlot = string.Empty;
+		bool bItemFromStock = false;
 		public int UsesLeft = 1;
 
 		/// <summary>
 		/// The potion or scroll the hero carries (empty for none). A new one lasts one use, or
-		/// two with the alchemist's vial.
+		/// two with the alchemist's vial. One carried in from the town's stock is taken from it
+		/// once it leaves the slot.
 		/// </summary>
 		public string ItemSlot
 		{
 			get { return _ItemSlot; }
 			set
 			{
+				if (bItemFromStock && value != _ItemSlot)
+				{
+					Rules.AddConsumable(_ItemSlot, -1);
+					bItemFromStock = false;
+				}
 				if (value != _ItemSlot && value != string.Empty)
 				{
 					UsesLeft = Player.HasPart("AccessorymodAlchemistsVial") ? 2 : 1;
@@ -307,9 +314,10 @@ namespace QualeVel
 				Player.AddPart(B.GetTag("ArmorPart", string.Empty));
 				Player.AddPart(B.GetTag("AccessoryPart", string.Empty));
 			}
-			if (!String.IsNullOrEmpty(PickEquipmentView.Consumable))
+			if (!String.IsNullOrEmpty(PickEquipmentView.Consumable) && Rules.GetConsumableCount(PickEquipmentView.Consumable) > 0)
 			{
 				ItemSlot = PickEquipmentView.Consumable;
+				bItemFromStock = true;
 			}
 			PlayerClass = new AdventuringClass(PickClassView.SelectedClass);
 		}

@@ -64,7 +64,7 @@ namespace QualeVel
                 List<Actor> Hit = new List<Actor>();
                 // A hit list prevents one actor from being struck twice if it shows up in more
                 // than one adjacent cell.
-                foreach (Cell C in AdventureController.Controller.CurrentMap.Cells[x, y].GetAdjacentCells(Ability.GetRadius()))
+                foreach (Cell C in AdventureController.Controller.CurrentMap.Cells[x, y].GetAdjacentCells(Ability.GetRadius(), true))
                 {
                     if (C.CombatObject != null && !C.CombatObject.IsPlayer() && !Hit.Contains(C.CombatObject))
                     {

@@ -1133,7 +1133,7 @@ public static class Rules {
 						if ( TypeFilter == "Weapon" && Item.HasTag ( "IsWeapon" ) ) {
 							Ret.Add ( Item.Name );
 						}
-						if ( TypeFilter == "Consumable" && Item.HasTag ( "IsConsumable" ) ) {
+						if ( TypeFilter == "Consumable" && Item.HasTag ( "IsConsumable" ) && GetConsumableCount ( Item.Name ) > 0 ) {
 							Ret.Add ( Item.Name );
 						}
 						if ( TypeFilter == "Armor" && Item.HasTag ( "IsArmor" ) ) {

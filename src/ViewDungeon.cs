@@ -92,6 +92,25 @@ namespace QualeVel
 			ShownItem = null;
 		}
 
+		/// <summary>
+		/// The rebuilt view shows the hero's running effects again, as Actor.ApplyEffect placed
+		/// them.
+		/// </summary>
+		public override void OnRecreate()
+		{
+			foreach (Effect E in AdventureController.Controller.Player.Effects)
+			{
+				if (string.IsNullOrEmpty(E.Icon) && !E.bForceDuration)
+				{
+					ViewControl Icon = AddControl("Effect" + E.nEffect, new ViewImage(E.Image, exPlane.Anchor.TopRight, ViewControlAnchor.TopLeft, new Vector3(450 + 64 * (E.nEffect - 1) + 80, -40, -100), false, 1f, null, false));
+					Icon.AddElement("Text", AssetManager.SmallFontInstance, true);
+					Icon.Elements["Text"].transform.parent = Icon.Elements["ButtonFace"].transform;
+					Icon.Elements["Text"].transform.localPosition = new Vector3(-45, -45, -101);
+					Icon.Elements["Text"].GetComponent<exSpriteFont>().text = E.Duration.ToString();
+				}
+			}
+		}
+
 		public override void Update()
 		{
 			AdventureController Controller = AdventureController.Controller;

@@ -121,12 +121,13 @@ public class AbilityTests
 	}
 
 	[Fact]
-	public void PumpkinThrowBlastsTheEnemiesAroundTheTappedSquare()
+	public void PumpkinThrowBlastsTheTappedSquareAndTheEnemiesAroundIt()
 	{
 		AdventureController C = Enter("Farmer", Abilities: new[] { "UA_F_PT" });
 		int i = FreeLine(4);
 		Actor A = Along(i, 2).AddActor("MushroomGuy_SAVAGE");
 		Actor B = Along(i, 4).AddActor("MushroomGuy_SAVAGE");
+		Actor Centre = Along(i, 3).AddActor("MushroomGuy_SAVAGE");
 		Program.Run("tap Command-Ability_PumpkinThrow");
 		Assert.Equal("TargetedAbility", View());
 		TapOn(Along(i, 3));
@@ -134,6 +135,7 @@ public class AbilityTests
 		Assert.Equal("Dungeon", View());
 		Assert.InRange(Health(A), 8, 10);
 		Assert.InRange(Health(B), 8, 10);
+		Assert.InRange(Health(Centre), 8, 10);
 		Assert.Equal(3, C.Stamina);
 	}
 }

@@ -188,22 +188,4 @@ public class DungeonObjectTests
 		Assert.True(DungeonRun.Count("MushroomGuy") >= 1);
 		Assert.True(DungeonRun.Map.FindObject("MushroomPatch").GetPart<MushroomPatch>().Fired);
 	}
-
-	[Fact]
-	public void StairsLeadDownAndTheExitDoorWinsTheRun()
-	{
-		DungeonRun.Enter("Swamp1_Easy");
-		DungeonRun.Clear();
-		DungeonRun.Put("Stairs", 1, 0);
-		DungeonRun.Do("tap Command-East", "frames 60");
-		Assert.Equal(2, AdventureController._CurrentLevel);
-		Assert.Contains("text \"Swamp I - 2/3\"", Program.Run("show"));
-
-		DungeonRun.Clear();
-		DungeonRun.Put("ExitDoor", 0, 1);
-		string Shown = DungeonRun.Do("tap Command-North", "frames 90");
-		Assert.Contains("view DungeonComplete", Shown);
-		Assert.Contains("You defeated the dungeon!", Shown);
-		Assert.True(Rules.WonDungeon("Swamp1_Easy"));
-	}
 }

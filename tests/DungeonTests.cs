@@ -26,6 +26,8 @@ public class DungeonTests
 		{
 			ClassManager.SetAbility(ID);
 		}
+		// The consumable carried in is one the town's stock holds.
+		if (Consumable != null) Rules.AddConsumable(Consumable, 1);
 		Rules._Rnd = new System.Random(Seed);
 		Assembly Game = typeof(AdventureController).Assembly;
 		Game.GetType("QualeVel.PickClassView").GetField("SelectedClass").SetValue(null, Class);
@@ -260,6 +262,8 @@ public class DungeonTests
 		Monster.GetPart<Combat>().Health = 1;
 		Program.Run("tap " + Compass[i]);
 		Program.Run("frames 60");
+		// The potion is used up; the stock holds a second for the next try.
+		Rules.AddConsumable("HealthPotion", 1);
 		C.ItemSlot = string.Empty;
 		Program.Run("tap Command-Options");
 		Program.Run("tap Command-Flee");

@@ -194,6 +194,9 @@ public class EconomyTests
 		Program.Run("tap Command-Collect");
 		Assert.Equal(1, Rules.GetResource("Lumber"));
 		Assert.DoesNotContain("Tree1", PlayerPrefs.GetString("TownBuildings"));
+		// The falling copy stands where the tree stood.
+		Program.Run("frames 2");
+		Assert.Contains("sprite TownBuildingAtlas1,tree1 @" + Cell(8, 8).Replace(' ', ','), Program.Run("show"));
 
 		PlayerPrefs.Save();
 		Program.Start(Data);

@@ -117,6 +117,11 @@ public class ItemTests
 		// Hasted, the hero moves twice before a monster two cells off takes its step.
 		UseFromSlot("HastePotion");
 		Assert.Equal(30, Hero.GetEffect("Hasted").Duration);
+		// The HUD rebuilt by the options screen's compass shows the running effects again.
+		Program.Run("tap Command-Options");
+		Program.Run("tap Command-Compass1");
+		Program.Run("tap Command-Back");
+		Assert.True(ViewManager.Manager["Dungeon"].HasChild("Effect" + Hero.GetEffect("Hasted").nEffect));
 		int i = FreeLine(2);
 		Actor M = Put(i, 2);
 		Program.Run("key Period");
@@ -245,9 +250,12 @@ public class ItemTests
 		Assert.Equal(10, Health(Hero));
 		Assert.Equal("HealthPotion", C.ItemSlot);
 		Assert.Contains("text \"Health Potion (1 sips)\"", Program.Run("show"));
+		Assert.Equal(1, Rules.GetConsumableCount("HealthPotion"));
 		Program.Run("tap Command-UseItem");
 		Program.Run("tap Command-Use");
 		Assert.Equal(string.Empty, C.ItemSlot);
+		// Used up, the potion is gone from the town's stock.
+		Assert.Equal(0, Rules.GetConsumableCount("HealthPotion"));
 	}
 
 	[Fact]

@@ -69,9 +69,14 @@ public class TownTests
 		NewGame();
 		Rules.AddItem("HealthPotion");
 		Rules.AddItem("StaminaPotion");
+		Rules.AddConsumable("HealthPotion", 1);
+		Rules.AddConsumable("StaminaPotion", 1);
+		// Owned once, but none left in the stock: not offered.
+		Rules.AddItem("HastePotion");
 		Program.Run("tap Command-Worldmap");
 		Program.Run("tap Command-SelectDungeon:Woods1");
 		Program.Run("tap Command-PickClass:Farmer");
+		Assert.DoesNotContain("Haste Potion", Program.Run("show"));
 		Program.Run("tap Command-ScrollWheelDownWeapon");
 		Program.Run("tap Command-ScrollWheelDownArmor");
 		Program.Run("tap Command-ScrollWheelDownConsumable");

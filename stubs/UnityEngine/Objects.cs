@@ -33,12 +33,15 @@ namespace UnityEngine
 			if (go != null) go.bKeepOnLoad = true;
 		}
 
-		/// <summary>Copies a game object with its children and components (fields copied shallowly).</summary>
+		/// <summary>Copies a game object with its children and components (fields copied shallowly), at the original's world position and rotation.</summary>
 		public static Object Instantiate(Object o)
 		{
 			GameObject go = o as GameObject;
 			if (go == null) return o;
-			return go.Clone(null);
+			GameObject copy = go.Clone(null);
+			copy.transform.position = go.transform.position;
+			copy.transform.rotation = go.transform.rotation;
+			return copy;
 		}
 
 		internal virtual void OnDestroyed() { }
