@@ -496,15 +496,14 @@ namespace QualeVel
 				{
 					this._Visible = value;
 					this.pPhysics.Skeleton.Visible = value;
-					// Showing or hiding re-enables every effect overlay. Overlays hidden in
-					// ApplyEffect therefore become visible on the next change, whichever way it
-					// goes.
+					// Every effect overlay is shown or hidden with the actor, so overlays hidden in
+					// ApplyEffect come back when the actor is shown.
 					for (int i = 0; i < this.Effects.Count; i++)
 					{
 						Effect effect = this.Effects[i];
-						if (effect.OverlayObject != null && !effect.OverlayObject.renderer.enabled)
+						if (effect.OverlayObject != null && effect.OverlayObject.renderer.enabled != value)
 						{
-							effect.OverlayObject.renderer.enabled = true;
+							effect.OverlayObject.renderer.enabled = value;
 						}
 					}
 					// An actor of size 2 takes up its cell plus the cells to the north, east and
@@ -693,7 +692,7 @@ namespace QualeVel
 				}
 				else
 				{
-					bone = null;
+					bone = new Bone();
 					Debug.LogError("Tried to use default image with an atlas: " + DefaultImage);
 				}
 				bone.BoneObject.name = DefaultImage;
@@ -786,7 +785,7 @@ namespace QualeVel
 					// A later duplicate key overwrites an earlier one instead of making Add throw.
 					if (array2[1].Contains(","))
 					{
-						if (dictionary.ContainsKey("blockhead_animation," + array2[0]))
+						if (dictionary.ContainsKey(text2))
 						{
 							dictionary[text2] = new SpriterAnimationBone.ImageRemapEntry(array2[1]);
 						}
@@ -795,7 +794,7 @@ namespace QualeVel
 							dictionary.Add(text2, new SpriterAnimationBone.ImageRemapEntry(array2[1]));
 						}
 					}
-					else if (dictionary.ContainsKey("blockhead_animation," + array2[0]))
+					else if (dictionary.ContainsKey(text2))
 					{
 						dictionary[text2] = new SpriterAnimationBone.ImageRemapEntry("blockhead_animation," + array2[1]);
 					}
@@ -912,7 +911,7 @@ namespace QualeVel
 			UnityEngine.AudioSource component = this.GO.GetComponent<UnityEngine.AudioSource>();
 			if (component != null)
 			{
-				component.volume = 0f;
+				component.volume = Volume;
 			}
 		}
 
@@ -1772,7 +1771,8 @@ namespace QualeVel
 			bool flag;
 			// RemoveEffect changes the Effects list, which would invalidate the foreach
 			// enumerator. Each pass therefore removes at most one expired effect and restarts,
-			// until a full pass removes none.
+			// until a full pass removes none. An effect whose removal a listener cancels stays
+			// and is passed over.
 			do
 			{
 				flag = false;
@@ -1781,8 +1781,11 @@ namespace QualeVel
 					if (current.Duration <= 0)
 					{
 						this.RemoveEffect(current);
-						flag = true;
-						break;
+						if (!this.Effects.Contains(current))
+						{
+							flag = true;
+							break;
+						}
 					}
 				}
 			}
@@ -1798,7 +1801,7 @@ namespace QualeVel
 				if (current.GetType() == EffectType)
 				{
 					this.RemoveEffect(current);
-					break;
+					return true;
 				}
 			}
 			return false;

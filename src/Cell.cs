@@ -993,8 +993,8 @@ namespace QualeVel
 		}
 
 		/// <summary>
-		/// Results are cached per part name for the life of this cell. The returned list is the
-		/// cached instance itself.
+		/// Results are cached per part name until an actor enters or leaves this cell. The returned
+		/// list is the cached instance itself.
 		/// </summary>
 		public virtual List<Actor> GetActorWithPart(string PartName)
 		{
@@ -1128,6 +1128,8 @@ namespace QualeVel
 					if (var_CellToModify != null && !var_CellToModify.Actors.Contains(A))
 					{
 						var_CellToModify.Actors.Add(A);
+						var_CellToModify.ActorWithPartCache.Clear();
+						var_CellToModify.ObjectsWithPartCache.Clear();
 					}
 				}
 			}
@@ -1211,6 +1213,8 @@ namespace QualeVel
 					if (var_CellToModify != null && var_CellToModify.Actors.Contains(A))
 					{
 						var_CellToModify.Actors.Remove(A);
+						var_CellToModify.ActorWithPartCache.Clear();
+						var_CellToModify.ObjectsWithPartCache.Clear();
 					}
 				}
 			}

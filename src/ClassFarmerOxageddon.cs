@@ -64,11 +64,8 @@ namespace QualeVel
                     }
                     if (SelectedCell.CombatObject != null)
                     {
-                        // Each occupant takes AttackActor and then, if that did not kill it, a
-                        // second subtraction of GetDamage with the same +2 modifier straight from Health.
+                        // Each occupant takes one AttackActor with the +2 modifier.
                         Player.pPhysics.AttackActor(this, SelectedCell.CombatObject, GetDamageModifier(), null, string.Empty, 0);
-                        if (SelectedCell.CombatObject != null)
-                            SelectedCell.CombatObject.GetPart<Parts.Combat>().Health -= Player.GetPart<Parts.Combat>().GetDamage(SelectedCell.CombatObject.GetPart<Parts.Combat>().HealthType, GetDamageModifier());
                     }
                 }
                 Player.pPhysics.bActed = true;

@@ -259,8 +259,9 @@ namespace QualeVel
         public static bool UseResources(string ID)
         {
             string Cost = Jobs[ID]["Cost"];
-            // An empty cost is free. Any other entry without a colon throws at the index below.
-            if (Cost == string.Empty)
+            // An empty cost and the one-off marker "once" are free. Any other entry without a colon
+            // throws at the index below.
+            if (Cost == string.Empty || Cost == "once")
                 return true;
 
             string[] Resources = Cost.Split(',');
@@ -282,7 +283,7 @@ namespace QualeVel
         public static bool ReturnResources(string ID)
         {
             string Cost = Jobs[ID]["Cost"];
-            if (Cost == string.Empty)
+            if (Cost == string.Empty || Cost == "once")
                 return true;
 
             string[] Resources = Cost.Split(',');
@@ -303,7 +304,7 @@ namespace QualeVel
             if (Jobs.ContainsKey(ID))
             {
                 string Cost = Jobs[ID]["Cost"];
-                return Rules.CheckResources(Cost, false, false);
+                return Cost == "once" || Rules.CheckResources(Cost, false, false);
             }
             else
             {
@@ -328,8 +329,7 @@ namespace QualeVel
                     {
                         MetricsManager.LogEvent("Job:" + ID + ":Complete");
                         Dictionary<string, string> Job = Jobs[Temp.JobTypeID];
-                        // A Cost of "once" marks the job done for good. Such a cost would fail to
-                        // parse in UseResources and ReturnResources.
+                        // A Cost of "once" marks the job done for good; it costs nothing.
                         if (Job["Cost"] == "once")
                             Rules.SetPrefInt("JobDone_" + Job["ID"], 1);
 

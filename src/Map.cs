@@ -494,9 +494,8 @@ namespace QualeVel
 							// Wall North
 							int BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "ice_wall" + CaveType, x, y, zPos - .5f, 0, 0, 0));
 
-							// This checks for Wall 3, not this cell's own type, so an ice wall
-							// only gets the raised copy under a cave cell.
-							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 3)
+							// The raised copy joins this wall to an ice wall above it.
+							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 4)
 							{
 								// Redraw top of wall up slightly.
                                 BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "ice_wall" + CaveType, x, y + .45f, zPos - .4f, 0, 0, 0));
@@ -538,7 +537,7 @@ namespace QualeVel
 							// Wall North
 							int BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "blue_ice_wall" + CaveType, x, y, zPos - .5f, 0, 0, 0));
 
-							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 3)
+							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 8)
 							{
 								// Redraw top of wall up slightly.
 								BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "blue_ice_wall" + CaveType, x, y + .45f, zPos - .4f, 0, 0, 0));
@@ -564,7 +563,7 @@ namespace QualeVel
 							// Wall North
 							int BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "ice_cave_wall_" + CaveType, x, y, zPos - .5f, 0, 0, 0));
 
-							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 3)
+							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 11)
 							{
 								// Redraw top of wall up slightly.
 								BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "ice_cave_wall_" + CaveType, x, y + .45f, zPos - .4f, 0, 0, 0));
@@ -589,7 +588,7 @@ namespace QualeVel
 							// Wall North
 							int BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "purple_ice_cave_wall_" + CaveType, x, y, zPos - .5f, 0, 0, 0));
 
-							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 3)
+							if (y < this.Height - 1 && this.Cells[x, y + 1].Wall == 10)
 							{
 								// Redraw top of wall up slightly.
 								BoneIndex = this.Cells[x, y].WallSkeleton.AddBone(PrepFloor("DungeonAtlasIce", "purple_ice_cave_wall_" + CaveType, x, y + .45f, zPos - .4f, 0, 0, 0));

@@ -439,11 +439,8 @@ public static class Rules {
 		public static void AdvanceSoonestNode() {
 			ResourceNodeEntry Soon = null;
 			foreach ( ResourceNodeEntry Rn in Rules.GetResourceNodes() ) {
-				// The first node is taken unchecked, and a later node replaces it only if it
-				// spawns in the future and sooner than the current pick. When the first node has
-				// already spawned, a future node still replaces it only if it spawns earlier than
-				// that first node.
-				if ( Soon == null || (Rn.SpawnTime > DateTime.Now && Soon.SpawnTime > Rn.SpawnTime ) ) {
+				// Only a node still waiting to spawn is taken, the one that spawns soonest.
+				if ( Rn.SpawnTime > DateTime.Now && ( Soon == null || Soon.SpawnTime > Rn.SpawnTime ) ) {
 					Soon = Rn;
 				}
 			}
@@ -966,11 +963,11 @@ public static class Rules {
 		}
 
 		/// <summary>
-		/// Items are stored as '~'-prefixed names in one string. The check is a substring match, so
-		/// "Sword1" also matches "~Sword10".
+		/// Items are stored as '~'-prefixed names in one string. The whole name is matched, so
+		/// "Sword1" does not match "~Sword10".
 		/// </summary>
 		public static bool HasItem( string Item ) {
-			return PlayerPrefs.GetString ( "ItemInventory" ).Contains ( "~" + Item );
+			return ( PlayerPrefs.GetString ( "ItemInventory" ) + "~" ).Contains ( "~" + Item + "~" );
 		}
 		
 		public static int GetConsumableCount( string Item ) {
@@ -1097,7 +1094,7 @@ public static class Rules {
 		/// disk at once.
 		/// </summary>
 		public static void AddItem( string Item ) {
-			if ( !PlayerPrefs.GetString ( "ItemInventory" ).Contains ( "~" + Item ) ) {
+			if ( !HasItem ( Item ) ) {
 				PlayerPrefs.SetString ( "ItemInventory", PlayerPrefs.GetString ( "ItemInventory" ) + "~" + Item );
 			}
 			PlayerPrefs.Save();
@@ -1202,7 +1199,7 @@ public static class Rules {
 					Sides = Convert.ToInt32 ( Split [ 1 ] );
 				}
 
-				if ( Convert.ToInt32 ( Split [ 0 ] ) + Modifier > TargetInclusive ) return 1;
+				if ( Convert.ToInt32 ( Split [ 0 ] ) + Modifier + AdditionalBonus > TargetInclusive ) return 1;
 				return 0;
 			}
 			
@@ -1223,7 +1220,7 @@ public static class Rules {
 				
 				// A die is a success when its total plus the modifier reaches the target. Here the
 				// target counts as a success, while the flat branch above needs to exceed it.
-				if ( Total + Modifier >= TargetInclusive ) FinalResult++;
+				if ( Total + Modifier + AdditionalBonus >= TargetInclusive ) FinalResult++;
 			}
 			return FinalResult;
 		}

@@ -64,11 +64,11 @@ public static class VillagerChatManager
 
 	public static VillagerChatSaying GetSaying(string Blueprint)
 	{
-		if (VillagerChat.ContainsKey(Blueprint))
+		if (VillagerChat.ContainsKey(Blueprint) && VillagerChat[Blueprint].Sayings.Count > 0)
 		{
 			return VillagerChat[Blueprint].Sayings[Rules.Random(0, VillagerChat[Blueprint].Sayings.Count-1)];
 		}
-		// Unknown blueprints get a fresh saying holding the default text.
+		// Unknown blueprints, and villagers with no sayings, get a fresh saying holding the default text.
 		return new VillagerChatSaying();
 	}
 

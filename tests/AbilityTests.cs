@@ -67,6 +67,12 @@ public class AbilityTests
 		Program.Run("tap Command-Ability_Cornucopia");
 		Assert.Equal(3, Health(Hero));
 		Assert.Equal(2, C.Stamina);
+
+		// Its bought upgrade (Horn of Plenty) adds 30 to the full health it heals to.
+		Enter("Farmer", Abilities: new[] { "UA_F_Cor", "UA_F_Cor2" });
+		Hero.GetPart<Combat>().Health = 3;
+		Program.Run("tap Command-Ability_Cornucopia");
+		Assert.Equal(40, Health(Hero));
 	}
 
 	[Fact]
@@ -82,9 +88,9 @@ public class AbilityTests
 		Program.Run("key Return");
 		Program.Run("frames 30");
 		Assert.Equal("Dungeon", View());
-		// Each one in the line is struck twice.
-		Assert.InRange(Health(Near), 12 - 8, 12 - 6);
-		Assert.InRange(Health(Far), 12 - 8, 12 - 6);
+		// Each one in the line is struck once.
+		Assert.InRange(Health(Near), 12 - 6, 12 - 4);
+		Assert.InRange(Health(Far), 12 - 6, 12 - 4);
 		Assert.Equal(2, C.Stamina);
 
 		C.Stamina = 2;

@@ -74,6 +74,22 @@ public class DebugTests
 		DebugConsole.IsOpen = false;
 	}
 
+	[Fact]
+	public void AdvanceNodeReadiesTheSoonestNodeStillWaiting()
+	{
+		Program.Start(HostTests.NewDataFolder());
+		DebugConsole.IsOpen = false;
+		Rules.AddResourceNode("Wood", true, System.DateTime.Now.AddMinutes(-5));
+		Rules.AddResourceNode("Ore", false, System.DateTime.Now.AddHours(2));
+		Rules.AddResourceNode("Gold", false, System.DateTime.Now.AddHours(1));
+		foreach (string c in AchievementTests.OpenTownDebug) Program.Run(c);
+		Program.Run("tap 162 244");
+		Assert.Contains("Soonest Resource Node Advanced!", Program.Run("show"));
+		Assert.True(Rules.GetResourceNodes()[2].SpawnTime <= System.DateTime.Now);
+		Assert.True(Rules.GetResourceNodes()[1].SpawnTime > System.DateTime.Now);
+		DebugConsole.IsOpen = false;
+	}
+
 	/// <summary>Options, then Volume+ until the console opens: the dungeon's debug screen comes up.</summary>
 	static string OpenAdventureDebug()
 	{

@@ -168,9 +168,15 @@ public class DungeonTests
 		AdventureController C = Enter();
 		Cell From = Hero.CurrentCell;
 		int Side = FreeSide();
+		Cell To = From.GetCellFromDirection(Directions[Side]);
+		Assert.Contains(Hero, From.GetActorWithPart("Combat"));
+		Assert.DoesNotContain(Hero, To.GetObjectsWithPart("Combat"));
 		Program.Run("tap " + Compass[Side]);
 		Program.Run("frames 20");
-		Assert.Equal(From.GetCellFromDirection(Directions[Side]), Hero.CurrentCell);
+		Assert.Equal(To, Hero.CurrentCell);
+		// A cell's part queries follow the actors that leave and enter it.
+		Assert.DoesNotContain(Hero, From.GetActorWithPart("Combat"));
+		Assert.Contains(Hero, To.GetObjectsWithPart("Combat"));
 
 		int Gold = Rules.GetResource("Gold");
 		Actor Monster;

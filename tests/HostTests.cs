@@ -18,7 +18,7 @@ public class HostTests
 		{
 			((System.Collections.IDictionary)typeof(Rules).GetField(Cache, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
 		}
-		foreach (string List in new[] { "_UnlockedVillagers", "_UnlockedItems", "_ConsumableInventory", "_Handedness" })
+		foreach (string List in new[] { "_UnlockedVillagers", "_UnlockedItems", "_ConsumableInventory", "_Handedness", "ResourceNodes" })
 		{
 			typeof(Rules).GetField(List, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		}
