@@ -26,7 +26,7 @@ namespace QualeVel
 		
 		/// <summary>
 		/// Count of characters of ClippedText typed so far. AdvanceCommand does nothing while this
-		/// is 0, so the first tick of typing must pass before a stage can be advanced.
+		/// is 0 on a stage with text, so the first tick of typing must pass before it can be advanced.
 		/// </summary>
 		private int c = 0;
 		private int nLine = 0;
@@ -238,8 +238,8 @@ namespace QualeVel
 		public void AdvanceCommand()
 		{ 
 			// Ignored until at least one character has typed, so a key held from the previous view
-			// cannot skip a stage unseen.
-			if(c > 0)
+			// cannot skip a stage unseen. A stage with no text has nothing to type.
+			if(c > 0 || ClippedText.Length == 0)
 			{
 				if(Stage < Dialog.Chat.Count - 1)
 				{
@@ -251,11 +251,13 @@ namespace QualeVel
 					{
 						InternalLeaveView();
 						Manager.CurrentView = Manager[this.QuickView];
+						this.QuickView = null;
 						
 						if(AfterQuickChat != null)
 						{
-							// The callback is cleared before it is called. That way a callback
-							// which opens another chat can set a new one without it being lost.
+							// The callback and the quick view are cleared before it is called. That
+							// way a callback which opens another chat can set new ones without them
+							// being lost.
 							var proc = AfterQuickChat;
 							AfterQuickChat = null;
 							proc();
@@ -265,8 +267,6 @@ namespace QualeVel
 					{
 						Manager.SetView(this.OldView);
 					}
-					
-					this.QuickView = null;
 				}
 			}
 		}
@@ -334,6 +334,7 @@ namespace QualeVel
 					{
 						InternalLeaveView();
 						Manager.CurrentView = Manager[this.QuickView];
+						this.QuickView = null;
 						
 						if(AfterQuickChat != null)
 						{
@@ -346,8 +347,6 @@ namespace QualeVel
 					{
 						Manager.SetView(this.OldView);
 					}
-					
-					this.QuickView = null;
 				}
 			}
 			

@@ -181,4 +181,33 @@ public class StoryTests
 		Program.Run("frames 2");
 		Assert.DoesNotContain("text \"Skip\"", Program.Run("show"));
 	}
+
+	[Fact]
+	public void AQuickChatOpenedByAnothersCallbackComesBackToTheSameView()
+	{
+		Program.Start(HostTests.NewDataFolder());
+		Program.Run("tap Command-Options");
+		ViewManager.Manager.QuickChat("Tutorial2_2", () => ViewManager.Manager.QuickChat("LookingGlassTutorial"));
+		Program.Run("frames 2");
+		Advance(1);
+		Program.Run("frames 40");
+		Assert.Contains("text \"Sproggi:\\nSomething is moving", Program.Run("show"));
+		Advance(1);
+		Assert.Contains("view System", Program.Run("show"));
+	}
+
+	[Fact]
+	public void AStageWithoutTextIsPassedLikeAnyOther()
+	{
+		Program.Start(HostTests.NewDataFolder());
+		DialogBlueprint Dialog = new DialogBlueprint();
+		Dialog.Chat.Add(new ChatStage { Speaker = "Sproggi", Emote = "SproggiGrin" });
+		Dialog.Chat.Add(new ChatStage { Speaker = "Sproggi", Text = "Onwards!" });
+		DialogFactory.Factory.Dialogs["EmoteOnly"] = Dialog;
+		ViewManager.Manager.ShowChat("EmoteOnly");
+		Program.Run("frames 2");
+		Advance(1);
+		Program.Run("frames 10");
+		Assert.Contains("text \"Sproggi:\\nOnwards!", Program.Run("show"));
+	}
 }
