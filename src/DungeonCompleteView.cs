@@ -40,13 +40,14 @@ namespace QualeVel
             // Award strings beginning with "G:" and the bare "J" award get no tile of their own;
             // every other award gets a numbered tile.
             int AwardTile = 1;
+            // Summed afresh each time the screen is built, since EnterView rebuilds it.
+            AdventureController.Controller.RewardGoldCollected = 0;
             foreach (string Award in AdventureController.Controller.AwardsCollected)
             {
                 if (Award.StartsWith("G:") == true)
                 {
-                    // Any gold award sets the collected gold to a flat 1000 rather than reading
-                    // the amount after the prefix.
-                    AdventureController.Controller.RewardGoldCollected = 1000;
+                    // The gold awards' amounts, after the prefix, are summed for the gold tile.
+                    AdventureController.Controller.RewardGoldCollected += int.Parse(Award.Split(':')[1]);
                 }
                 else if (Award == "J")
                 {

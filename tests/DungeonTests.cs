@@ -241,6 +241,18 @@ public class DungeonTests
 	}
 
 	[Fact]
+	public void TheWinScreenShowsTheGoldTheAwardsGive()
+	{
+		Enter(Dungeon: "Woods1_Hard");
+		Actor Door;
+		int i = Spawn("ExitDoor", out Door);
+		Program.Run("tap " + Compass[i]);
+		Program.Run("frames 90");
+		// A first win on Hard: its achievement gives 500 gold.
+		Assert.Contains("text \"Gold: 500\"", Program.Run("show"));
+	}
+
+	[Fact]
 	public void FleeingFromTheOptionsScreenEndsOnTheFleeScreen()
 	{
 		Enter();
