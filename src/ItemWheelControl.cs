@@ -83,6 +83,8 @@ namespace QualeVel
             if (Cards != null)
             {
                 ClearCards();
+                // The cards, label and arrows are all added again below under the same IDs.
+                ClearChildrenOnly();
             }
 
             // Duplicate item IDs are skipped below, because child IDs and card GUIDs must be
@@ -149,6 +151,11 @@ namespace QualeVel
 
                 String SelectedID;
 
+                // A wheel filled again starts from its first card, as a fresh one does, unless the
+                // saved ID matches below.
+                _SelectedItem = 0;
+                TargetRotation = 0;
+
                 // The accessory selection uses one key shared by every class. Other types store a
                 // separate selection for each class.
                 if (TypeFilter == "Accessory")
@@ -174,8 +181,8 @@ namespace QualeVel
                 // rotation instead of animating there. Update then resets it to 0.
                 TimeUpdate = 10000;
 
-                // This also runs when no saved ID matched, and it stores the current index (0 on a
-                // fresh wheel) as the choice.
+                // This also runs when no saved ID matched, and it stores the first card as the
+                // choice.
                 SaveSelected();
 
 

@@ -124,8 +124,7 @@ namespace QualeVel
         }
 
         /// <summary>
-        /// A zero Width or Height passes zero on to ResizeCollider, which overwrites the stored
-        /// size with zero rather than keeping the earlier one.
+        /// A zero Width or Height keeps the size stored by an earlier call.
         /// </summary>
         public void AddCollider(float Width = 0, float Height = 0, string Command = "", Action OnEnter = null, Action OnExit = null)
         {
@@ -178,7 +177,7 @@ namespace QualeVel
                 }
             }
 
-            ResizeCollider(Width, Height);
+            ResizeCollider(_ColliderWidth, _ColliderHeight);
             EnableCollider(true);
         }
         
@@ -554,11 +553,11 @@ namespace QualeVel
                                 Fadeout(Child.gameObject);
                                 
                             }
-                            // Colliders of direct children are left enabled here; only the
-                            // element's own collider is disabled.
+                            // Colliders of direct children are disabled as well, as Show enables
+                            // them.
                             if (Child.gameObject.collider != null)
                             {
-                                Child.gameObject.collider.enabled = true;
+                                Child.gameObject.collider.enabled = false;
                             }
                         }
                     }

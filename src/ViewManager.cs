@@ -47,7 +47,7 @@ namespace QualeVel
 		// Public Variables 
 		public GameObject Camera;
 		public View PopupView = null;
-		public Queue<View> PopupPreviousView = new Queue<View>();
+		public Stack<View> PopupPreviousView = new Stack<View>();
 
 		public Action OnLeaveView = null;
 		public Action OnLeaveViewAfterSwitched = null;
@@ -182,7 +182,7 @@ namespace QualeVel
 
 		/// <summary>
 		/// Unlike ShowPopup, this remembers the view it covers, so a later SetView(string) can
-		/// return to it; each call queues one view and each leave dequeues one.
+		/// return to it; each call stacks one view and each leave takes back the latest.
 		/// </summary>
 		public void ShowViewAsPopup(string ViewID)
 		{
@@ -193,7 +193,7 @@ namespace QualeVel
 			CurrentView._Update(true);
 
 			// Prepare new view
-			PopupPreviousView.Enqueue(CurrentView);
+			PopupPreviousView.Push(CurrentView);
 			CurrentView = Views[ViewMapping[ViewID]];
 			PopupView = CurrentView;
 			CurrentView.InternalEnterView();
@@ -227,6 +227,7 @@ namespace QualeVel
 			((ViewDecorationDialog)Views[ViewMapping["_Decorate"]]).OldView = CurrentView.ViewID;
 			((ViewDecorationDialog)Views[ViewMapping["_Decorate"]]).Building = Building;
 			((ViewDecorationDialog)Views[ViewMapping["_Decorate"]])._Text = Text;
+			((ViewDecorationDialog)Views[ViewMapping["_Decorate"]]).AfterView = AfterDialog;
 			CurrentView = Views[ViewMapping["_Decorate"]];
 			CurrentView.InternalEnterView();
 		}
@@ -318,7 +319,7 @@ namespace QualeVel
 			{
 				PopupView.InternalLeaveView();
 				PopupView = null;
-				CurrentView = PopupPreviousView.Dequeue();
+				CurrentView = PopupPreviousView.Pop();
 			}
 
 			SetView(sView, null);

@@ -33,13 +33,15 @@ namespace QualeVel
 			Text.transform.parent = Elements ["ResourceIcon"].transform;
 			Text.transform.localPosition = new Vector3 (50 * Scale, 0, 0);
 			Text.transform.localScale = new Vector3(Scale, Scale, 1);
-			Text.GetComponent<exSpriteFont> ().text = "0";
+			Text.GetComponent<exSpriteFont> ().text = _Amount == -999 ? "0" : _Amount.ToString();
 			Text.GetComponent<exSpriteFont> ().anchor = exPlane.Anchor.MidLeft;
 
 			// The updater needs the resource name before its amount, and DoUpdate runs at once so
-			// the first frame does not show the placeholder "0".
+			// the first frame does not show the placeholder "0". An amount passed in is the one
+			// shown first, and the label counts on from it to the rules value.
 			Text.AddComponent<ViewResourceUpdater> ().ResourceString = _Resource;
 			Text.GetComponent<ViewResourceUpdater> ().ResourceAmount = _Amount;
+			Text.GetComponent<ViewResourceUpdater> ().LastValue = _Amount;
 			Text.GetComponent<ViewResourceUpdater>().DoUpdate();
 
 			Width = 100 * Scale; 

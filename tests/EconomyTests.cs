@@ -48,6 +48,17 @@ public class EconomyTests
 	}
 
 	[Fact]
+	public void AResourceLabelGivenAnAmountCountsOnFromItToTheStock()
+	{
+		NewGame(500);
+		object Label = Activator.CreateInstance(typeof(ViewControl).Assembly.GetType("QualeVel.ViewResource"), "Gold", ViewControlAnchor.TopLeft, Vector3.zero, 400, 1f);
+		exSpriteFont Font = ((GameObject)Label.GetType().GetField("Text").GetValue(Label)).GetComponent<exSpriteFont>();
+		string[] Counted = Enumerable.Range(0, 6).Select(i => Program.Run("frames 2") + Font.text).ToArray();
+		Assert.All(Counted, n => Assert.InRange(int.Parse(n), 400, 500));
+		Assert.Equal("500", Counted.Last());
+	}
+
+	[Fact]
 	public void ABuildingIsRefusedWithoutTheGoldAndStandsWhenItsTimeIsUp()
 	{
 		NewGame(50);
@@ -119,6 +130,18 @@ public class EconomyTests
 		Assert.DoesNotContain("tree1 @640,464", Program.Run("show"));
 		Assert.DoesNotContain("Tree1", PlayerPrefs.GetString("TownBuildings"));
 		Assert.Contains("Farm", PlayerPrefs.GetString("TownBuildings"));
+	}
+
+	[Fact]
+	public void TheNewDecorationBoxRunsWhatFollowsItOnceClosed()
+	{
+		NewGame(0);
+		int Called = 0;
+		ViewManager.Manager.ShowDecorateDialog("Tree1", "A tree for the town.", () => Called++);
+		Assert.Contains("view _Decorate", Program.Run("show"));
+		Program.Run("tap Command-OK");
+		Assert.Contains("view Town", Program.Run("show"));
+		Assert.Equal(1, Called);
 	}
 
 	[Fact]

@@ -51,6 +51,17 @@ public class OptionsTests
 	}
 
 	[Fact]
+	public void AColliderAddedAgainKeepsItsSize()
+	{
+		Program.Start(HostTests.NewDataFolder());
+		QualeVel.ViewControl Control = new QualeVel.ViewControl();
+		Control.AddCollider(200, 80, "Command-Test");
+		Control.EnableCollider(false);
+		Control.AddCollider();
+		Assert.Equal(new Vector3(200, 80, 1), Control.Elements["_Collider"].GetComponent<BoxCollider>().size);
+	}
+
+	[Fact]
 	public void ARemappedKeyIsShownAndKeptAfterARestart()
 	{
 		string data = HostTests.NewDataFolder();

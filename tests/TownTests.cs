@@ -102,6 +102,27 @@ public class TownTests
 	}
 
 	[Fact]
+	public void AWheelFilledAgainWithFewerCardsAndNoKeptPickTakesItsFirstCard()
+	{
+		NewGame();
+		foreach (string Potion in new[] { "HealthPotion", "StaminaPotion" })
+		{
+			Rules.AddItem(Potion);
+			Rules.AddConsumable(Potion, 1);
+		}
+		Program.Run("tap Command-Worldmap");
+		Program.Run("tap Command-SelectDungeon:Woods1");
+		Program.Run("tap Command-PickClass:Farmer");
+		Program.Run("tap Command-ScrollWheelDownConsumable");
+		Assert.Equal("StaminaPotion", PlayerPrefs.GetString("SelConsumableFarmer"));
+
+		Rules.AddConsumable("StaminaPotion", -1);
+		object Wheel = ViewManager.Manager["PickEquipment"]["ClassPanel"]["Consumable"];
+		Wheel.GetType().GetMethod("SetFilters").Invoke(Wheel, new object[] { "Consumable", "Farmer" });
+		Assert.Equal("HealthPotion", PlayerPrefs.GetString("SelConsumableFarmer"));
+	}
+
+	[Fact]
 	public void TheMegaChestOfAWonDungeonOffersItsRewardOnce()
 	{
 		NewGame();
