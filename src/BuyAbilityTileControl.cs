@@ -139,6 +139,9 @@ namespace QualeVel
 					// FormatException.
 					string[] possibleres = Ability.Cost.Split(':');
 					AddChild("CostIcon", new SmallViewResource(possibleres[0], ViewControlAnchor.TopLeft, new Vector3(506, -10, -3), Convert.ToInt32(possibleres[1])));
+					// The tile's own price is the one OnEnabled tints.
+					ResourceTexts[possibleres[0]] = (this["CostIcon"] as SmallViewResource).Text.GetComponent<exSpriteFont>();
+					ResourceCosts[possibleres[0]] = Convert.ToInt32(possibleres[1]);
 				}
 			}
 			else

@@ -58,8 +58,8 @@ namespace QualeVel
 			//Price text 
 			float yInitialOffset = -105;
 
-            // Jewel and gold readouts both use x -100 and the same y, so a blueprint with both
-            // costs draws them on top of each other.
+            // Jewel and gold readouts both use x -100; with both costs the gold one sits a row
+            // below the jewel one.
             if (ActorFactory.Factory.Blueprints[Building].Tags.ContainsKey("JewelCost"))
             {
                 GameObject JewelIcon = SpriteManager.Instance.CreateSprite("TownUIAtlas1,icon_diamond");
@@ -85,6 +85,7 @@ namespace QualeVel
                 // Cost tags must parse as integers; an empty or non-numeric tag makes
                 // Convert.ToInt32 throw and the tile is never built.
                 ResourceCosts.Add("Jewel", Convert.ToInt32(ActorFactory.Factory.Blueprints[Building].GetTag("JewelCost", string.Empty)));
+                yInitialOffset -= 30;
             }
 
             if (ActorFactory.Factory.Blueprints[Building].Tags.ContainsKey("GoldCost"))

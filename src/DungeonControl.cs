@@ -302,7 +302,7 @@ namespace QualeVel
                     if (Control.ID.Contains("Dot"))
                     {
                         (this[Control.ID] as ViewImage).Image = "MapAtlas1,dot_white";
-                        (this["Icon"] as ButtonControl).Sprite.ppfScale = new Vector2(0.5f * Scale, 0.5f * Scale);
+                        (this[Control.ID] as ViewImage).Sprite.ppfScale = new Vector2(0.5f * Scale, 0.5f * Scale);
                     }
                 }
 
@@ -435,7 +435,7 @@ namespace QualeVel
                         if (Control.ID.Contains("Dot"))
                         {
                             (this[Control.ID] as ViewImage).Image = "MapAtlas1,dot_white";
-                            (this["Icon"] as ButtonControl).Sprite.ppfScale = new Vector2(0.5f * Scale, 0.5f * Scale);
+                            (this[Control.ID] as ViewImage).Sprite.ppfScale = new Vector2(0.5f * Scale, 0.5f * Scale);
                         }
                     }
 

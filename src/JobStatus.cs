@@ -127,9 +127,9 @@ namespace QualeVel
                 {
                     TimeSpan Delta = new TimeSpan(DeltaTicks);
                     string s;
-                    // Days are not shown, so 26 hours left reads as "2 hours".
-                    if (Delta.Hours > 0)
-                        s = string.Format("{0} hour{1} {2} minute{3}", Delta.Hours, Delta.Hours != 1 ? "s" : string.Empty, Delta.Minutes, Delta.Minutes != 1 ? "s" : string.Empty);
+                    // Whole days count in the hours, so 26 hours left reads as "26 hours".
+                    if ((int)Delta.TotalHours > 0)
+                        s = string.Format("{0} hour{1} {2} minute{3}", (int)Delta.TotalHours, (int)Delta.TotalHours != 1 ? "s" : string.Empty, Delta.Minutes, Delta.Minutes != 1 ? "s" : string.Empty);
                     else
                         s = string.Format("{0} minute{1} {2} second{3}", Delta.Minutes, Delta.Minutes != 1 ? "s" : string.Empty, Delta.Seconds, Delta.Seconds != 1 ? "s" : string.Empty);
                    

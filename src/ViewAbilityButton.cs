@@ -171,7 +171,7 @@ namespace QualeVel
                     Offset = Vector3.MoveTowards(Offset, new Vector3(BaseOffset.x, Offset.y, Offset.z), Time.deltaTime * 400);
                     Parent.InternalLayout();
 
-                    if (Offset.x != BaseOffset.x)
+                    if (Offset.x == BaseOffset.x)
                     {
                         Offset = BaseOffset;
                     }
