@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using QualeVel;
 using QualeVel.Parts;
+using QualeVel.Particles;
 using UnityEngine;
 using Xunit;
 
@@ -184,6 +185,19 @@ public class DungeonTests
 		Assert.Equal(5, C.XP);
 		Assert.Equal(Gold + 1, Rules.GetResource("Gold"));
 		Assert.Null(Hero.CurrentCell.GetCellFromDirection(Directions[i]).CombatObject);
+	}
+
+	[Fact]
+	public void EachOfAPoolfulOfCoinsInFlightPaysOut()
+	{
+		Enter();
+		int Gold = Rules.GetResource("Gold");
+		for (int n = 0; n < 300; n++)
+		{
+			ParticleManager.AddSpliner("TownUIAtlas1,icon_coin", Hero.pPhysics.Position, Hero.pPhysics.Position, 1f, null);
+		}
+		Program.Run("frames 60");
+		Assert.Equal(Gold + 300, Rules.GetResource("Gold"));
 	}
 
 	[Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 using QualeVel;
 using QualeVel.Parts;
 using UnityEngine;
@@ -111,6 +112,10 @@ public class ItemTests
 		Assert.Equal(5, C.Stamina);
 		UseFromSlot("StoneskinPotion");
 		Assert.Equal(6, Hp.StoneHealth);
+		// A hit of 4 leaves one stone heart of the three drawn.
+		Hp.Health -= 4;
+		Program.Run("frames 1");
+		Assert.Single(Regex.Matches(Program.Run("show"), "StoneHeart @"));
 		UseFromSlot("BeserkerPotion");
 		Assert.True(Hero.HasEffect("Beserk"));
 

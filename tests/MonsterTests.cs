@@ -76,6 +76,8 @@ public class MonsterTests
 		Wait(6);
 		Assert.Equal(1, Second.CellDistanceTo(DungeonRun.Hero));
 		Assert.Equal(BurrowSpawnPackState.Normal, Second.GetPart<BurrowSpawnPack>().State);
+		Program.Run("frames 30");
+		Assert.Equal(1f, Second.pPhysics.Skeleton.Bones[0].BoneObject.transform.localScale.x);
 
 		// A leaf pile's mushrooms are a pack of their own: another pack's loss leaves them be.
 		DungeonRun.Clear();
@@ -113,9 +115,13 @@ public class MonsterTests
 		DungeonRun.Put("Scarecrow", 0, 1);
 		DungeonRun.Put("MushroomGuy_Hard", 1, 0);
 		Assert.Equal(1, Brain.Scary);
-		Wait(2);
-		// The mushroom beside the hero dared not strike.
+		Wait(1);
+		Skeleton Look = DungeonRun.Map.FindObject("MushroomGuy_Hard").pPhysics.Skeleton;
+		Bone Feared = Look.NamedBones["spells/feared"];
+		Wait(1);
+		// The mushroom beside the hero dared not strike; its fright stays the one overlay.
 		Assert.Equal(100, DungeonRun.Hero.GetPart<Combat>().Health);
+		Assert.Same(Feared, Look.NamedBones["spells/feared"]);
 		Wait(1);
 		Assert.Equal(0, Brain.Scary);
 		Assert.Equal(0, DungeonRun.Count("Scarecrow"));
@@ -141,6 +147,12 @@ public class MonsterTests
 		Wait(3);
 		Assert.NotSame(Home, Spider.CurrentCell);
 		Assert.Contains(DungeonRun.Map.AllCells, C => C != Home && C.HasActor("Web"));
+
+		// A voider spider in line snorts, then charges and strikes once (2-3) on arrival.
+		DungeonRun.Clear();
+		DungeonTests.Along(DungeonTests.FreeLine(3), 3).AddActor("VoiderSpider_EASY");
+		Wait(2);
+		Assert.InRange(DungeonRun.Hero.GetPart<Combat>().Health, 97, 98);
 
 		DungeonRun.Clear();
 		DungeonRun.Put("PoisonSpider_EASY", 1, 0);

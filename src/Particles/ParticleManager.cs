@@ -66,17 +66,23 @@ namespace QualeVel.Particles {
         }
 
         /// <summary>
-        /// Hands out the slot just below the pointer without checking bAlive. Once the pointer
-        /// stops at PoolSize - 2, each call returns that same slot and overwrites a live particle.
-        /// With a pool of 2 or fewer the pointer never rises, and the index -1 throws.
+        /// Hands out the first dead slot, raising the pointer when that slot is the one at it.
+        /// With every slot live, the first is released (with its reward) and handed out again.
         /// </summary>
         Particle GetParticle() {
-            if (nParticlePtr < PoolSize - 2) {
-                nParticlePtr++;
+            int i = 0;
+            while (i < nParticlePtr && ParticlePool[i].bAlive) {
+                i++;
 
             }
+            if (i == PoolSize) {
+                ReleaseParticle(ParticlePool[0]);
+                return GetParticle();
 
-            return ParticlePool[nParticlePtr - 1];
+            }
+            nParticlePtr = Math.Max(nParticlePtr, i + 1);
+
+            return ParticlePool[i];
 
         }
 

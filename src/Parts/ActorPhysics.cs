@@ -541,9 +541,9 @@ namespace QualeVel.Parts
                         if (TargetCell != null)
                             TargetCells.Add(TargetCell);
                     }
-                bool bPass = true;
-                // Any exception in the bump checks is caught and ignored, and the code goes on
-                // with whatever bPass holds at that point.
+                // With no cell in Direction (the map's edge) there is nothing to step into.
+                bool bPass = TargetCells.Count > 0;
+                // An exception in the bump checks is logged, and the mover stays where it is.
                 try
                 {
                 foreach (Cell targetCell in TargetCells)
@@ -768,8 +768,10 @@ namespace QualeVel.Parts
                     }
                 }
                 }
-                catch
+                catch (Exception e)
                 {
+                    bPass = false;
+                    Debug.LogError(e.ToString());
                 }
                 // This step assumes Size 1: only the single neighbour of the current cell is
                 // entered.
@@ -871,7 +873,7 @@ namespace QualeVel.Parts
                                     // the mover slides one more tile when that tile is unoccupied.
                                     // Slides chain across slime until a tile is blocked.
                                     Cell newCell2 = newCell.GetCellFromDirection(Direction);
-                                    if (newCell2.IsUnoccupied())
+                                    if (newCell2 != null && newCell2.IsUnoccupied())
                                     {
                                         bool bOut = ParentObject.FireEvent(E);
                                         Cell.bMutePlayerFootstep = false;

@@ -488,7 +488,7 @@ namespace QualeVel.Parts
                     {
                         bTriedFleeing = true;
 
-                        if (Scary > 0 && !ParentObject.pPhysics.Skeleton.HasNamedBone("Feared"))
+                        if (Scary > 0 && !ParentObject.pPhysics.Skeleton.HasNamedBone("spells/feared"))
                             ParentObject.pPhysics.Skeleton.PlayStatusEffect("spells/feared", 1.0f);
 
                         FindPath FleePath = new FindPath();
@@ -516,13 +516,11 @@ namespace QualeVel.Parts
                 {
                     if (Rage > 0 && !ParentObject.IsBoss())
                     {
-                        if (!ParentObject.pPhysics.Skeleton.HasNamedBone("Feared"))
+                        if (!ParentObject.pPhysics.Skeleton.HasNamedBone("spells/feared"))
                             ParentObject.pPhysics.Skeleton.PlayStatusEffect("spells/feared", 1.0f);
                     }
                     else
                     {
-                        // Looks up the name "spells/feared", but PlayStatusEffect is checked
-                        // elsewhere under the name "Feared".
                         if (ParentObject.pPhysics.Skeleton.HasNamedBone("spells/feared"))
                             ParentObject.pPhysics.Skeleton.DestroyNamedBone("spells/feared");
                     }
@@ -614,11 +612,6 @@ namespace QualeVel.Parts
                                         });
                                     }
                                 }
-                                else
-                                {
-                                    if (!ParentObject.Dead && !ParentObject.bDestroyed)
-                                        ParentObject.pPhysics.AttackActor(ParentObject.CurrentCell.ParentMap.GetCell(_x, _y).CombatObject, null);
-                                }
 
                                 // Walk speed is set so the slide from start to final cell lasts
                                 // pDelay seconds, for example 3 cells of 1 unit over 0.25 gives
@@ -626,7 +619,6 @@ namespace QualeVel.Parts
                                 ParentObject.pPhysics.HurryWalkSpeed = (Vector3.Distance(InitialCell.Center, ParentObject.CurrentCell.ParentMap.GetCell(_x - x, _y - y).Center) / pDelay);
 
                                 ParentObject.pPhysics.bActed = true;
-                                ParentObject.FireEvent("AfterCharge");
                                 ParentObject.Visible = true;
                                 ParentObject.FireEvent("AfterCharge");
                                 return true;

@@ -99,8 +99,9 @@ namespace QualeVel.Parts
 									//Pop out here!
 									C.AddActor(ParentObject);
 									ParentObject.pPhysics.HurryWalk();
-									// Grows from zero scale to make the pop-out visible.
-									LeanTween.scalefrom(ParentObject.pPhysics.Skeleton.Bones[0].BoneObject, new UnityEngine.Vector3(0f, 0f, 1f), 1f);
+									// Grows from the zero scale the burrowing left to full size, to make the
+									// pop-out visible.
+									LeanTween.scale(ParentObject.pPhysics.Skeleton.Bones[0].BoneObject, new UnityEngine.Vector3(1f, 1f, 1f), 1f);
 									State = BurrowSpawnPackState.Normal;
 									SoundManager.PlaySound("Popping");
 									return true;

@@ -486,12 +486,12 @@ namespace QualeVel.Parts
 
 			if (ParentObject.IsPlayer())
 			{
-				// Removes "Health*" bones. The stone hearts below are named Stone_Heart* and don't
-				// match, and HeartBones only grows.
+				// Removes the "Health*" bones and the stone hearts drawn last time, so only the
+				// hearts below are shown. HeartBones only grows.
 				List<string> RemovedBones = new List<string>();
 				foreach(string S in ParentObject.pPhysics.Skeleton.NamedBones.Keys)
 				{
-					if (S.StartsWith("Health"))
+					if (S.StartsWith("Health") || S.StartsWith("Stone_Heart"))
 					{
 						RemovedBones.Add(S);
 					}

@@ -115,7 +115,7 @@ namespace QualeVel.Parts
 					foreach (String dir in Dirs)
 					{
 						Cell C2 = C.GetCellFromDirection(dir);
-						if (C2.IsWalkable() && !Path.Contains(C2))
+						if (C2 != null && C2.IsWalkable() && !Path.Contains(C2))
 						{
 							C = C2;
 							Found = true;
