@@ -45,7 +45,7 @@ namespace QualeVel.Parts
 					Player.After(0.3f, () =>
 						{
 							bool bBuff = true;
-							ViewEffects.FloatingBannerText("You are blessed with restored life.", Color.white, new Color(220, 255, 255));
+							ViewEffects.FloatingBannerText("You are blessed with restored life.", Color.white, new Color(220 / 255f, 1f, 1f));
 							// Health is a dice range string; with the default "30-60" the roll
 							// adds between 30 and 60 health.
 							Player.GetPart<Combat>().Health += Rules.Roll(Health);

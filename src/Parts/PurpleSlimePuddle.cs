@@ -159,8 +159,9 @@ namespace QualeVel.Parts
 						}
 					}
 				}
-				catch
+				catch (Exception e)
 				{
+					UnityEngine.Debug.LogError(e.ToString());
 				}
 			}
 			return true;

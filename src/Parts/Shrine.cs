@@ -80,12 +80,12 @@ namespace QualeVel.Parts
 						int rand = Rules.Random(1,9);
 						if (rand == 1)
 						{
-							ViewEffects.FloatingBannerText("Your prayers are answered with the wealth of ages.",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers are answered with the wealth of ages.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							AdventureController.Controller.SpawnLoot(this.ParentObject.CurrentCell,15,"Shrine");
 						}
 						if (rand == 2)
 						{
-							ViewEffects.FloatingBannerText("Your prayers are answered with vengeful flames.",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers are answered with vengeful flames.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							foreach (Cell c in Player.CurrentCell.GetAdjacentCells(7))
 							{
 								c.Flames(Rules.Random(10,100)/100.0f);
@@ -98,7 +98,7 @@ namespace QualeVel.Parts
 						}
 						if (rand == 3)
 						{
-							ViewEffects.FloatingBannerText("Your prayers are answered with the wintry tides.",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers are answered with the wintry tides.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							foreach (Cell c in Player.CurrentCell.GetAdjacentCells(7))
 							{
 								c.PlayOneoffAnimation("spells/groundice",Rules.Random(10,100)/100.0f,new UnityEngine.Vector3(0,0,-50));
@@ -111,7 +111,7 @@ namespace QualeVel.Parts
 						}
 						if (rand == 4)
 						{
-							ViewEffects.FloatingBannerText("Your prayers are answered with divine convalescence.",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers are answered with divine convalescence.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							// Restores health and stamina to their maximums, not by a fixed
 							// amount.
 							Player.GetPart<Combat>().Health = Player.GetPart<Combat>()._MaxHealth;
@@ -121,7 +121,7 @@ namespace QualeVel.Parts
 						}
 						if (rand == 5)
 						{
-							ViewEffects.FloatingBannerText("Your prayers are answered with the wonder of pottery.",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers are answered with the wonder of pottery.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							int count = 0;
 							foreach (Cell c in Player.CurrentCell.GetAdjacentCells(7))
 							{
@@ -159,7 +159,7 @@ namespace QualeVel.Parts
 							int rand2 = Rules.Random(1,4);
 							if (rand2 == 1)
 							{
-								ViewEffects.FloatingBannerText("Your prayers are answered with slimy companionship!",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+								ViewEffects.FloatingBannerText("Your prayers are answered with slimy companionship!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								// Savage is checked by name first, so the CurrentDifficulty enum
 								// is only read for Easy and Hard; any other value falls back to
 								// the Savage blueprints.
@@ -226,7 +226,7 @@ namespace QualeVel.Parts
 							}
 							if (rand2 == 2)
 							{
-								ViewEffects.FloatingBannerText("Your prayers are answered with creepy companionship!",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+								ViewEffects.FloatingBannerText("Your prayers are answered with creepy companionship!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Easy)
 								{
 									Place(Rules.Random(2,4),"BabySpider_EASY");
@@ -251,7 +251,7 @@ namespace QualeVel.Parts
 							}
 							if (rand2 == 3)
 							{
-								ViewEffects.FloatingBannerText("Your prayers are answered with the companionship of frogs!",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+								ViewEffects.FloatingBannerText("Your prayers are answered with the companionship of frogs!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Easy)
 								{
 									Place(Rules.Random(4,6),"Frog_EASY");
@@ -270,7 +270,7 @@ namespace QualeVel.Parts
 							}
 							if (rand2 == 4)
 							{
-								ViewEffects.FloatingBannerText("Your prayers are answered with the companionship of goats!",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+								ViewEffects.FloatingBannerText("Your prayers are answered with the companionship of goats!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Easy)
 								{
 									Place(Rules.Random(6,8),"GoatfolkMauler_EASY");
@@ -291,12 +291,12 @@ namespace QualeVel.Parts
 						}
 						if (rand == 7)
 						{
-							ViewEffects.FloatingBannerText("Your prayers are rebuffed. Be gone from this place!",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers are rebuffed. Be gone from this place!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							ArmormodBlinking.BlinkObject(Player,32);
 						}
 						if (rand == 8)
 						{
-							ViewEffects.FloatingBannerText("Your prayers are answered with the wisdom of ages.",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers are answered with the wisdom of ages.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							
 							// Converts the shrine's world position to screen space and then into
 							// UI-camera space, so the stars start over the shrine and fly to the
@@ -313,7 +313,7 @@ namespace QualeVel.Parts
 						}
 						if (rand == 9)
 						{
-							ViewEffects.FloatingBannerText("Your prayers have been answered with the joy of loot.",UnityEngine.Color.white,new UnityEngine.Color(220,255,255));
+							ViewEffects.FloatingBannerText("Your prayers have been answered with the joy of loot.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 							bool bPlaced = false;
 							// Searches rings of radius 1 to 7 outward and places one chest on the
 							// first walkable, empty cell. If none is found nothing is placed, but
