@@ -70,9 +70,6 @@ namespace QualeVel
 			this.EffectCount = 1;
 		}
 
-		static Actor()
-		{
-		}
 		/// <summary>
 		/// An actor counts as a boss when it is size 2 or larger, or when its blueprint name
 		/// contains either marker.
@@ -167,13 +164,13 @@ namespace QualeVel
 		/// </summary>
 		public void PlayOneoffOverlayText(string Text, float delay, UnityEngine.Vector3 offset)
 		{
-			UnityEngine.GameObject gameObject = TemporaryFontPool.GetSmallFont(delay);
-			gameObject.transform.position = this.WorldPosition + offset;
-			gameObject.GetComponent<exSpriteFont>().text = Text;
-			gameObject.GetComponent<exSpriteFont>().Commit();
-			gameObject.GetComponent<FontPoolTemporary>().A = this;
-			gameObject.GetComponent<FontPoolTemporary>().Offset = offset;
-			LeanTween.alpha(gameObject, 0f, delay);
+			UnityEngine.GameObject Label = TemporaryFontPool.GetSmallFont(delay);
+			Label.transform.position = this.WorldPosition + offset;
+			Label.GetComponent<exSpriteFont>().text = Text;
+			Label.GetComponent<exSpriteFont>().Commit();
+			Label.GetComponent<FontPoolTemporary>().A = this;
+			Label.GetComponent<FontPoolTemporary>().Offset = offset;
+			LeanTween.alpha(Label, 0f, delay);
 		}
 
 		/// <summary>
@@ -283,8 +280,7 @@ namespace QualeVel
 			get
 			{
 				// The position keeps x and y, with z fixed at 5 for particles.
-				UnityEngine.Vector3 worldPosition = this.WorldPosition;
-				return new UnityEngine.Vector3(worldPosition.x, this.WorldPosition.y, 5f);
+				return new UnityEngine.Vector3(this.WorldPosition.x, this.WorldPosition.y, 5f);
 			}
 		}
 
@@ -510,24 +506,24 @@ namespace QualeVel
 					// north-east. Those cells are made visible along with it.
 					if (this.pPhysics != null && this.pPhysics.Size == 2 && this.CurrentCell != null)
 					{
-						Cell cellFromDirection = this.CurrentCell.GetCellFromDirection("N");
-						Cell cellFromDirection2 = this.CurrentCell.GetCellFromDirection("E");
-						Cell cellFromDirection3 = null;
-						if (cellFromDirection != null)
+						Cell NorthCell = this.CurrentCell.GetCellFromDirection("N");
+						Cell EastCell = this.CurrentCell.GetCellFromDirection("E");
+						Cell NorthEastCell = null;
+						if (NorthCell != null)
 						{
-							cellFromDirection3 = cellFromDirection.GetCellFromDirection("E");
+							NorthEastCell = NorthCell.GetCellFromDirection("E");
 						}
-						if (cellFromDirection != null)
+						if (NorthCell != null)
 						{
-							cellFromDirection.Visible = true;
+							NorthCell.Visible = true;
 						}
-						if (cellFromDirection2 != null)
+						if (EastCell != null)
 						{
-							cellFromDirection2.Visible = true;
+							EastCell.Visible = true;
 						}
-						if (cellFromDirection3 != null)
+						if (NorthEastCell != null)
 						{
-							cellFromDirection3.Visible = true;
+							NorthEastCell.Visible = true;
 						}
 					}
 				}
@@ -558,33 +554,33 @@ namespace QualeVel
 		{
 			if (this.GetBlueprint().Tags.ContainsKey("ExtraBone1"))
 			{
-				string text = string.Empty;
+				string ShadowImage = string.Empty;
 				if (this.GetBlueprint().Tags["ExtraBone1"] == "shadowhalf")
 				{
-					text = "BaseAtlas1,player_shadow_forest";
+					ShadowImage = "BaseAtlas1,player_shadow_forest";
 				}
 				else if (this.GetBlueprint().Tags["ExtraBone1"] == "shadow")
 				{
 					if (this.GetBlueprint().HasTag("ShadowImage"))
 					{
-						text = this.GetBlueprint().Tags["ShadowImage"];
+						ShadowImage = this.GetBlueprint().Tags["ShadowImage"];
 					}
 					else if (AdventureController._CurrentLevel == 1)
 					{
-						text = "BaseAtlas1,player_shadow_forest";
+						ShadowImage = "BaseAtlas1,player_shadow_forest";
 					}
 					else if (AdventureController._CurrentDungeon.Contains("Ice"))
 					{
-						text = "BaseAtlas1,player_shadow_ice_cave";
+						ShadowImage = "BaseAtlas1,player_shadow_ice_cave";
 					}
 					else
 					{
-						text = "BaseAtlas1,player_shadow_cave";
+						ShadowImage = "BaseAtlas1,player_shadow_cave";
 					}
 				}
 				else
 				{
-					text = this.GetBlueprint().Tags["ExtraBone1"];
+					ShadowImage = this.GetBlueprint().Tags["ExtraBone1"];
 				}
 				if (this.GetBlueprint().Tags.ContainsKey("ExtraBone1"))
 				{
@@ -596,15 +592,15 @@ namespace QualeVel
 					}
 					// A leading '*' names a blueprint. An actor is created from it and its shell
 					// is used instead of a sprite.
-					if (text.Length > 0 && text[0] == '*')
+					if (ShadowImage.Length > 0 && ShadowImage[0] == '*')
 					{
-						UnityEngine.GameObject shell = ActorFactory.Factory.CreateObject(text.Substring(1, text.Length - 1)).GetShell();
+						UnityEngine.GameObject shell = ActorFactory.Factory.CreateObject(ShadowImage.Substring(1, ShadowImage.Length - 1)).GetShell();
 						this.pPhysics.Skeleton.AddNamedBone("ExtraBone1", shell, true);
 					}
 					else
 					{
-						UnityEngine.GameObject gameObject = SpriteManager.Instance.CreateSprite(text);
-						this.pPhysics.Skeleton.AddNamedBone("ExtraBone1", gameObject, true);
+						UnityEngine.GameObject ShadowSprite = SpriteManager.Instance.CreateSprite(ShadowImage);
+						this.pPhysics.Skeleton.AddNamedBone("ExtraBone1", ShadowSprite, true);
 						this.pPhysics.Skeleton.NamedBones["ExtraBone1"].BoneObject.GetComponent<exSprite>().anchor = exPlane.Anchor.MidCenter;
 						this.pPhysics.Skeleton.NamedBones["ExtraBone1"].Offset = new UnityEngine.Vector3(0f, 8f, 4f);
 					}
@@ -618,13 +614,13 @@ namespace QualeVel
 					}
 					if (this.GetBlueprint().Tags.ContainsKey("ExtraBone1Scale"))
 					{
-						float num = Convert.ToSingle(this.GetBlueprint().Tags["ExtraBone1Scale"], CultureInfo.InvariantCulture);
-						this.pPhysics.Skeleton.NamedBones["ExtraBone1"].BoneObject.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(num, num);
+						float Scale = Convert.ToSingle(this.GetBlueprint().Tags["ExtraBone1Scale"], CultureInfo.InvariantCulture);
+						this.pPhysics.Skeleton.NamedBones["ExtraBone1"].BoneObject.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(Scale, Scale);
 					}
 					else if (this.GetBlueprint().Tags.ContainsKey("SpriteScale"))
 					{
-						float num2 = Convert.ToSingle(this.GetBlueprint().Tags["SpriteScale"], CultureInfo.InvariantCulture);
-						this.pPhysics.Skeleton.NamedBones["ExtraBone1"].BoneObject.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(num2, num2);
+						float Scale = Convert.ToSingle(this.GetBlueprint().Tags["SpriteScale"], CultureInfo.InvariantCulture);
+						this.pPhysics.Skeleton.NamedBones["ExtraBone1"].BoneObject.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(Scale, Scale);
 					}
 					if (this.GetBlueprint().Tags.ContainsKey("ExtraBone1Offset"))
 					{
@@ -678,16 +674,16 @@ namespace QualeVel
 				Bone bone;
 				if (DefaultImage.Contains(","))
 				{
-					string[] array = DefaultImage.Split(new char[]
+					string[] ImageParts = DefaultImage.Split(new char[]
 					{
 						','
 					});
 					bool reusable = this.GetBlueprint().HasTag("ReusableImage");
-					bone = new Bone(array[0], array[1], true, this, this.GetBlueprint().HasTag("Clickable"), reusable);
+					bone = new Bone(ImageParts[0], ImageParts[1], true, this, this.GetBlueprint().HasTag("Clickable"), reusable);
 					if (this.HasTag("Image_Default_Scale"))
 					{
-						float num = Convert.ToSingle(this.GetBlueprint().GetTag("Image_Default_Scale", string.Empty), CultureInfo.InvariantCulture);
-						bone.BoneObject.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(num, num);
+						float Scale = Convert.ToSingle(this.GetBlueprint().GetTag("Image_Default_Scale", string.Empty), CultureInfo.InvariantCulture);
+						bone.BoneObject.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(Scale, Scale);
 					}
 				}
 				else
@@ -705,11 +701,11 @@ namespace QualeVel
 			if (this.GetBlueprint().HasTag("ColorRemap"))
 			{
 				Debug.Log("Setting color remap to " + this.GetBlueprint().GetTag("ColorRemap", string.Empty));
-				string[] array2 = this.GetBlueprint().GetTag("ColorRemap", string.Empty).Split(new char[]
+				string[] ColorParts = this.GetBlueprint().GetTag("ColorRemap", string.Empty).Split(new char[]
 				{
 					','
 				});
-				this.pPhysics.Skeleton.ColorRemap = new UnityEngine.Color((float)System.Convert.ToDouble(array2[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(array2[2], CultureInfo.InvariantCulture));
+				this.pPhysics.Skeleton.ColorRemap = new UnityEngine.Color((float)System.Convert.ToDouble(ColorParts[0], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(ColorParts[1], CultureInfo.InvariantCulture), (float)System.Convert.ToDouble(ColorParts[2], CultureInfo.InvariantCulture));
 			}
 			// A GameObject is made for every actor, but the update hook that drives Update is left
 			// off for NoUpdates blueprints.
@@ -732,13 +728,9 @@ namespace QualeVel
 			// Idle starts before parts receive InitSkeleton, so parts find a bone 0 already
 			// animating. The shadow is added last.
 			this.pPhysics.Skeleton.PlaySpriterTagAnimation("Animation_Idle", null);
-			using (Dictionary<string, IPart>.ValueCollection.Enumerator enumerator = this.PartsByName.Values.GetEnumerator())
+			foreach (IPart current in this.PartsByName.Values)
 			{
-				while (enumerator.MoveNext())
-				{
-					IPart current = enumerator.Current;
-					current.FireEvent(new ActorEvent("InitSkeleton"));
-				}
+				current.FireEvent(new ActorEvent("InitSkeleton"));
 			}
 			this.UpdateShadow();
 		}
@@ -755,56 +747,56 @@ namespace QualeVel
 			{
 				return null;
 			}
-			Dictionary<string, SpriterAnimationBone.ImageRemapEntry> dictionary = null;
-			string[] array = Remap.Split(new char[]
+			Dictionary<string, SpriterAnimationBone.ImageRemapEntry> Remaps = null;
+			string[] Entries = Remap.Split(new char[]
 			{
 				';'
 			});
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < Entries.Length; i++)
 			{
-				string text = array[i];
-				if (text != null && text != string.Empty)
+				string Entry = Entries[i];
+				if (Entry != null && Entry != string.Empty)
 				{
-					if (dictionary == null)
+					if (Remaps == null)
 					{
-						dictionary = new Dictionary<string, SpriterAnimationBone.ImageRemapEntry>();
+						Remaps = new Dictionary<string, SpriterAnimationBone.ImageRemapEntry>();
 					}
-					string[] array2 = text.Split(new char[]
+					string[] FromTo = Entry.Split(new char[]
 					{
 						'='
 					});
-					string text2;
-					if (array2[0].Contains(","))
+					string From;
+					if (FromTo[0].Contains(","))
 					{
-						text2 = array2[0];
+						From = FromTo[0];
 					}
 					else
 					{
-						text2 = "blockhead_animation," + array2[0];
+						From = "blockhead_animation," + FromTo[0];
 					}
 					// A later duplicate key overwrites an earlier one instead of making Add throw.
-					if (array2[1].Contains(","))
+					if (FromTo[1].Contains(","))
 					{
-						if (dictionary.ContainsKey(text2))
+						if (Remaps.ContainsKey(From))
 						{
-							dictionary[text2] = new SpriterAnimationBone.ImageRemapEntry(array2[1]);
+							Remaps[From] = new SpriterAnimationBone.ImageRemapEntry(FromTo[1]);
 						}
 						else
 						{
-							dictionary.Add(text2, new SpriterAnimationBone.ImageRemapEntry(array2[1]));
+							Remaps.Add(From, new SpriterAnimationBone.ImageRemapEntry(FromTo[1]));
 						}
 					}
-					else if (dictionary.ContainsKey(text2))
+					else if (Remaps.ContainsKey(From))
 					{
-						dictionary[text2] = new SpriterAnimationBone.ImageRemapEntry("blockhead_animation," + array2[1]);
+						Remaps[From] = new SpriterAnimationBone.ImageRemapEntry("blockhead_animation," + FromTo[1]);
 					}
 					else
 					{
-						dictionary.Add(text2, new SpriterAnimationBone.ImageRemapEntry("blockhead_animation," + array2[1]));
+						Remaps.Add(From, new SpriterAnimationBone.ImageRemapEntry("blockhead_animation," + FromTo[1]));
 					}
 				}
 			}
-			return dictionary;
+			return Remaps;
 		}
 
 		public void WalkTo(UnityEngine.Vector3 Pos)
@@ -1068,8 +1060,8 @@ namespace QualeVel
 				this.Property.Add(sProperty, Value.ToString());
 				return;
 			}
-			int num = Convert.ToInt32(this.Property[sProperty]);
-			this.Property[sProperty] = (num + Value).ToString();
+			int OldValue = Convert.ToInt32(this.Property[sProperty]);
+			this.Property[sProperty] = (OldValue + Value).ToString();
 		}
 
 		public List<Effect> Effects
@@ -1086,13 +1078,12 @@ namespace QualeVel
 
 		public List<Actor> GetWholeInventory()
 		{
-			List<Actor> list = new List<Actor>();
-			return list;
+			return new List<Actor>();
 		}
 
-		public void TakeObject(List<Actor> GOList)
+		public void TakeObject(List<Actor> Items)
 		{
-			foreach (Actor current in GOList)
+			foreach (Actor current in Items)
 			{
 				this.TakeObject(current);
 			}
@@ -1111,18 +1102,17 @@ namespace QualeVel
 			this.TakeObject(ActorFactory.Factory.CreateObject(Blueprint));
 		}
 
-		public Actor TakeObject(Actor GO)
+		public Actor TakeObject(Actor Item)
 		{
-			this.FireEvent(new ActorEvent("CommandTakeObject", "Object", GO), false);
-			return GO;
+			this.FireEvent(new ActorEvent("CommandTakeObject", "Object", Item), false);
+			return Item;
 		}
 
 		public void ForceApplyEffect(Effect E)
 		{
 			// The ApplyEffect event here is fired only to notify listeners. Its result is ignored,
 			// and only a false from ForceApplyEffect stops the effect being applied.
-			ActorEvent actorEvent = new ActorEvent("ApplyEffect", "Effect", E, "Owner", null);
-			this.FireEvent(actorEvent, false);
+			this.FireEvent(new ActorEvent("ApplyEffect", "Effect", E, "Owner", null), false);
 			E.Object = this;
 			// Object is set before Apply, so the effect can reach its owner while it applies.
 			if (!this.FireEvent("ForceApplyEffect"))
@@ -1142,7 +1132,7 @@ namespace QualeVel
 		/// </summary>
 		public void RepositionEffects()
 		{
-			int num = 0;
+			int IconCount = 0;
 			for (int i = 0; i < this.Effects.Count; i++)
 			{
 				// Only effects with time left and an existing icon bone are counted. This keeps
@@ -1151,27 +1141,27 @@ namespace QualeVel
 				{
 					if (this.Effects[i].Object.pPhysics.Skeleton.HasNamedBone("Effect" + this.Effects[i].nEffect))
 					{
-						num++;
+						IconCount++;
 					}
 				}
 			}
-			int num2 = -20 * (num - 1);
-			int num3 = 0;
+			int FirstX = -20 * (IconCount - 1);
+			int Slot = 0;
 			for (int j = 0; j < this.Effects.Count; j++)
 			{
 				// A Shielded effect moves its ShieldWall bone to the current slot, 15 units above
 				// the icon row. It takes no slot of its own unless it also has an icon bone.
 				if (this.Effects[j].DisplayName == "Shielded")
 				{
-					this.Effects[j].Object.pPhysics.Skeleton.NamedBones["ShieldWall"].Offset = new UnityEngine.Vector3((float)(num2 + 40 * num3), 78f, -100f);
+					this.Effects[j].Object.pPhysics.Skeleton.NamedBones["ShieldWall"].Offset = new UnityEngine.Vector3(FirstX + 40 * Slot, 78f, -100f);
 				}
 				if (this.Effects[j].Object.pPhysics.Skeleton.HasNamedBone("Effect" + this.Effects[j].nEffect))
 				{
-					this.Effects[j].Object.pPhysics.Skeleton.NamedBones["Effect" + this.Effects[j].nEffect].Offset = new UnityEngine.Vector3((float)(num2 + 40 * num3), 63f, -100f);
+					this.Effects[j].Object.pPhysics.Skeleton.NamedBones["Effect" + this.Effects[j].nEffect].Offset = new UnityEngine.Vector3(FirstX + 40 * Slot, 63f, -100f);
 					// The duration text sits 12 units right of its icon and 2 units nearer the
 					// camera in z, so it draws over the icon.
-					this.Effects[j].Object.pPhysics.Skeleton.NamedBones["EffectText" + this.Effects[j].nEffect].Offset = new UnityEngine.Vector3((float)(num2 + 12 + 40 * num3), 62f, -102f);
-					num3++;
+					this.Effects[j].Object.pPhysics.Skeleton.NamedBones["EffectText" + this.Effects[j].nEffect].Offset = new UnityEngine.Vector3(FirstX + 12 + 40 * Slot, 62f, -102f);
+					Slot++;
 				}
 			}
 		}
@@ -1179,8 +1169,7 @@ namespace QualeVel
 		public bool ApplyEffect(Effect E)
 		{
 			// Any listener returning false vetoes the effect before Object is set or Apply runs.
-			ActorEvent actorEvent = new ActorEvent("ApplyEffect", "Effect", E);
-			if (!this.FireEvent(actorEvent, false))
+			if (!this.FireEvent(new ActorEvent("ApplyEffect", "Effect", E), false))
 			{
 				return false;
 			}
@@ -1194,7 +1183,7 @@ namespace QualeVel
 					// nEffect numbers are taken from a counter that only grows, so names such as
 					// "Effect3" stay unique even after earlier effects are removed. Non-player
 					// effects keep whatever nEffect they already had.
-					int value = this.EffectCount;
+					int Number = this.EffectCount;
 					E.nEffect = this.EffectCount;
 					this.EffectCount++;
 					// Effects with no icon, unless bForceDuration is set, get a control in the
@@ -1203,16 +1192,16 @@ namespace QualeVel
 					{
 						// HUD slots are 64 units apart, starting at x 530. Slot 1 is at 530 and
 						// slot 3 is at 658.
-						AdventureController.Controller.Views["Dungeon"].AddControl("Effect" + value, new ViewImage(E.Image, exPlane.Anchor.TopRight, ViewControlAnchor.TopLeft, new UnityEngine.Vector3((float)(450 + 64 * (value - 1) + 80), -40f, -100f), false, 1f, null, false));
-						AdventureController.Controller.Views["Dungeon"]["Effect" + value].AddElement("Text", AssetManager.SmallFontInstance, true);
-						AdventureController.Controller.Views["Dungeon"]["Effect" + value].Elements["Text"].transform.parent = AdventureController.Controller.Views["Dungeon"]["Effect" + value].Elements["ButtonFace"].transform;
-						AdventureController.Controller.Views["Dungeon"]["Effect" + value].Elements["Text"].transform.localPosition = new UnityEngine.Vector3(-45f, -45f, -101f);
-						AdventureController.Controller.Views["Dungeon"]["Effect" + value].Elements["Text"].GetComponent<exSpriteFont>().text = E.Duration.ToString();
+						AdventureController.Controller.Views["Dungeon"].AddControl("Effect" + Number, new ViewImage(E.Image, exPlane.Anchor.TopRight, ViewControlAnchor.TopLeft, new UnityEngine.Vector3(450 + 64 * (Number - 1) + 80, -40f, -100f), false, 1f, null, false));
+						AdventureController.Controller.Views["Dungeon"]["Effect" + Number].AddElement("Text", AssetManager.SmallFontInstance, true);
+						AdventureController.Controller.Views["Dungeon"]["Effect" + Number].Elements["Text"].transform.parent = AdventureController.Controller.Views["Dungeon"]["Effect" + Number].Elements["ButtonFace"].transform;
+						AdventureController.Controller.Views["Dungeon"]["Effect" + Number].Elements["Text"].transform.localPosition = new UnityEngine.Vector3(-45f, -45f, -101f);
+						AdventureController.Controller.Views["Dungeon"]["Effect" + Number].Elements["Text"].GetComponent<exSpriteFont>().text = E.Duration.ToString();
 						// The control is only enabled if the Dungeon view is the one showing at
 						// the moment.
 						if (AdventureController.Controller.Views.CurrentView.ViewID == "Dungeon")
 						{
-							AdventureController.Controller.Views["Dungeon"]["Effect" + value].Enable();
+							AdventureController.Controller.Views["Dungeon"]["Effect" + Number].Enable();
 						}
 						AdventureController.Controller.Views["Dungeon"].InternalLayout(false);
 					}
@@ -1225,12 +1214,11 @@ namespace QualeVel
 						{
 							E.Icon = "BaseAtlas1,Blank";
 						}
-						UnityEngine.GameObject gameObject = SpriteManager.Instance.CreateSprite(E.Icon);
-						E.Object.pPhysics.Skeleton.AddNamedBone("Effect" + value, gameObject, true).Offset = new UnityEngine.Vector3((float)(16 * value - 1), 63f, -100f);
-						UnityEngine.GameObject fontInstance = AssetManager.TinyFontInstance;
-						E.Object.pPhysics.Skeleton.AddNamedBone("EffectText" + value, fontInstance, true).Offset = new UnityEngine.Vector3((float)(12 + (16 * value - 1)), 62f, -102f);
-						E.Object.pPhysics.Skeleton.NamedBones["EffectText" + value].BoneObject.GetComponent<exSpriteFont>().text = E.Duration.ToString();
-						E.Object.pPhysics.Skeleton.NamedBones["EffectText" + value].BoneObject.GetComponent<exSpriteFont>().ppfScale = new UnityEngine.Vector2(0.9f, 0.9f);
+						UnityEngine.GameObject IconSprite = SpriteManager.Instance.CreateSprite(E.Icon);
+						E.Object.pPhysics.Skeleton.AddNamedBone("Effect" + Number, IconSprite, true).Offset = new UnityEngine.Vector3(16 * Number - 1, 63f, -100f);
+						E.Object.pPhysics.Skeleton.AddNamedBone("EffectText" + Number, AssetManager.TinyFontInstance, true).Offset = new UnityEngine.Vector3(12 + (16 * Number - 1), 62f, -102f);
+						E.Object.pPhysics.Skeleton.NamedBones["EffectText" + Number].BoneObject.GetComponent<exSpriteFont>().text = E.Duration.ToString();
+						E.Object.pPhysics.Skeleton.NamedBones["EffectText" + Number].BoneObject.GetComponent<exSpriteFont>().ppfScale = new UnityEngine.Vector2(0.9f, 0.9f);
 						// The offsets just set are provisional. RepositionEffects recomputes every
 						// icon's place in the centred row.
 						this.RepositionEffects();
@@ -1238,27 +1226,27 @@ namespace QualeVel
 				}
 				if (E.Overlay != null && E.Overlay != string.Empty)
 				{
-					UnityEngine.GameObject gameObject2 = SpriteManager.Instance.CreateSprite(E.Overlay);
-					gameObject2.transform.parent = this.GO.transform;
-					gameObject2.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -107f) + E.OverlayOffset;
+					UnityEngine.GameObject OverlaySprite = SpriteManager.Instance.CreateSprite(E.Overlay);
+					OverlaySprite.transform.parent = this.GO.transform;
+					OverlaySprite.transform.localPosition = new UnityEngine.Vector3(0f, 0f, -107f) + E.OverlayOffset;
 					if (E.bUseScale && E.Object.HasTag("OverlayScale"))
 					{
-						float num = Convert.ToSingle(E.Object.GetBlueprint().GetTag("OverlayScale", string.Empty), CultureInfo.InvariantCulture);
-						gameObject2.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(num, num);
+						float Scale = Convert.ToSingle(E.Object.GetBlueprint().GetTag("OverlayScale", string.Empty), CultureInfo.InvariantCulture);
+						OverlaySprite.GetComponent<exSprite>().ppfScale = new UnityEngine.Vector2(Scale, Scale);
 					}
-					E.OverlayObject = gameObject2;
+					E.OverlayObject = OverlaySprite;
 					// An overlay created while the actor is hidden starts hidden. The Visible
 					// setter turns it back on.
 					if (!this.Visible)
 					{
-						gameObject2.renderer.enabled = false;
+						OverlaySprite.renderer.enabled = false;
 					}
 				}
 				// After an effect is applied, a SplitStack event is fired with Number 1 and
 				// NoRemove set.
-				ActorEvent actorEvent2 = new ActorEvent("SplitStack", "Number", 1);
-				actorEvent2.AddParameter("NoRemove", true);
-				this.FireEvent(actorEvent2, false);
+				ActorEvent SplitStack = new ActorEvent("SplitStack", "Number", 1);
+				SplitStack.AddParameter("NoRemove", true);
+				this.FireEvent(SplitStack, false);
 				return true;
 			}
 			return false;
@@ -1274,7 +1262,7 @@ namespace QualeVel
 			{
 				// The owner is saved before Object is cleared, because the icon bones still have
 				// to be destroyed on that owner's skeleton.
-				Actor @object = E.Object;
+				Actor Owner = E.Object;
 				E.Remove(this);
 				E.Unregister(this);
 				this.Effects.Remove(E);
@@ -1294,8 +1282,8 @@ namespace QualeVel
 					}
 					else
 					{
-						@object.pPhysics.Skeleton.DestroyNamedBone("Effect" + E.nEffect);
-						@object.pPhysics.Skeleton.DestroyNamedBone("EffectText" + E.nEffect);
+						Owner.pPhysics.Skeleton.DestroyNamedBone("Effect" + E.nEffect);
+						Owner.pPhysics.Skeleton.DestroyNamedBone("EffectText" + E.nEffect);
 					}
 				}
 			}
@@ -1304,12 +1292,12 @@ namespace QualeVel
 		public void RemoveEffect(string Ef)
 		{
 			Effect effect = null;
-			string text = Ef.ToUpper();
+			string UpperName = Ef.ToUpper();
 			foreach (Effect current in this.Effects)
 			{
 				// Matching is a case-insensitive substring test on DisplayName, and only the first
 				// match in list order is removed.
-				if (current.DisplayName.ToUpper().Contains(text))
+				if (current.DisplayName.ToUpper().Contains(UpperName))
 				{
 					effect = current;
 					break;
@@ -1324,12 +1312,12 @@ namespace QualeVel
 
 		public float CellDistanceTo(int x, int y)
 		{
-			return UnityEngine.Vector2.Distance(new UnityEngine.Vector2((float)x, (float)y), new UnityEngine.Vector2((float)this.CurrentCell.x, (float)this.CurrentCell.y));
+			return UnityEngine.Vector2.Distance(new UnityEngine.Vector2(x, y), new UnityEngine.Vector2(this.CurrentCell.x, this.CurrentCell.y));
 		}
 
 		public int CellDistanceTo(Actor A)
 		{
-			return (int)UnityEngine.Vector2.Distance(new UnityEngine.Vector2((float)A.CurrentCell.x, (float)A.CurrentCell.y), new UnityEngine.Vector2((float)this.CurrentCell.x, (float)this.CurrentCell.y));
+			return (int)UnityEngine.Vector2.Distance(new UnityEngine.Vector2(A.CurrentCell.x, A.CurrentCell.y), new UnityEngine.Vector2(this.CurrentCell.x, this.CurrentCell.y));
 		}
 
 		public float DistanceTo(Actor A)
@@ -1693,17 +1681,17 @@ namespace QualeVel
 			{
 				return false;
 			}
-			Cell cellFromDirection = this.CurrentCell.GetCellFromDirection(Direction);
-			if (cellFromDirection == null)
+			Cell Destination = this.CurrentCell.GetCellFromDirection(Direction);
+			if (Destination == null)
 			{
 				return false;
 			}
-			if (!cellFromDirection.IsEmpty())
+			if (!Destination.IsEmpty())
 			{
 				return false;
 			}
 			this.CurrentCell.RemoveActor(this);
-			cellFromDirection.AddActor(this);
+			Destination.AddActor(this);
 			return true;
 		}
 
@@ -1741,23 +1729,23 @@ namespace QualeVel
 			}
 			// Effects are asked before parts. The first listener that returns false ends dispatch
 			// and makes the whole event return false, so later effects and all parts never see it.
-			List<Effect> list;
-			if (this.RegisteredEffectEvents != null && this.RegisteredEffectEvents.TryGetValue(E.ID, out list))
+			List<Effect> EffectListeners;
+			if (this.RegisteredEffectEvents != null && this.RegisteredEffectEvents.TryGetValue(E.ID, out EffectListeners))
 			{
-				for (int i = 0; i < list.Count; i++)
+				for (int i = 0; i < EffectListeners.Count; i++)
 				{
-					if (!list[i].FireEvent(E))
+					if (!EffectListeners[i].FireEvent(E))
 					{
 						return false;
 					}
 				}
 			}
-			List<IPart> list2;
-			if (this.RegisteredPartEvents != null && this.RegisteredPartEvents.TryGetValue(E.ID, out list2))
+			List<IPart> PartListeners;
+			if (this.RegisteredPartEvents != null && this.RegisteredPartEvents.TryGetValue(E.ID, out PartListeners))
 			{
-				for (int j = 0; j < list2.Count; j++)
+				for (int j = 0; j < PartListeners.Count; j++)
 				{
-					if (!list2[j].FireEvent(E))
+					if (!PartListeners[j].FireEvent(E))
 					{
 						return false;
 					}
@@ -1768,14 +1756,14 @@ namespace QualeVel
 
 		public void CleanEffects()
 		{
-			bool flag;
+			bool bRemoved;
 			// RemoveEffect changes the Effects list, which would invalidate the foreach
 			// enumerator. Each pass therefore removes at most one expired effect and restarts,
 			// until a full pass removes none. An effect whose removal a listener cancels stays
 			// and is passed over.
 			do
 			{
-				flag = false;
+				bRemoved = false;
 				foreach (Effect current in this.Effects)
 				{
 					if (current.Duration <= 0)
@@ -1783,13 +1771,13 @@ namespace QualeVel
 						this.RemoveEffect(current);
 						if (!this.Effects.Contains(current))
 						{
-							flag = true;
+							bRemoved = true;
 							break;
 						}
 					}
 				}
 			}
-			while (flag);
+			while (bRemoved);
 			// Removing icons leaves gaps in their spacing, so the survivors are laid out again.
 			this.RepositionEffects();
 		}
@@ -1807,14 +1795,14 @@ namespace QualeVel
 			return false;
 		}
 
-		public bool PhasedMatches(Actor GO)
+		public bool PhasedMatches(Actor Other)
 		{
-			return GO.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased")) == this.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased"));
+			return Other.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased")) == this.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased"));
 		}
 
-		public bool SamePhaseAs(Actor GO)
+		public bool SamePhaseAs(Actor Other)
 		{
-			return GO.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased")) == this.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased")) && GO.HasEffect(Type.GetType("XRL.World.Parts.Effects.Flying")) == this.HasEffect(Type.GetType("XRL.World.Parts.Effects.Flying"));
+			return Other.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased")) == this.HasEffect(Type.GetType("XRL.World.Parts.Effects.Phased")) && Other.HasEffect(Type.GetType("XRL.World.Parts.Effects.Flying")) == this.HasEffect(Type.GetType("XRL.World.Parts.Effects.Flying"));
 		}
 
 		public bool HasTag(string TagName)
@@ -1828,10 +1816,10 @@ namespace QualeVel
 		/// </summary>
 		public bool HasEffect(string EffectType)
 		{
-			string text = EffectType.ToUpper();
+			string UpperName = EffectType.ToUpper();
 			foreach (Effect current in this.Effects)
 			{
-				if (Actor.StripFormatting(current.DisplayName).ToUpper() == text && current.Duration > 0)
+				if (Actor.StripFormatting(current.DisplayName).ToUpper() == UpperName && current.Duration > 0)
 				{
 					return true;
 				}
@@ -1853,24 +1841,24 @@ namespace QualeVel
 
 		public List<Effect> GetEffects(string EffectType)
 		{
-			List<Effect> list = new List<Effect>();
-			string text = EffectType.ToUpper();
+			List<Effect> Found = new List<Effect>();
+			string UpperName = EffectType.ToUpper();
 			foreach (Effect current in this.Effects)
 			{
-				if (Actor.StripFormatting(current.DisplayName).ToUpper() == text)
+				if (Actor.StripFormatting(current.DisplayName).ToUpper() == UpperName)
 				{
-					list.Add(current);
+					Found.Add(current);
 				}
 			}
-			return list;
+			return Found;
 		}
 
 		public Effect GetEffect(string EffectType)
 		{
-			string text = EffectType.ToUpper();
+			string UpperName = EffectType.ToUpper();
 			foreach (Effect current in this.Effects)
 			{
-				if (Actor.StripFormatting(current.DisplayName).ToUpper() == text)
+				if (Actor.StripFormatting(current.DisplayName).ToUpper() == UpperName)
 				{
 					return current;
 				}
@@ -1911,9 +1899,8 @@ namespace QualeVel
 		/// </summary>
 		public T GetPart<T>() where T : IPart
 		{
-			string name = typeof(T).Name;
 			IPart part;
-			if (this.PartsByName.TryGetValue(name, out part))
+			if (this.PartsByName.TryGetValue(typeof(T).Name, out part))
 			{
 				return part as T;
 			}
@@ -1948,11 +1935,11 @@ namespace QualeVel
 			{
 				return;
 			}
-			string text = "QualeVel.Parts." + PartType;
-			Type type = Type.GetType(text);
+			string TypeName = "QualeVel.Parts." + PartType;
+			Type type = Type.GetType(TypeName);
 			if (type == null)
 			{
-				Debug.LogError("Unknown part " + text + "!");
+				Debug.LogError("Unknown part " + TypeName + "!");
 				return;
 			}
 			IPart p = (IPart)Activator.CreateInstance(type);
@@ -1997,19 +1984,19 @@ namespace QualeVel
 			this.Parts.Remove(P);
 			if (this.RegisteredPartEvents != null)
 			{
-				foreach (List<IPart> current in this.RegisteredPartEvents.Values)
+				foreach (List<IPart> Listeners in this.RegisteredPartEvents.Values)
 				{
-					List<IPart> list = new List<IPart>();
-					foreach (IPart current2 in current)
+					List<IPart> Matching = new List<IPart>();
+					foreach (IPart Listener in Listeners)
 					{
-						if (current2.Name == P.Name)
+						if (Listener.Name == P.Name)
 						{
-							list.Add(current2);
+							Matching.Add(Listener);
 						}
 					}
-					foreach (IPart current3 in list)
+					foreach (IPart Listener in Matching)
 					{
-						current.Remove(current3);
+						Listeners.Remove(Listener);
 					}
 				}
 			}
@@ -2052,9 +2039,9 @@ namespace QualeVel
 			}
 			if (this.pPhysics.Skeleton.NamedBones != null)
 			{
-				foreach (Bone current2 in this.pPhysics.Skeleton.NamedBones.Values)
+				foreach (Bone NamedBone in this.pPhysics.Skeleton.NamedBones.Values)
 				{
-					current2.Destroy();
+					NamedBone.Destroy();
 				}
 			}
 			UnityEngine.Object.Destroy(this.GO);

@@ -11,10 +11,6 @@ namespace QualeVel {
 		// Database of all Encounters
 		public static Dictionary<string, EncounterInfo> Encounters;
 
-		static EncounterManager()
-		{
-		}
-
 		/// <summary>
 		/// Builds the full generated list first, then picks one entry from it at random.
 		/// </summary>
