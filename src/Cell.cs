@@ -59,8 +59,8 @@ namespace QualeVel
 			{
 				return null;
 			}
-			Actor[] var_WhoKnows = Algorithms.RandomShuffle<Actor>(var_AdjacentEnemies);
-			foreach (Actor var_Actor in var_WhoKnows)
+			Actor[] var_ShuffledEnemies = Algorithms.RandomShuffle<Actor>(var_AdjacentEnemies);
+			foreach (Actor var_Actor in var_ShuffledEnemies)
 			{
 				if (var_Actor.pPhysics.Size <= MaxSize)
 				{
@@ -77,8 +77,8 @@ namespace QualeVel
 			{
 				return null;
 			}
-			Actor[] var_WhoKnows = Algorithms.RandomShuffle<Actor>(var_AdjacentEnemies);
-			foreach (Actor var_Actor in var_WhoKnows)
+			Actor[] var_ShuffledEnemies = Algorithms.RandomShuffle<Actor>(var_AdjacentEnemies);
+			foreach (Actor var_Actor in var_ShuffledEnemies)
 			{
 				if (var_Actor.pPhysics.Size <= MaxSize)
 				{
@@ -334,11 +334,11 @@ namespace QualeVel
 			{
 				if (Splatterstyle == "chunk")
 				{
-					ParticleManager.AddGore("BaseAtlas1,splatter" + Rules.Random(1, 5), Life, Center, 90f, 45, new Vector3(Center.x, Center.y + Rules.Random(-7000, -4000), 0f), (float)Rules.Random(300, 500) * Velocity, 3500f, null, C);
+					ParticleManager.AddGore("BaseAtlas1,splatter" + Rules.Random(1, 5), Life, Center, 90f, 45, new Vector3(Center.x, Center.y + Rules.Random(-7000, -4000), 0f), Rules.Random(300, 500) * Velocity, 3500f, null, C);
 				}
 				else if (Splatterstyle == "droplet")
 				{
-					ParticleManager.AddGore("BaseAtlas1,splat" + Rules.Random(1, 3) + "grey", Life, Center, 90f, 45, new Vector3(Center.x, Center.y + (float)Rules.Random(-7000, -4000), 0f), (float)Rules.Random(300, 500) * Velocity, 3500f, null, C);
+					ParticleManager.AddGore("BaseAtlas1,splat" + Rules.Random(1, 3) + "grey", Life, Center, 90f, 45, new Vector3(Center.x, Center.y + Rules.Random(-7000, -4000), 0f), Rules.Random(300, 500) * Velocity, 3500f, null, C);
 				}
 			}
 		}
@@ -385,13 +385,13 @@ namespace QualeVel
 		/// </summary>
 		public void PlayOneoffAnimation(string Animation, float Delay, Vector3 Offset, Action AfterAnimation = null, bool bFlip = false)
 		{
-			Actor var_O = ActorFactory.Factory.CreateObject("Object");
-			var_O.WorldPosition = Center + Offset;
-			var_O.Visible = true;
-			var_O.AddPart(new QualeVel.Parts.AnimationOneshot(Animation, Delay, AfterAnimation, false, false));
+			Actor var_Animation = ActorFactory.Factory.CreateObject("Object");
+			var_Animation.WorldPosition = Center + Offset;
+			var_Animation.Visible = true;
+			var_Animation.AddPart(new QualeVel.Parts.AnimationOneshot(Animation, Delay, AfterAnimation, false, false));
 			if (bFlip)
 			{
-				var_O.pPhysics.Skeleton.Flip = SkeletonAnimationFlipSetting.Flipped;
+				var_Animation.pPhysics.Skeleton.Flip = SkeletonAnimationFlipSetting.Flipped;
 			}
 		}
 
@@ -399,9 +399,7 @@ namespace QualeVel
 		{
 			get
 			{
-				Vector3 var_Center = Center;
-				float var_Z = 5f;
-				return new Vector3(var_Center.x, Center.y, var_Z);
+				return new Vector3(Center.x, Center.y, 5f);
 			}
 		}
 
@@ -497,9 +495,9 @@ namespace QualeVel
 					{
 						// Wall bones are made fully opaque again on reveal, because they may have
 						// been faded.
-						foreach (Bone var_B in WallSkeleton.Bones)
+						foreach (Bone var_Bone in WallSkeleton.Bones)
 						{
-							LeanTween.SetAlpha(var_B.BoneObject, 1f);
+							LeanTween.SetAlpha(var_Bone.BoneObject, 1f);
 						}
 					}
 					foreach (Actor var_Actor in Actors)
@@ -797,8 +795,8 @@ namespace QualeVel
 			}
 			if (bRandom)
 			{
-				Cell[] var_RA = Algorithms.RandomShuffle<Cell>(var_AdjacentCells);
-				return new List<Cell>(var_RA);
+				Cell[] var_Shuffled = Algorithms.RandomShuffle<Cell>(var_AdjacentCells);
+				return new List<Cell>(var_Shuffled);
 			}
 			return var_AdjacentCells;
 		}
@@ -847,21 +845,21 @@ namespace QualeVel
 		/// <summary>
 		/// Uses a larger sentinel, 9999999, when the actor has no physics or no cell.
 		/// </summary>
-		public int DistanceTo(Actor GO)
+		public int DistanceTo(Actor A)
 		{
-			if (GO == null)
+			if (A == null)
 			{
 				return 9999999;
 			}
-			if (GO.pPhysics == null)
+			if (A.pPhysics == null)
 			{
 				return 9999999;
 			}
-			if (GO.CurrentCell == null)
+			if (A.CurrentCell == null)
 			{
 				return 9999999;
 			}
-			return DistanceTo(GO.CurrentCell);
+			return DistanceTo(A.CurrentCell);
 		}
 
 		/// <summary>
@@ -955,8 +953,7 @@ namespace QualeVel
 		/// </summary>
 		public virtual List<Actor> GetActorWithPartWithoutPart(string WithPart, string WithoutPart)
 		{
-			List<Actor> var_Result = null;
-			var_Result = new List<Actor>();
+			List<Actor> var_Result = new List<Actor>();
 			foreach (Actor var_Actor in Actors)
 			{
 				string[] var_WithParts = WithPart.Split(new char[]
@@ -1030,11 +1027,11 @@ namespace QualeVel
 		}
 
 		/// <summary>
-		/// A wall value of 5 does not block sight, and every other positive value does.
+		/// A column does not block sight, and every other positive wall value does.
 		/// </summary>
 		public bool IsOccluding()
 		{
-			return Wall != 5 && Wall > 0;
+			return Wall != (int)WallType.Column && Wall > 0;
 		}
 
 		public bool IsGraveyard()
@@ -1113,7 +1110,7 @@ namespace QualeVel
 			{
 				var_ZOffset = Convert.ToInt32(var_ZOffsetTag);
 			}
-			A.WalkTo(new Vector3(Center.x + (float)var_XOffset, Center.y + (float)var_YOffset, Center.z + (float)var_ZOffset));
+			A.WalkTo(new Vector3(Center.x + var_XOffset, Center.y + var_YOffset, Center.z + var_ZOffset));
 			A.CurrentCell = this;
 			// Visible is set to true earlier, then the actor takes the cell's visibility.
 			A.Visible = Visible;
@@ -1163,24 +1160,24 @@ namespace QualeVel
 			// stays hidden in fog.
 			if (A.pPhysics != null && A.Visible && A.pPhysics.Size == 2 && A.CurrentCell != null)
 			{
-				Cell var_Cell1 = A.CurrentCell.GetCellFromDirection("N");
-				Cell var_Cell2 = A.CurrentCell.GetCellFromDirection("E");
-				Cell var_Cell3 = null;
-				if (var_Cell1 != null)
+				Cell var_NorthCell = A.CurrentCell.GetCellFromDirection("N");
+				Cell var_EastCell = A.CurrentCell.GetCellFromDirection("E");
+				Cell var_NorthEastCell = null;
+				if (var_NorthCell != null)
 				{
-					var_Cell3 = var_Cell1.GetCellFromDirection("E");
+					var_NorthEastCell = var_NorthCell.GetCellFromDirection("E");
 				}
-				if (var_Cell1 != null)
+				if (var_NorthCell != null)
 				{
-					var_Cell1.Visible = true;
+					var_NorthCell.Visible = true;
 				}
-				if (var_Cell2 != null)
+				if (var_EastCell != null)
 				{
-					var_Cell2.Visible = true;
+					var_EastCell.Visible = true;
 				}
-				if (var_Cell3 != null)
+				if (var_NorthEastCell != null)
 				{
-					var_Cell3.Visible = true;
+					var_NorthEastCell.Visible = true;
 				}
 			}
 			A.FireEvent("EnteredCell");
