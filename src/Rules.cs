@@ -18,7 +18,7 @@ public static class Rules {
 		public static string[] Directions = new string[8]{"N","S","E","W","NW","NE","SE","SW"};
 
 		private static List<ResourceNodeEntry> ResourceNodes = null;
-		private static Dictionary<string,long> _BuildingStartTimes = null;
+		private static Dictionary<string,long> _BuildingEndTimes = null;
 		private static float size = 0;
 		private static string _Handedness = null;
 		private static Dictionary<string,int> ResourceCache = new Dictionary<string, int>();
@@ -547,26 +547,26 @@ public static class Rules {
 		/// </summary>
 		public static Dictionary<string, long> BuildingEndTimes {
 			get {
-				if ( _BuildingStartTimes == null ) {
-					LoadBuildingStartTimes();
+				if ( _BuildingEndTimes == null ) {
+					LoadBuildingEndTimes();
 				}
-				return _BuildingStartTimes;
+				return _BuildingEndTimes;
 			}
 		}
 				
-		public static void LoadBuildingStartTimes() {
+		public static void LoadBuildingEndTimes() {
 			string Saved = GetPrefString("BCTimes", String.Empty);
 			
-			_BuildingStartTimes = new Dictionary<string,long>();
+			_BuildingEndTimes = new Dictionary<string,long>();
 			// The stored form is "ID=Ticks" with entries separated by commas.
 			foreach ( string B in Saved.Split(',')) {
 				if ( !String.IsNullOrEmpty ( B ) ) {
-					_BuildingStartTimes.Add ( B.Split('=')[0], Convert.ToInt64(B.Split('=')[1]));
+					_BuildingEndTimes.Add ( B.Split('=')[0], Convert.ToInt64(B.Split('=')[1]));
 				}
 			}
 		}
 		
-		public static void SaveBuildingStartTimes() {
+		public static void SaveBuildingEndTimes() {
 			var sb = new StringBuilder();
 			foreach ( string ID in BuildingEndTimes.Keys ) {
 				if ( sb.Length > 0 ) sb.Append (',');
@@ -604,7 +604,7 @@ public static class Rules {
 			} else {
 				BuildingEndTimes.Add ( ID, End.Ticks );
 			}
-			Rules.SaveBuildingStartTimes();
+			Rules.SaveBuildingEndTimes();
 		}
 		
 		/// <summary>
@@ -638,7 +638,7 @@ public static class Rules {
 			if ( Name == "Mansion") ClassManager.UnlockClass ( "Vampire" );
 			if ( Name == "Tower") ClassManager.UnlockClass ( "Wizard" );
 			BuildingEndTimes.Remove(ID);
-			SaveBuildingStartTimes();
+			SaveBuildingEndTimes();
 			if ( bSound ) {
 				SoundManager.PlaySound ( "victory1" );
 				for ( int i=0; i < 40; i++ ) {
@@ -950,7 +950,7 @@ public static class Rules {
 					}
 					TrueDice += Dice;
 					// The strength bonus is capped at MaxStrengthModifier.
-					int F = TrueDice + (int)Math.Min ( StrengthModifier, MaxStrengthModifier );
+					int F = TrueDice + Math.Min ( StrengthModifier, MaxStrengthModifier );
 					if ( F > TargetInclusive ) {
 						Successes++;
 					}

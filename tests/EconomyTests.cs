@@ -14,7 +14,7 @@ public class EconomyTests
 		string Data = HostTests.NewDataFolder();
 		Program.Start(Data);
 		Rules.SetResource("Gold", Gold);
-		Rules.LoadBuildingStartTimes();
+		Rules.LoadBuildingEndTimes();
 		Program.Run("frames 2");
 		return Data;
 	}

@@ -35,7 +35,7 @@ namespace QualeVel.Parts
 			int x = ParentObject.CurrentCell.x;
 			int y = ParentObject.CurrentCell.y;
 			Rules.BuildingEndTimes.Remove(ParentObject.ID);
-			Rules.SaveBuildingStartTimes();
+			Rules.SaveBuildingEndTimes();
 			ParentObject.Destroy();
 			TownController.Instance.BuildBuilding(Building, x, y, true, true);
 		}
