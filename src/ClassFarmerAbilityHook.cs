@@ -122,10 +122,10 @@ namespace QualeVel
                     Cell StartCell = Player.CurrentCell;
                     List<Actor> Enemies = new List<Actor>();
                     bool bDidAThing = false;
-                    for (int j2 = 0; j2 < Dirs.Length; j2++)
+                    for (int i = 0; i < Dirs.Length; i++)
                     {
                         
-                        Cell LineCell = Player.CurrentCell.GetCellFromDirection(Dirs[j2]);
+                        Cell LineCell = Player.CurrentCell.GetCellFromDirection(Dirs[i]);
                         Cell StartLineCell = LineCell;
                         // The first cell is already taken, so Range starts at 6 and the loop
                         // checks at most 6 cells even though GetRange is 7.
@@ -147,31 +147,31 @@ namespace QualeVel
                                 bDidAThing = true;
                                 Actor Enemy = LineCell.CombatObject;
                                 Enemies.Add(Enemy);
-                                string TPHook = "BaseItemAtlas1,pitchfork_wood";
+                                string ForkImage = "BaseItemAtlas1,pitchfork_wood";
                                 if (Player.pPhysics.Skeleton.ImageRemap.ContainsKey("blockhead_weapons_pitchfork"))
                                 {
-                                    TPHook = Player.pPhysics.Skeleton.ImageRemap["blockhead_weapons_pitchfork"].FullSpritePath;
+                                    ForkImage = Player.pPhysics.Skeleton.ImageRemap["blockhead_weapons_pitchfork"].FullSpritePath;
                                 }
-                                GameObject DartLine = SpriteManager.Instance.CreateSprite(TPHook);
-                                Throw dlr = DartLine.AddComponent<Throw>();
-                                dlr.P1 = StartCell.Center + new Vector3(0, 0, -500);
-                                dlr.P2 = Enemy;
+                                GameObject Fork = SpriteManager.Instance.CreateSprite(ForkImage);
+                                Throw ForkThrow = Fork.AddComponent<Throw>();
+                                ForkThrow.P1 = StartCell.Center + new Vector3(0, 0, -500);
+                                ForkThrow.P2 = Enemy;
                                 // Update is called straight away so the sprite is placed and
                                 // rotated before its first frame.
-                                dlr.Update();
-                                dlr.name = "!Throw";
+                                ForkThrow.Update();
+                                ForkThrow.name = "!Throw";
                                 if (Player.HasPart("WeaponmodGrapplingFork"))
                                 {
-                                    GameObject DartLine2 = new GameObject();
-                                    RopeObject2Object dlr2 = DartLine2.AddComponent<RopeObject2Object>();
-                                    dlr2.GO1 = DartLine;
-                                    dlr2.P2 = Player;
+                                    GameObject RopeObject = new GameObject();
+                                    RopeObject2Object Rope = RopeObject.AddComponent<RopeObject2Object>();
+                                    Rope.GO1 = Fork;
+                                    Rope.P2 = Player;
                                 }
                                 Player.PlaySpriterAnimation("whirlwind/whirlwind");
                                 Player.PlaySound("Hook_Pitchfork_3.L");
                                 Player.pPhysics.bActed = true;
                                 AdventureController.Controller.SelectDefaultMelee();
-                                DirList.Remove(Dirs[j2]);
+                                DirList.Remove(Dirs[i]);
                                 if (Enemy.Blueprint == "TutorialSheep")
                                 {
                                     ViewManager.Manager.ShowChat("Tutorial_SheepHook");
@@ -181,7 +181,7 @@ namespace QualeVel
                                 }
                                 break;
                             }
-                            LineCell = LineCell.GetCellFromDirection(Dirs[j2]);
+                            LineCell = LineCell.GetCellFromDirection(Dirs[i]);
                         }
                     }
                     bool Grapple = false;
@@ -193,7 +193,7 @@ namespace QualeVel
                         Cell HookCell = Player.CurrentCell;
                         // Walks up to 7 cells in the chosen direction only, stopping before the
                         // first cell that is off the map, unwalkable or occupied.
-                        for (int j2 = 7; HookCell != null && j2 > 0; j2--)
+                        for (int i = 7; HookCell != null && i > 0; i--)
                         {
                             Cell LineCell2 = HookCell.GetCellFromDirection(Dir);
                             if (LineCell2 == null)
@@ -245,26 +245,26 @@ namespace QualeVel
                     {
                         foreach (string Dir2 in DirList)
                         {
-                            string Name = "BaseItemAtlas1,pitchfork_wood";
+                            string ForkImage = "BaseItemAtlas1,pitchfork_wood";
                             if (Player.pPhysics.Skeleton.ImageRemap.ContainsKey("blockhead_weapons_pitchfork"))
                             {
-                                Name = Player.pPhysics.Skeleton.ImageRemap["blockhead_weapons_pitchfork"].FullSpritePath;
+                                ForkImage = Player.pPhysics.Skeleton.ImageRemap["blockhead_weapons_pitchfork"].FullSpritePath;
                             }
-                            GameObject DartLine = SpriteManager.Instance.CreateSprite(Name);
-                            Throw dlr = DartLine.AddComponent<Throw>();
-                            dlr.P1 = StartCell.Center + new Vector3(0, 0, -500);
-                            dlr.P2 = null;
+                            GameObject Fork = SpriteManager.Instance.CreateSprite(ForkImage);
+                            Throw ForkThrow = Fork.AddComponent<Throw>();
+                            ForkThrow.P1 = StartCell.Center + new Vector3(0, 0, -500);
+                            ForkThrow.P2 = null;
                             // Empty throws fly to the solid cell found up to 8 cells away in that
                             // direction.
-                            dlr.C2 = StartCell.GetSolidCellFromDirection(Dir2, 8);
-                            dlr.Update();
-                            dlr.name = "!Throw";
+                            ForkThrow.C2 = StartCell.GetSolidCellFromDirection(Dir2, 8);
+                            ForkThrow.Update();
+                            ForkThrow.name = "!Throw";
                             if (GrappleFork && Dir2 == Dir)
                             {
-                                GameObject DartLine2 = new GameObject();
-                                RopeObject2Object dlr2 = DartLine2.AddComponent<RopeObject2Object>();
-                                dlr2.GO1 = DartLine;
-                                dlr2.P2 = Player;
+                                GameObject RopeObject = new GameObject();
+                                RopeObject2Object Rope = RopeObject.AddComponent<RopeObject2Object>();
+                                Rope.GO1 = Fork;
+                                Rope.P2 = Player;
                             }
                         }
                     }

@@ -47,20 +47,18 @@ namespace QualeVel
             {
                 // Every three cells the animation delay grows by 0.1s, so fire sweeps down the
                 // line in groups of three.
-                float Dly = 0;
-                int lol = 0;
+                float Delay = 0;
+                int CellsInGroup = 0;
                 Player.PlaySound("Bull1");
                 foreach (Vector2i V2 in ViewTargetedAbility.SelectedSquares)
                 {
-                    int InsideDex = V2.x;
-                    int InsideDex2 = V2.y;
-                    Cell SelectedCell = Player.CurrentCell.ParentMap.GetCell(InsideDex, InsideDex2);
-                    SelectedCell.PlayOneoffAnimation("spells/groundfire", Dly, new Vector3(0, 0, -50));
-                    lol++;
-                    if (lol >= 3)
+                    Cell SelectedCell = Player.CurrentCell.ParentMap.GetCell(V2.x, V2.y);
+                    SelectedCell.PlayOneoffAnimation("spells/groundfire", Delay, new Vector3(0, 0, -50));
+                    CellsInGroup++;
+                    if (CellsInGroup >= 3)
                     {
-                        lol = 0;
-                        Dly += 0.1f;
+                        CellsInGroup = 0;
+                        Delay += 0.1f;
                     }
                     if (SelectedCell.CombatObject != null)
                     {

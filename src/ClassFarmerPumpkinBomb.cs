@@ -123,26 +123,26 @@ namespace QualeVel
                         SoundManager.PlaySound("AbilityFail");
                         return false;
                     }
-                    // The walk restarts at the player's cell, so Trg = 1 skips it and the first
-                    // candidate is the adjacent cell.
+                    // The walk restarts at the player's cell, so CellsToSkip = 1 skips it and the
+                    // first candidate is the adjacent cell.
                     StartCell = Player.CurrentCell;
-                    int Tossies = 1;
+                    int BombsLeft = 1;
                     if (Level >= 2)
                     {
-                        Tossies++;
+                        BombsLeft++;
                     }
                     if (Level >= 3)
                     {
-                        Tossies++;
+                        BombsLeft++;
                     }
 
                     bool bAnim = false;
                     List<Cell> Cells = new List<Cell>();
-                    int Trg = 1;
+                    int CellsToSkip = 1;
                     int Range = 0;
-                    // Each bomb after the first is placed 2 or 3 cells past the last (Trg resets
-                    // to 1 or 2, then counts down), skipping cells that already hold a bomb.
-                    while (Tossies > 0)
+                    // Each bomb after the first is placed 2 or 3 cells past the last (CellsToSkip
+                    // resets to 1 or 2, then counts down), skipping cells that already hold a bomb.
+                    while (BombsLeft > 0)
                     {
                         if (StartCell == null)
                         {
@@ -162,19 +162,19 @@ namespace QualeVel
                             bAnim = true;
                             break;
                         }
-                        if (Trg <= 0)
+                        if (CellsToSkip <= 0)
                         {
                             if (!StartCell.HasActor("PumpkinBomb"))
                             {
-                                Tossies--;
+                                BombsLeft--;
                                 Cells.Add(StartCell);
                                 bAnim = true;
-                                Trg = Rules.Random(1, 2);
+                                CellsToSkip = Rules.Random(1, 2);
                             }
                         }
                         else
                         {
-                            Trg--;
+                            CellsToSkip--;
                         }
                         StartCell = Next;
                         Range++;

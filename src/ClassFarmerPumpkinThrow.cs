@@ -100,8 +100,7 @@ namespace QualeVel
             {
                 ClassFarmerPumpkinThrow.Bomb(x, y, Player, this);
                 Player.pPhysics.bActed = true;
-                // Stamina is taken as a literal 2, matching GetStaminaCost.
-                AdventureController.Controller.Stamina -= 2;
+                AdventureController.Controller.Stamina -= GetStaminaCost();
             };
         }
     }

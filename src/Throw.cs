@@ -18,7 +18,6 @@ namespace QualeVel
 
         public void Update()
         {
-            string Dir = "left";
             CurrentLife += Time.deltaTime;
             // Each stage restarts CurrentLife at zero, so the total lifetime is 0.15 + 0.25 + 0.25
             // = 0.65 seconds.
@@ -59,25 +58,21 @@ namespace QualeVel
             // toward the target.
             if (P1.x > LastP2.x)
             {
-                Dir = "left";
                 Pos = new Vector3(64, 16, 0);
                 gameObject.transform.rotation = Quaternion.Euler(0, 0, 90);
             }
             else if (P1.x < LastP2.x)
             {
-                Dir = "right";
                 Pos = new Vector3(-64, 16, 0);
                 gameObject.transform.rotation = Quaternion.Euler(0, 0, 270);
             }
             else if (P1.y > LastP2.y)
             {
-                Dir = "down";
                 Pos = new Vector3(0, 64, 0);
                 gameObject.transform.rotation = Quaternion.Euler(0, 0, 180);
             }
             else
             {
-                Dir = "up";
                 Pos = new Vector3(0, -64, 0);
                 gameObject.transform.rotation = Quaternion.identity;
             }
