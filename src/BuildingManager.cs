@@ -53,15 +53,15 @@ public static class BuildingManager
 	/// </summary>
 	public static int GetBuildingMaxLevel(string Building)
 	{
-		int x = 1;
+		int MaxLevel = 1;
 		for(int i=1;i<=10;i++)
 		{
 			if (QualeVel.ActorFactory.Factory.Blueprints[Building].HasTag("UpgradeOverlay"+i))
 			{
-				x = i+1;
+				MaxLevel = i+1;
 			}
 		}
-		return x;
+		return MaxLevel;
 	}
 
 	public static void SetBuildingLevel(string Building, int Level)

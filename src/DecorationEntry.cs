@@ -15,15 +15,15 @@ namespace QualeVel
 		
 		public float Scale;
 		
-		public DecorationEntry (string s, string n, string v, Vector3 o, float sc)
+		public DecorationEntry (string _Sprite, string _Name, string _Value, Vector3 _Offset, float _Scale)
 		{
-			this.Sprite = s;
-			this.Name = n;
-			this.Value = v;
+			this.Sprite = _Sprite;
+			this.Name = _Name;
+			this.Value = _Value;
 			
-			this.Offset = o;
+			this.Offset = _Offset;
 			
-			this.Scale = sc;
+			this.Scale = _Scale;
 		}
 	}
 }

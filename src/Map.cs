@@ -1089,10 +1089,10 @@ namespace QualeVel
 					}
 
 					// Name it by tile (Used for identifying a tile later to go back to your map, if you left it
-					((GameObject)this.Cells[x, y].WallSkeleton.Bones[0].BoneObject).name = "Tile_" + x + "," + y + BonusName;
+					this.Cells[x, y].WallSkeleton.Bones[0].BoneObject.name = "Tile_" + x + "," + y + BonusName;
 					if (BonusName != string.Empty)
 					{
-						((GameObject)this.Cells[x, y].WallSkeleton.Bones[1].BoneObject).name = BonusName;
+						this.Cells[x, y].WallSkeleton.Bones[1].BoneObject.name = BonusName;
 					}
 
 					// Startup actors are added only to drawn cells; cells marked 255 skip this

@@ -60,8 +60,6 @@ namespace QualeVel
 
                 B.BoneObject.transform.position += new Vector3(0, 24, 0);
 
-                Vector3 VerticesCenterOffsetFromPivot = B.BoneObject.transform.position + new Vector3(0, 32, 0);
-
                 foreach (Transform V in B.BoneObject.transform)
                 {
                     V.transform.localPosition += new Vector3(0, -32, 0);
@@ -117,7 +115,7 @@ namespace QualeVel
             }
             else
             {
-                if (bSpriter && InitialLife != 0 && bSpriter)
+                if (bSpriter && InitialLife != 0)
                 {
                     // Alpha follows the remaining share of life, clamped to 0..1.
                     var c = (B as SpriterAnimationBone).ColorRemap;

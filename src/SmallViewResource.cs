@@ -12,8 +12,7 @@ namespace QualeVel
 		public SmallViewResource(string _Resource,ViewControlAnchor _Anchor,Vector3 _Offset,int _Amount = -999)
 		{
 			Anchor = _Anchor;
-			string ResourceSprite = string.Empty;
-			ResourceSprite = ViewResource.GetResourceSprite(_Resource);
+			string ResourceSprite = ViewResource.GetResourceSprite(_Resource);
 			
 			AddElement ("ResourceIcon", SpriteManager.Instance.CreateSprite (ResourceSprite, exPlane.Anchor.MidCenter,false), false);
 			Elements["ResourceIcon"].GetComponent<exSprite>().ppfScale = new Vector2(.5f,.5f);

@@ -47,12 +47,12 @@ public static class VillagerChatManager
 	public static void Init()
 	{
 		_VillagerChat = new Dictionary<string, VillagerChatEntry>();
-		TextAsset BuildsAsset = Resources.Load("Data/VillagerChat") as TextAsset;
-		if (BuildsAsset == null)
+		TextAsset Asset = Resources.Load("Data/VillagerChat") as TextAsset;
+		if (Asset == null)
 		{
 			Debug.LogError("Could not load VillagerChat.xml...");
 		}
-		XmlReader Reader = XmlReader.Create(new StringReader(BuildsAsset.text));
+		XmlReader Reader = XmlReader.Create(new StringReader(Asset.text));
 		while (Reader.Read())
 		{
 			if (Reader.Name == "villagerchats")
