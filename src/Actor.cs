@@ -891,19 +891,19 @@ namespace QualeVel
 
 		public void StopSound(string Name)
 		{
-			UnityEngine.AudioSource component = this.GO.GetComponent<UnityEngine.AudioSource>();
-			if (component != null)
+			UnityEngine.AudioSource audioSource = this.GO.GetComponent<UnityEngine.AudioSource>();
+			if (audioSource != null)
 			{
-				component.Stop();
+				audioSource.Stop();
 			}
 		}
 
 		public void SetVolume(string Name, float Volume)
 		{
-			UnityEngine.AudioSource component = this.GO.GetComponent<UnityEngine.AudioSource>();
-			if (component != null)
+			UnityEngine.AudioSource audioSource = this.GO.GetComponent<UnityEngine.AudioSource>();
+			if (audioSource != null)
 			{
-				component.volume = Volume;
+				audioSource.volume = Volume;
 			}
 		}
 
@@ -941,8 +941,8 @@ namespace QualeVel
 		/// </summary>
 		public void PlaySoundOnly(string Name, float PitchRandomNess, float VolumeRandomness)
 		{
-			UnityEngine.AudioSource component = this.GO.GetComponent<UnityEngine.AudioSource>();
-			if (!component.isPlaying)
+			UnityEngine.AudioSource audioSource = this.GO.GetComponent<UnityEngine.AudioSource>();
+			if (!audioSource.isPlaying)
 			{
 				this.PlaySound(Name, false, PitchRandomNess, VolumeRandomness, 0f, 0f);
 			}

@@ -204,10 +204,10 @@ namespace QualeVel
         {
             // Takes the old serialized form before EndTime changes, so the stored record can be
             // found and replaced.
-            string s = Job.Seralize;
+            string OldRecord = Job.Seralize;
             // A positive Ticks value moves the end time earlier, which shortens the job.
             Job.EndTime -= Ticks;
-            Rules.SetPrefString("RunningJobs", Rules.GetPrefString("RunningJobs").Replace(s, Job.Seralize));
+            Rules.SetPrefString("RunningJobs", Rules.GetPrefString("RunningJobs").Replace(OldRecord, Job.Seralize));
             
         }
 
@@ -323,12 +323,12 @@ namespace QualeVel
             ViewManager.Manager.SetView("Town");
             if (RunningJobs.ContainsKey(ID))
             {
-                foreach (JobStatus Temp in RunningJobs[ID])
+                foreach (JobStatus Status in RunningJobs[ID])
                 {
-                    if (Temp.Complete && Temp.BuildingID == BuildingID)
+                    if (Status.Complete && Status.BuildingID == BuildingID)
                     {
                         MetricsManager.LogEvent("Job:" + ID + ":Complete");
-                        Dictionary<string, string> Job = Jobs[Temp.JobTypeID];
+                        Dictionary<string, string> Job = Jobs[Status.JobTypeID];
                         // A Cost of "once" marks the job done for good; it costs nothing.
                         if (Job["Cost"] == "once")
                             Rules.SetPrefInt("JobDone_" + Job["ID"], 1);
@@ -345,7 +345,7 @@ namespace QualeVel
                         // Removed only after the handler runs, so the handler still sees the job
                         // as running. Returning straight away keeps the foreach from running on a
                         // changed list.
-                        RemoveJob(Temp);
+                        RemoveJob(Status);
 
 
                         return;
