@@ -447,11 +447,11 @@ namespace QualeVel
 				{
 					bUsingDoor = false;
 					DungeonCompleteView Complete = (DungeonCompleteView)Views["DungeonComplete"];
-					if (Complete.bWon == DungeonFinishState.Won)
+					if (Complete.FinishState == DungeonFinishState.Won)
 					{
 						GrantWinRewards();
 					}
-					Finish(Complete.bWon);
+					Finish(Complete.FinishState);
 				}
 				return;
 			}
@@ -889,7 +889,7 @@ namespace QualeVel
 		{
 			Phase = TurnPhase.Finished;
 			LevelText.renderer.enabled = false;
-			((DungeonCompleteView)Views["DungeonComplete"]).bWon = State;
+			((DungeonCompleteView)Views["DungeonComplete"]).FinishState = State;
 			Views.SetView("DungeonComplete");
 		}
 

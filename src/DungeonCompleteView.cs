@@ -3,7 +3,7 @@ using UnityEngine;
 namespace QualeVel
 {
     /// <summary>
-    /// Results screen shown when a dungeon run ends; bWon selects won, lost or fled text, sound,
+    /// Results screen shown when a dungeon run ends; FinishState selects won, lost or fled text, sound,
     /// buttons and which button starts selected.
     /// </summary>
     class DungeonCompleteView : View
@@ -11,7 +11,7 @@ namespace QualeVel
         static public string JobCommand = string.Empty;
         static public string Building = "Farm";
 
-        public DungeonFinishState bWon;
+        public DungeonFinishState FinishState;
         public float ScreenPercentage = 1;
         public bool bForceScroll = true;
 
@@ -144,9 +144,9 @@ namespace QualeVel
         {
             base.Create();
 
-            // Despite its name, XOffset is the running vertical position; each tile sits its
-            // height plus 40 below the previous one.
-            float XOffset = -120;
+            // YOffset is the running vertical position; each tile sits its height plus 40 below
+            // the previous one.
+            float YOffset = -120;
             float LastHeight = 0;
             float TotalHeight = 0;
             foreach (ViewControl Control in this["TilePanel"].Controls.Values)
@@ -156,8 +156,8 @@ namespace QualeVel
                     // TotalHeight adds the previous tile's step, so it excludes the last tile;
                     // three 100-high tiles give 280, not 420.
                     TotalHeight += LastHeight;
-                    Control.Offset = new Vector3(0, XOffset, 20);
-                    XOffset -= (Control.Height + 40);
+                    Control.Offset = new Vector3(0, YOffset, 20);
+                    YOffset -= (Control.Height + 40);
                     LastHeight = Control.Height + 40;
                 }
             }
@@ -177,7 +177,7 @@ namespace QualeVel
         public override void EnterView()
         {
             // The win is recorded before Recreate so the rebuilt controls see the updated state.
-            if (bWon == DungeonFinishState.Won)
+            if (FinishState == DungeonFinishState.Won)
             {
                 SoundManager.PlaySound("Win");
                 Rules.SetWonDungeon(PickEquipmentView.Dungeon, PickClassView.SelectedClass, true);
@@ -187,7 +187,7 @@ namespace QualeVel
             // after it.
             Recreate();
 
-            if (bWon == DungeonFinishState.Won)
+            if (FinishState == DungeonFinishState.Won)
             {
                 (this["TilePanel"]["CompleteText"] as ViewLabel).Text = "You defeated the dungeon!";
                 (this["TilePanel"]["HeaderLeft"] as ViewImage).Offset = new Vector3(-300, -20, 1);
@@ -220,7 +220,7 @@ namespace QualeVel
 
             // Lost and Fled are separate checks after the won/else branch; the else branch only
             // lays out the two buttons.
-            if (bWon == DungeonFinishState.Lost)
+            if (FinishState == DungeonFinishState.Lost)
             {
                 SoundManager.PlaySound("Sad");
 
@@ -234,7 +234,7 @@ namespace QualeVel
 
                 SelectDefault("TryAgainButton");
             }
-            if (bWon == DungeonFinishState.Fled)
+            if (FinishState == DungeonFinishState.Fled)
             {
                 Rules.SetPrefInt("N_Fled", Rules.GetPrefInt("N_Fled", 0) + 1);
 

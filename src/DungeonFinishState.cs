@@ -1,7 +1,7 @@
 namespace QualeVel
 {
 	/// <summary>
-	/// How a dungeon run ended, as the results screen (DungeonCompleteView.bWon) shows it.
+	/// How a dungeon run ended, as the results screen (DungeonCompleteView.FinishState) shows it.
 	/// </summary>
 	public enum DungeonFinishState { Won, Lost, Fled }
 }

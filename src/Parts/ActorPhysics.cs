@@ -627,8 +627,8 @@ namespace QualeVel.Parts
                             {
                                 // Leaving through the exit door counts as a win unless the run was
                                 // already marked as fled.
-                                if (((DungeonCompleteView)ViewManager.Manager["DungeonComplete"]).bWon != DungeonFinishState.Fled)
-                                    ((DungeonCompleteView)ViewManager.Manager["DungeonComplete"]).bWon = DungeonFinishState.Won;
+                                if (((DungeonCompleteView)ViewManager.Manager["DungeonComplete"]).FinishState != DungeonFinishState.Fled)
+                                    ((DungeonCompleteView)ViewManager.Manager["DungeonComplete"]).FinishState = DungeonFinishState.Won;
                                 ParentObject.SetPosition(Possible.WorldPosition);
                                 targetCell.AddActor(ParentObject);
                                 AdventureController.Controller.bUsingDoor = true;
