@@ -47,44 +47,44 @@ namespace QualeVel
 			if(!AchivementManager.TestAchivement(Info.ID))
 			{
 				(this ["Check"] as ViewImage).Image = "BaseAtlas1,Blank";
-				int c = 0;
-				float i = 40;
+				int AwardIndex = 0;
+				float AwardY = 40;
 				// Awards is a ';'-separated list: "J", "G:amount", "S:ability", "I:item",
 				// "M:blueprint", "B:building", else shown verbatim.
-				foreach(string a in Info.Awards.Split(';'))
+				foreach(string Award in Info.Awards.Split(';'))
 				{
-					if(a == "J")
+					if(Award == "J")
 					{
 						if(Rules.IsSmallFormFactor())
 						{
                             // Jewel count comes from rolling the WinJewel of the dungeon named in
                             // Test, the text between the first ':' and the next ',' , so a new
                             // number may show each time the row is built.
-                            AddChild("Award" + c, new ViewLabel(DungeonFactory.Factory.Dungeons[Info.Test.Split(':')[1].Split(',')[0]].WinJewel.Roll().ToString ()  ,ViewLabelSize.Medium,ViewControlAnchor.TopLeft,new Vector3(100,-i,-2), 0));
+                            AddChild("Award" + AwardIndex, new ViewLabel(DungeonFactory.Factory.Dungeons[Info.Test.Split(':')[1].Split(',')[0]].WinJewel.Roll().ToString ()  ,ViewLabelSize.Medium,ViewControlAnchor.TopLeft,new Vector3(100,-AwardY,-2), 0));
 						}
 						else
 						{
-							AddChild("Award" + c, new ViewLabel(DungeonFactory.Factory.Dungeons[Info.Test.Split(':')[1].Split(',')[0]].WinJewel.Roll().ToString ()  ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(100,-i,-2), 0));
+							AddChild("Award" + AwardIndex, new ViewLabel(DungeonFactory.Factory.Dungeons[Info.Test.Split(':')[1].Split(',')[0]].WinJewel.Roll().ToString ()  ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(100,-AwardY,-2), 0));
 						}
-						AddChild("Award" + c + "Icon" , new ViewImage("AdventureUIAtlas1,gem" ,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2),1,false));
-						this["Award" + c ].Elements["Text"].tag = "nouitween";
-						this["Award" + c + "Icon"].Elements["ButtonFace"].tag = "nouitween";
-						(this ["Award" + c] as ViewLabel).SetBrown ();
+						AddChild("Award" + AwardIndex + "Icon" , new ViewImage("AdventureUIAtlas1,gem" ,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2),1,false));
+						this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+						this["Award" + AwardIndex + "Icon"].Elements["ButtonFace"].tag = "nouitween";
+						(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 					}
-					else if(a.StartsWith("G:"))
+					else if(Award.StartsWith("G:"))
 					{
 						if(Rules.IsSmallFormFactor())
 						{
-							AddChild("Award" + c, new ViewLabel(a.Split(':')[1] ,ViewLabelSize.Medium,ViewControlAnchor.TopLeft,new Vector3(100,-i,-2), 0));
+							AddChild("Award" + AwardIndex, new ViewLabel(Award.Split(':')[1] ,ViewLabelSize.Medium,ViewControlAnchor.TopLeft,new Vector3(100,-AwardY,-2), 0));
 						}
 						else
 						{
-							AddChild("Award" + c, new ViewLabel(a.Split(':')[1]  ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(100,-i,-2), 0));
+							AddChild("Award" + AwardIndex, new ViewLabel(Award.Split(':')[1]  ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(100,-AwardY,-2), 0));
 						}
-						AddChild("Award" + c + "Icon" , new ViewImage("AdventureUIAtlas1,coin" ,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2),1,false));
-						this["Award" + c ].Elements["Text"].tag = "nouitween";
-						this["Award" + c + "Icon"].Elements["ButtonFace"].tag = "nouitween";
-						(this ["Award" + c] as ViewLabel).SetBrown ();
+						AddChild("Award" + AwardIndex + "Icon" , new ViewImage("AdventureUIAtlas1,coin" ,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2),1,false));
+						this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+						this["Award" + AwardIndex + "Icon"].Elements["ButtonFace"].tag = "nouitween";
+						(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 					}
 					else
 					{
@@ -92,75 +92,75 @@ namespace QualeVel
 						// row still grows so later rewards keep their spacing.
 						try
 						{
-							if(a.StartsWith("S:"))
+							if(Award.StartsWith("S:"))
 							{
-								AbilityInfo ai = ClassManager.AbilityByID[a.Split(':')[1]];
-								string o = string.Empty;
-								if(!string.IsNullOrEmpty(ai.Parent))
+								AbilityInfo Ability = ClassManager.AbilityByID[Award.Split(':')[1]];
+								string UnlockText = string.Empty;
+								if(!string.IsNullOrEmpty(Ability.Parent))
 								{
 									// Abilities with a parent read as an upgrade of the parent,
 									// e.g. "Unlock skill upgrade: Slash: Slash II".
-									o = "skill upgrade: " + ClassManager.AbilityByID[ai.Parent].Name + ": " ;
+									UnlockText = "skill upgrade: " + ClassManager.AbilityByID[Ability.Parent].Name + ": " ;
 								}
 								else
 								{
-									o = "skill: ";
+									UnlockText = "skill: ";
 								}
-								o = o + ai.Name;
-								AddChild("Award" + c, new ViewLabel("Unlock " + o,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2), 0));
-								this["Award" + c ].Elements["Text"].tag = "nouitween";
-								(this ["Award" + c] as ViewLabel).SetBrown ();
+								UnlockText = UnlockText + Ability.Name;
+								AddChild("Award" + AwardIndex, new ViewLabel("Unlock " + UnlockText,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2), 0));
+								this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+								(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 							}
-							else if(a.StartsWith("I:"))
+							else if(Award.StartsWith("I:"))
 							{
-								AddChild("Award" + c, new ViewLabel("Unlock item: " + ActorFactory.Factory.Blueprints[a.Split(':')[1]].GetTag("DisplayName",string.Empty) ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2), 0));
-								this["Award" + c ].Elements["Text"].tag = "nouitween";
-								(this ["Award" + c] as ViewLabel).SetBrown ();
+								AddChild("Award" + AwardIndex, new ViewLabel("Unlock item: " + ActorFactory.Factory.Blueprints[Award.Split(':')[1]].GetTag("DisplayName",string.Empty) ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2), 0));
+								this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+								(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 							}
-							else if(a.StartsWith("M:"))
+							else if(Award.StartsWith("M:"))
 							{
 								if(Rules.IsSmallFormFactor())
 								{
 									// Villager name falls back to the raw blueprint ID when it has
 									// no DisplayName tag.
-									AddChild("Award" + c, new ViewLabel("New villager: " + ActorFactory.Factory.Blueprints[a.Split(':')[1]].GetTag("DisplayName",a.Split(':')[1]),ViewLabelSize.Medium,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2), 0));
+									AddChild("Award" + AwardIndex, new ViewLabel("New villager: " + ActorFactory.Factory.Blueprints[Award.Split(':')[1]].GetTag("DisplayName",Award.Split(':')[1]),ViewLabelSize.Medium,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2), 0));
 								}
 								else
 								{
-									AddChild("Award" + c, new ViewLabel("New villager: " + ActorFactory.Factory.Blueprints[a.Split(':')[1]].GetTag("DisplayName",a.Split(':')[1])  ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2), 0));
+									AddChild("Award" + AwardIndex, new ViewLabel("New villager: " + ActorFactory.Factory.Blueprints[Award.Split(':')[1]].GetTag("DisplayName",Award.Split(':')[1])  ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2), 0));
 								}
-								this["Award" + c ].Elements["Text"].tag = "nouitween";
-								(this ["Award" + c] as ViewLabel).SetBrown ();
+								this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+								(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 							}
-							else if(a.StartsWith("M:"))
+							else if(Award.StartsWith("M:"))
 							{
-								AddChild("Award" + c, new ViewLabel("Gold Reward: " + a.Split(':')[1] ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2), 0));
-								this["Award" + c ].Elements["Text"].tag = "nouitween";
-								(this ["Award" + c] as ViewLabel).SetBrown ();
+								AddChild("Award" + AwardIndex, new ViewLabel("Gold Reward: " + Award.Split(':')[1] ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2), 0));
+								this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+								(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 							}
-							else if(a.StartsWith("B:"))
+							else if(Award.StartsWith("B:"))
 							{
-								AddChild("Award" + c, new ViewLabel("New building: " + a.Split(':')[1] ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2), 0));
-								this["Award" + c ].Elements["Text"].tag = "nouitween";
-								(this ["Award" + c] as ViewLabel).SetBrown ();
+								AddChild("Award" + AwardIndex, new ViewLabel("New building: " + Award.Split(':')[1] ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2), 0));
+								this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+								(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 							}
 							else
 							{
-								AddChild("Award" + c, new ViewLabel(a ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-i,-2), 0));
-								this["Award" + c ].Elements["Text"].tag = "nouitween";
-								(this ["Award" + c] as ViewLabel).SetBrown ();
+								AddChild("Award" + AwardIndex, new ViewLabel(Award ,ViewLabelSize.Small,ViewControlAnchor.TopLeft,new Vector3(60,-AwardY,-2), 0));
+								this["Award" + AwardIndex ].Elements["Text"].tag = "nouitween";
+								(this ["Award" + AwardIndex] as ViewLabel).SetBrown ();
 							}
 						}
 						catch(Exception)
 						{
-							Debug.Log(a);
+							Debug.Log(Award);
 						}
 					}
 					// Rows start 40 below the title and step 35 each, so the third reward sits at
 					// -110.
 					Height += 35;
-					i += 35;
-					c++;
+					AwardY += 35;
+					AwardIndex++;
 				}
 			}
 			

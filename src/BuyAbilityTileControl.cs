@@ -137,11 +137,11 @@ namespace QualeVel
 					// Cost is written as "resource:amount", for example "Gold:500". A value
 					// without ':' throws IndexOutOfRangeException, and a non-numeric amount throws
 					// FormatException.
-					string[] possibleres = Ability.Cost.Split(':');
-					AddChild("CostIcon", new SmallViewResource(possibleres[0], ViewControlAnchor.TopLeft, new Vector3(506, -10, -3), Convert.ToInt32(possibleres[1])));
+					string[] CostParts = Ability.Cost.Split(':');
+					AddChild("CostIcon", new SmallViewResource(CostParts[0], ViewControlAnchor.TopLeft, new Vector3(506, -10, -3), Convert.ToInt32(CostParts[1])));
 					// The tile's own price is the one OnEnabled tints.
-					ResourceTexts[possibleres[0]] = (this["CostIcon"] as SmallViewResource).Text.GetComponent<exSpriteFont>();
-					ResourceCosts[possibleres[0]] = Convert.ToInt32(possibleres[1]);
+					ResourceTexts[CostParts[0]] = (this["CostIcon"] as SmallViewResource).Text.GetComponent<exSpriteFont>();
+					ResourceCosts[CostParts[0]] = Convert.ToInt32(CostParts[1]);
 				}
 			}
 			else
@@ -208,8 +208,8 @@ namespace QualeVel
 					this["BuyButton:" + child.ID].AddChild("Label", new ViewLabel("BUY", ViewLabelSize.Medium, ViewControlAnchor.TopLeft, new Vector3(506 - 469, -12 - 10, -1)));
 					if (!string.IsNullOrEmpty(child.Cost))
 					{
-						string[] possibleres = child.Cost.Split(':');
-						AddChild("CostIcon" + child.ID, new SmallViewResource(possibleres[0], ViewControlAnchor.TopLeft, new Vector3(530 + 6, offset - 10, -3), Convert.ToInt32(possibleres[1])));
+						string[] CostParts = child.Cost.Split(':');
+						AddChild("CostIcon" + child.ID, new SmallViewResource(CostParts[0], ViewControlAnchor.TopLeft, new Vector3(530 + 6, offset - 10, -3), Convert.ToInt32(CostParts[1])));
 					}
 				}
 				else

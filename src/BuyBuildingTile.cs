@@ -30,30 +30,30 @@ namespace QualeVel
 			TilePlate.GetComponent<exCollisionHelper> ().AddBoxCollider ();
 			TilePlate.GetComponent<exCollisionHelper> ().UpdateCollider ();
 
-			GameObject ClassImage = SpriteManager.Instance.CreateSprite (ActorFactory.Factory.Blueprints[Building].Tags["Image_Default"]);
-            ClassImage.name = Command;
-			ClassImage.transform.parent = TilePlate.transform;
-			ClassImage.transform.localPosition = new Vector3 (0, 10, -2);
+			GameObject BuildingImage = SpriteManager.Instance.CreateSprite (ActorFactory.Factory.Blueprints[Building].Tags["Image_Default"]);
+            BuildingImage.name = Command;
+			BuildingImage.transform.parent = TilePlate.transform;
+			BuildingImage.transform.localPosition = new Vector3 (0, 10, -2);
 			// Renderers start disabled; the tile appears only once something later enables them.
-			ClassImage.renderer.enabled = false;
-			ClassImage.GetComponent<exSprite> ().anchor = exPlane.Anchor.MidCenter;
+			BuildingImage.renderer.enabled = false;
+			BuildingImage.GetComponent<exSprite> ().anchor = exPlane.Anchor.MidCenter;
 
-            AddElement("ItemImage", ClassImage, false);
+            AddElement("ItemImage", BuildingImage, false);
 
 			GameObject ItemBackground = SpriteManager.Instance.CreateSprite ("TownUIAtlas1,deco_bg");
             ItemBackground.name = Command;
-			ItemBackground.transform.parent = ClassImage.transform;
+			ItemBackground.transform.parent = BuildingImage.transform;
 			ItemBackground.transform.localPosition = new Vector3 (0, -64, 1);
             AddElement("ItemBackground", ItemBackground, false);
 
-			GameObject ClassName = AssetManager.MediumFontInstance;
-            ClassName.name = Command;
-			ClassName.GetComponent<exSpriteFont>().text = Building;
-			ClassName.transform.parent = TilePlate.transform;
-			ClassName.transform.localPosition = new Vector3 (0, 120, -5);
-			ClassName.renderer.enabled = false;
+			GameObject BuildingName = AssetManager.MediumFontInstance;
+            BuildingName.name = Command;
+			BuildingName.GetComponent<exSpriteFont>().text = Building;
+			BuildingName.transform.parent = TilePlate.transform;
+			BuildingName.transform.localPosition = new Vector3 (0, 120, -5);
+			BuildingName.renderer.enabled = false;
 
-            AddElement("ItemTitle", ClassName, false);
+            AddElement("ItemTitle", BuildingName, false);
 
 			//Price text 
 			float yInitialOffset = -105;

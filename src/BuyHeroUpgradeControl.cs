@@ -154,7 +154,7 @@ namespace QualeVel
 						ViewLabelSize.Medium, ViewControlAnchor.TopLeft,
 						new Vector3(506 - 449, -12 - 16, -11)));
 
-				AddChild("CostIcon", new SmallViewResource("Gold", ViewControlAnchor.TopLeft, new Vector3(506, -10, -3), Convert.ToInt32(Costs[Rules.GetUpgradeLevel(ID)])));
+				AddChild("CostIcon", new SmallViewResource("Gold", ViewControlAnchor.TopLeft, new Vector3(506, -10, -3), Costs[Rules.GetUpgradeLevel(ID)]));
 			}
 			else
 			{
@@ -166,7 +166,7 @@ namespace QualeVel
 						ViewLabelSize.Medium, ViewControlAnchor.TopLeft,
 						new Vector3(506 - 449, -12 - 16, -11)));
 
-				AddChild("CostIcon", new SmallViewResource("Gold", ViewControlAnchor.TopLeft, new Vector3(506, -10, -3), Convert.ToInt32(Costs[Rules.GetUpgradeLevel(ID)])));
+				AddChild("CostIcon", new SmallViewResource("Gold", ViewControlAnchor.TopLeft, new Vector3(506, -10, -3), Costs[Rules.GetUpgradeLevel(ID)]));
 
 			}
 

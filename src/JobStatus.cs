@@ -24,10 +24,10 @@ namespace QualeVel
         {
             // Expects "type:guid:endticks:building", the Seralize form without its leading '|'. A
             // type or building ID that holds ':' shifts the fields.
-            string[] timedStats = s.Split(':');
-            ID = timedStats[0] + ":" + timedStats[1];
-            EndTime = Convert.ToInt64(timedStats[2]);
-            BuildingID = timedStats[3];
+            string[] Fields = s.Split(':');
+            ID = Fields[0] + ":" + Fields[1];
+            EndTime = Convert.ToInt64(Fields[2]);
+            BuildingID = Fields[3];
         }
         
         #endregion
@@ -63,18 +63,15 @@ namespace QualeVel
 
                 if (s[s.Length - 1] == 'h')
                 {
-                    TimeSpan d = new TimeSpan(Convert.ToInt32(s.Substring(0, s.Length - 1)), 0, 0);
-                    return d.Ticks;
+                    return new TimeSpan(Convert.ToInt32(s.Substring(0, s.Length - 1)), 0, 0).Ticks;
                 }
                 else if (s[s.Length - 1] == 'm')
                 {
-                    TimeSpan d = new TimeSpan(0, Convert.ToInt32(s.Substring(0, s.Length - 1)), 0);
-                    return d.Ticks;
+                    return new TimeSpan(0, Convert.ToInt32(s.Substring(0, s.Length - 1)), 0).Ticks;
                 }
                 else if (s[s.Length - 1] == 's')
                 {
-                    TimeSpan d = new TimeSpan(0, 0, Convert.ToInt32(s.Substring(0, s.Length - 1)));
-                    return d.Ticks;
+                    return new TimeSpan(0, 0, Convert.ToInt32(s.Substring(0, s.Length - 1))).Ticks;
                 }
                 else
                     return 0;

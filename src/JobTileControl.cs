@@ -10,7 +10,7 @@ namespace QualeVel
 	class JobTileControl : ViewControl
 	{
 		Dictionary<string, string> JobProperties;
-		string QuestID;
+		string JobText;
         private Dictionary<string, exSpriteFont> ResourceTexts = new Dictionary<string, exSpriteFont>();
         private Dictionary<string, int> ResourceCosts = new Dictionary<string, int>();
         string Command;
@@ -24,7 +24,7 @@ namespace QualeVel
             Command = "Command-JobTile:" + JobProperties["ID"];
 			Anchor = _Anchor;
 			Offset = _Offset;
-			QuestID = JobProperties["Text"];
+			JobText = JobProperties["Text"];
 			Height = 0.0f;
 			Width = 0.0f;
 		}

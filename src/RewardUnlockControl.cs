@@ -49,7 +49,7 @@ namespace QualeVel
 			}
 			// The lock icon sits only above the right card, marking the reward that gets unlocked.
 			AddChild("Lock", new ViewImage("TownUIAtlas1,unlocked", exPlane.Anchor.MidCenter, ViewControlAnchor.MidCenter, new Vector3(130, 200, 10)));
-			AddChild("Button", new ViewGenericButton(ButtonText, _WidthOverride, (int)100, ViewControlAnchor.MidCenter, new Vector3(0, -240, 0), Command, String.Empty, true));
+			AddChild("Button", new ViewGenericButton(ButtonText, _WidthOverride, 100, ViewControlAnchor.MidCenter, new Vector3(0, -240, 0), Command, String.Empty, true));
 		}
 		/// <summary>
 		/// Highlight is passed to the confirm button first so it gets the same state and sounds as
