@@ -306,19 +306,19 @@ namespace QualeVel
                     }
                 }
 
-                int Loaded = 0;
+                int UnlockedClasses = 0;
                 foreach (var Key in ClassManager.Class.Keys)
                 {
                     if (ClassManager.IsClassUnlocked(Key))
                     {
-                        Loaded++;
+                        UnlockedClasses++;
                     }
                 }
 
                 // The star arc is centred on the start angle. With 3 unlocked classes the angle
                 // starts at -90 + 15*2 = -60, and the stars sit at -60, -90 and -120 because each
                 // step subtracts 30.
-                Angle += (15 * (Loaded - 1));
+                Angle += (15 * (UnlockedClasses - 1));
 
                 foreach (var Key in ClassManager.Class.Keys)
                 {
@@ -380,11 +380,11 @@ namespace QualeVel
                             (this["Star" + Key] as ViewImage).Image = "MapAtlas1,star_empty";
                         }
 
-                        double DegToRad = (Math.PI / 180.0) * Angle;
+                        double RadAngle = (Math.PI / 180.0) * Angle;
                         float StarDistance = 45 * Scale;
 
-                        float x = (float)Math.Cos(DegToRad);
-                        float y = (float)Math.Sin(DegToRad);
+                        float x = (float)Math.Cos(RadAngle);
+                        float y = (float)Math.Sin(RadAngle);
                         // The x value is negated, so angles go clockwise on screen. For example,
                         // -60 degrees with Scale 1 gives x = -22.5 and y = -39.
                         this["Star" + Key].Offset = new Vector3(-x * StarDistance, y * StarDistance, -2);
@@ -439,19 +439,19 @@ namespace QualeVel
                         }
                     }
 
-                    int Loaded = 0;
+                    int UnlockedClasses = 0;
                     foreach (var Key in ClassManager.Class.Keys)
                     {
                         if (ClassManager.IsClassUnlocked(Key))
                         {
-                            Loaded++;
+                            UnlockedClasses++;
                         }
                     }
 
                     // Same centring as the Woods1 branch: 15 degrees for each unlocked class
                     // beyond the first, so the 30-degree steps spread evenly around the start
                     // angle.
-                    Angle += (15 * (Loaded - 1));
+                    Angle += (15 * (UnlockedClasses - 1));
 
                     foreach (var Key in ClassManager.Class.Keys)
                     {
@@ -502,11 +502,11 @@ namespace QualeVel
                                 (this["Star" + Key] as ViewImage).Image = "MapAtlas1,star_empty";
                             }
 
-                            double DegToRad = (Math.PI / 180.0) * Angle;
+                            double RadAngle = (Math.PI / 180.0) * Angle;
                             float StarDistance = 45 * Scale;
 
-                            float x = (float)Math.Cos(DegToRad);
-                            float y = (float)Math.Sin(DegToRad);
+                            float x = (float)Math.Cos(RadAngle);
+                            float y = (float)Math.Sin(RadAngle);
                             this["Star" + Key].Offset = new Vector3(-x * StarDistance, y * StarDistance, -2);
 
                             Angle -= 30;

@@ -202,9 +202,9 @@ namespace QualeVel
                 // A card at angle 0 sits at depth -2*Radius and a card at 180 degrees sits at
                 // depth 0. The scale of max(0, cos) shrinks every card on the far half of the
                 // wheel to nothing.
-                float PositionX = (-Mathf.Cos(RadAngle) * Radius);
+                float PositionZ = (-Mathf.Cos(RadAngle) * Radius);
                 float PositionY = (Mathf.Sin(RadAngle) * Radius);
-                Cards[i].Offset = new Vector3(0, PositionY + yOffset, PositionX - Radius);
+                Cards[i].Offset = new Vector3(0, PositionY + yOffset, PositionZ - Radius);
 
 
                 Cards[i].Elements["ButtonFace"].transform.localScale = new Vector3(Mathf.Max(0, Mathf.Cos(RadAngle)), Mathf.Max(0, Mathf.Cos(RadAngle)), 1);

@@ -278,7 +278,7 @@ public class View
 		if( bResized == false && Controls.ContainsKey("F_Background") )
 			return;
 		
-		var Depth = 498;
+		var FrameDepth = 498;
 		
 		// Screen size in world units for an orthographic camera, e.g. size 384 gives height 768,
 		// and at 1024x768 the width is 1024.
@@ -288,9 +288,9 @@ public class View
 		// Corners take 184 units at each end and edge tiles are stretched to fill the rest evenly,
 		// e.g. width 1024 gives floor(656/82)=8 tiles of 82 each. If the space is under one tile
 		// wide the count is zero and no tiles are added.
-		var NumTopTiles = (int)Math.Floor( (float)((worldScreenWidth-184-184) / 82) );
+		var NumTopTiles = (int)Math.Floor( (worldScreenWidth-184-184) / 82 );
 		float TopTileWidth = (worldScreenWidth-184-184) / NumTopTiles;
-		var NumLeftTiles = (int)Math.Floor( (float)((screenHeight-184-184) / 100) );
+		var NumLeftTiles = (int)Math.Floor( (screenHeight-184-184) / 100 );
 		float LeftTileWidth = (screenHeight-184-184) / NumLeftTiles;
 		
 		var L = new List<string>();
@@ -309,24 +309,24 @@ public class View
 		
 		AddControl( "F_Background", new ViewBackground("BaseAtlas1,shop_bg_overlay", 100, 500) );
 		// The overlay sits 10 units behind the frame pieces on the z axis.
-		this["F_Background"].Offset = new Vector3(0,0,Depth+10);
+		this["F_Background"].Offset = new Vector3(0,0,FrameDepth+10);
 		
 		// Corners
-		AddControl( "F_BackgroundULC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.TopLeft, new Vector3(0,0,Depth) ) );
-		AddControl( "F_BackgroundURC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.TopRight, new Vector3(0,0,Depth) ) );
+		AddControl( "F_BackgroundULC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.TopLeft, new Vector3(0,0,FrameDepth) ) );
+		AddControl( "F_BackgroundURC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.TopRight, new Vector3(0,0,FrameDepth) ) );
 		(this["F_BackgroundURC"] as ViewImage).Elements["ButtonFace"].transform.Rotate( new Vector3(0,0,1), 270f );
 		
 		// Add top tiles
 		for( int i = 0; i < NumTopTiles; i++ )
 		{
-			AddControl( "F_BackgroundTop" + i, new ViewImage( "BaseAtlas1,shop_bg_side_long", ViewControlAnchor.TopLeft, new Vector3(184 + (i*TopTileWidth),0, Depth) ) );
+			AddControl( "F_BackgroundTop" + i, new ViewImage( "BaseAtlas1,shop_bg_side_long", ViewControlAnchor.TopLeft, new Vector3(184 + (i*TopTileWidth),0, FrameDepth) ) );
 			(this["F_BackgroundTop" + i] as ViewImage).Elements["ButtonFace"].transform.Rotate( new Vector3(0,0,1), 270f );
 			(this["F_BackgroundTop" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().customSize = true;
 			(this["F_BackgroundTop" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().height = TopTileWidth;
 			(this["F_BackgroundTop" + i] as ViewImage).Width = TopTileWidth;
 			(this["F_BackgroundTop" + i] as ViewImage).Height = 176;
 			
-			AddControl( "F_BackgroundBot" + i, new ViewImage( "BaseAtlas1,shop_bg_side_long", ViewControlAnchor.BotLeft, new Vector3(184 + (i*TopTileWidth),0, Depth) ) );
+			AddControl( "F_BackgroundBot" + i, new ViewImage( "BaseAtlas1,shop_bg_side_long", ViewControlAnchor.BotLeft, new Vector3(184 + (i*TopTileWidth),0, FrameDepth) ) );
 			(this["F_BackgroundBot" + i] as ViewImage).Elements["ButtonFace"].transform.Rotate( new Vector3(0,0,1), 90f );
 			(this["F_BackgroundBot" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().customSize = true;
 			(this["F_BackgroundBot" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().height = TopTileWidth;
@@ -337,12 +337,12 @@ public class View
 		// Add left tiles
 		for( int i = 0; i < NumLeftTiles; i++ )
 		{
-			AddControl( "F_BackgroundLeft" + i, new ViewImage( "BaseAtlas1,shop_bg_side_short", ViewControlAnchor.BotLeft, new Vector3(26,184+(i*LeftTileWidth), Depth) ) );
+			AddControl( "F_BackgroundLeft" + i, new ViewImage( "BaseAtlas1,shop_bg_side_short", ViewControlAnchor.BotLeft, new Vector3(26,184+(i*LeftTileWidth), FrameDepth) ) );
 			(this["F_BackgroundLeft" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().customSize = true;
 			(this["F_BackgroundLeft" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().height = LeftTileWidth;
 			(this["F_BackgroundLeft" + i] as ViewImage).Height = LeftTileWidth;
 			
-			AddControl( "F_BackgroundRight" + i, new ViewImage( "BaseAtlas1,shop_bg_side_short", ViewControlAnchor.BotRight, new Vector3(-26,184+(i*LeftTileWidth), Depth) ) );
+			AddControl( "F_BackgroundRight" + i, new ViewImage( "BaseAtlas1,shop_bg_side_short", ViewControlAnchor.BotRight, new Vector3(-26,184+(i*LeftTileWidth), FrameDepth) ) );
 			(this["F_BackgroundRight" + i] as ViewImage).Elements["ButtonFace"].transform.Rotate( new Vector3(0,0,1), 180f );
 			(this["F_BackgroundRight" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().customSize = true;
 			(this["F_BackgroundRight" + i] as ViewImage).Elements["ButtonFace"].GetComponent<exSprite>().height = LeftTileWidth;
@@ -350,9 +350,9 @@ public class View
 		}
 		
 		// Add bottom corners
-		AddControl( "F_BackgroundLLC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.BotLeft, new Vector3(0,0,Depth) ) );
+		AddControl( "F_BackgroundLLC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.BotLeft, new Vector3(0,0,FrameDepth) ) );
 		(this["F_BackgroundLLC"] as ViewImage).Elements["ButtonFace"].transform.Rotate( new Vector3(0,0,1), 90f );
-		AddControl( "F_BackgroundLRC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.BotRight, new Vector3(0,0,Depth) ) );
+		AddControl( "F_BackgroundLRC", new ViewImage( "BaseAtlas1,shop_bg_corner", ViewControlAnchor.BotRight, new Vector3(0,0,FrameDepth) ) );
 		(this["F_BackgroundLRC"] as ViewImage).Elements["ButtonFace"].transform.Rotate( new Vector3(0,0,1), 180f );
 		
 		// New pieces are only enabled when this view is showing; otherwise entering the view
