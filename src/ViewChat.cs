@@ -28,10 +28,10 @@ namespace QualeVel
 		/// Count of characters of ClippedText typed so far. AdvanceCommand does nothing while this
 		/// is 0 on a stage with text, so the first tick of typing must pass before it can be advanced.
 		/// </summary>
-		private int c = 0;
+		private int nTyped = 0;
 		private int nLine = 0;
 		
-		private float t = 0f;
+		private float typetime = 0f;
 		
 		private DialogBlueprint Dialog;
 		
@@ -72,9 +72,7 @@ namespace QualeVel
 				this["Dialog"].Elements["Text"].GetComponent<exSpriteFont>().text = Text;
 				this["Dialog"].Elements["Text"].GetComponent<exSpriteFont>().Commit();
 				
-				float w, h;
-				// This width is computed but never read. Only the height feeds the layout below.
-				w = this["Dialog"].Elements["Text"].GetComponent<exSpriteFont>().boundingRect.width + 190;
+				float h;
 				// The height covers the text plus the top and bottom border of the frame sprite,
 				// so the box grows as lines are typed.
 				h = this["Dialog"].Elements["Text"].GetComponent<exSpriteFont>().boundingRect.height + this["Dialog"].Elements["Image"].GetComponent<exSpriteBorder>().guiBorder.border.top + this["Dialog"].Elements["Image"].GetComponent<exSpriteBorder>().guiBorder.border.bottom;
@@ -153,7 +151,7 @@ namespace QualeVel
 		
 		public override void EnterView()
 		{
-			this.t = 0f;
+			this.typetime = 0f;
 			this.chirptime = chirpspace;
 			
 			base.EnterView();
@@ -239,7 +237,7 @@ namespace QualeVel
 		{ 
 			// Ignored until at least one character has typed, so a key held from the previous view
 			// cannot skip a stage unseen. A stage with no text has nothing to type.
-			if(c > 0 || ClippedText.Length == 0)
+			if(nTyped > 0 || ClippedText.Length == 0)
 			{
 				if(Stage < Dialog.Chat.Count - 1)
 				{
@@ -366,8 +364,8 @@ namespace QualeVel
 		public void AdvanceStage()
 		{
 			Stage ++;
-			t = 0;
-			c = 0;
+			typetime = 0;
+			nTyped = 0;
 			nLine = 0;
 			
 			if (!string.IsNullOrEmpty(Dialog.Chat[Stage].Emote))
@@ -442,7 +440,7 @@ namespace QualeVel
 			foreach(var completedquest in Dialog.Chat[Stage].CompleteQuest) QuestManager.CompletedQuestsMessages.Enqueue(completedquest);
 			
 			foreach(var jewels in Dialog.Chat[Stage].GiveJewel)
-				Rules.AddResource("Jewel", (int)jewels);
+				Rules.AddResource("Jewel", jewels);
 			
 			this.InternalLayout();
 		}
@@ -575,7 +573,7 @@ namespace QualeVel
 			}
 			
 			// ClippedText must be set first, which the ChatID setter does through AdvanceStage.
-			if(c < ClippedText.Length)
+			if(nTyped < ClippedText.Length)
 			{
 				chirptime += UnityEngine.Time.deltaTime;
 				
@@ -588,24 +586,24 @@ namespace QualeVel
 				SB.Length = 0;
 				// The time step is at least 0.005 s per frame, so typing moves forward even when
 				// deltaTime is 0.
-				t += UnityEngine.Mathf.Max(UnityEngine.Time.deltaTime, 0.005f);
+				typetime += UnityEngine.Mathf.Max(UnityEngine.Time.deltaTime, 0.005f);
 					
-				if(t >= 0.01f)
+				if(typetime >= 0.01f)
 				{
 					// This types one character per 10 ms that has built up. For example, 0.035 s
 					// types 3 characters and carries 0.005 s over.
-					int n = (int)UnityEngine.Mathf.Max(t / 0.01f, 1);
+					int n = (int)UnityEngine.Mathf.Max(typetime / 0.01f, 1);
 				
 					for(int i = 0; i < n; i++)
 					{
-						if(c >= ClippedText.Length)
+						if(nTyped >= ClippedText.Length)
 						{
 							break;
 						}
 						
-						SB.Append(ClippedText[c]);
+						SB.Append(ClippedText[nTyped]);
 						
-						c++;
+						nTyped++;
 					}
 					
 					if(SB.Length > 0)
@@ -613,7 +611,7 @@ namespace QualeVel
 						Text += SB.ToString();
 					}
 					
-					t = System.Math.Max(0, t - 0.01f * n);
+					typetime = System.Math.Max(0, typetime - 0.01f * n);
 				}
 			}
 		}

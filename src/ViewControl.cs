@@ -343,18 +343,18 @@ namespace QualeVel
                 LeanTween.SetAlpha(GO, 0f);
             }
 
-            if ((bool)GO.GetComponent(typeof(exSpriteFont)))
+            if (GO.GetComponent(typeof(exSpriteFont)))
             {
                 GO.GetComponent<exSpriteFont>().useShadow = false;
             }
 
-            if ((bool)GO.GetComponent(typeof(exSpriteFont)))
+            if (GO.GetComponent(typeof(exSpriteFont)))
             {
                 GO.GetComponent<exSpriteFont>().useOutline = false;
             }
 
             
-            if ((bool)GO.GetComponent(typeof(exSpriteFont)))
+            if (GO.GetComponent(typeof(exSpriteFont)))
             {
                 GO.renderer.enabled = false;
             }
@@ -379,23 +379,23 @@ namespace QualeVel
             if (GO.tag != "nouitweenserious")
             {
                 //if nouitween we kind of don't care really.
-                if ((bool)GO.GetComponent(typeof(exSpriteFont)))
+                if (GO.GetComponent(typeof(exSpriteFont)))
                 {
                     GO.GetComponent<exSpriteFont>().useShadow = true;
                 }
 
-                if ((bool)GO.GetComponent(typeof(exSpriteFont)))
+                if (GO.GetComponent(typeof(exSpriteFont)))
                 {
                     GO.GetComponent<exSpriteFont>().useOutline = true;
                 }
             }
 
-            if ((bool)GO.GetComponent(typeof(exSpriteFont)))
+            if (GO.GetComponent(typeof(exSpriteFont)))
             {
                 GO.renderer.enabled = true;
             }
 
-            if ((bool)GO.GetComponent(typeof(exSpriteBorder)))
+            if (GO.GetComponent(typeof(exSpriteBorder)))
             {
                 GO.renderer.enabled = true;
             }

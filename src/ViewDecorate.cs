@@ -252,8 +252,7 @@ namespace QualeVel
 			((ViewLabel)this["TitleBox"]["TitleBoxText"]).SetBrown();
 
 			int offset = 100;
-			int xoffset = 24;
-			xoffset = -14;
+			int xoffset = -14;
 			int height = 120;
 
 			if (Rules.IsSmallFormFactor())
@@ -813,12 +812,12 @@ namespace QualeVel
 				x++;
 			}
 
-			GameObject m = GameObject.Find("Main Camera");
+			GameObject MainCamera = GameObject.Find("Main Camera");
 			Building.Menu.transform.position = Building.pPhysics.Skeleton.Bones[0].BoneObject.transform.position + new Vector3(0, 0, -200);
 			Building.Menu.spacing = 22f;
 
 			//Adjust for screen space, i.e,. items on right side need to be moved left.
-			Vector3 point = m.GetComponent<Camera>().WorldToScreenPoint(Building.pPhysics.Skeleton.Bones[0].BoneObject.transform.position);
+			Vector3 point = MainCamera.GetComponent<Camera>().WorldToScreenPoint(Building.pPhysics.Skeleton.Bones[0].BoneObject.transform.position);
 			// Menus within 130 pixels of a screen edge, or above y 650 or below y 100, are pushed
 			// inward so the ring stays visible.
 			if (point.x < 130)
@@ -901,8 +900,7 @@ namespace QualeVel
 			// return false.
 			if (Command.StartsWith("PickTab"))
 			{
-				String r = Command.Split(':')[1];
-				Tab = r;
+				Tab = Command.Split(':')[1];
 				Populate();
 			}
 

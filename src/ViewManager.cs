@@ -331,7 +331,7 @@ namespace QualeVel
 				OnLeaveView();
 
 			OnLeaveView = AfterView;
-			Action OnLeaveViewAfterSwitched2 = OnLeaveViewAfterSwitched;
+			Action PreviousAfterSwitched = OnLeaveViewAfterSwitched;
 			OnLeaveViewAfterSwitched = AfterViewSwitched;
 						
 			// Town, Blank and Adventure are not logged as view events.
@@ -351,10 +351,10 @@ namespace QualeVel
 				TownController.Instance.OnViewChanged(sView);
 			}
 
-			if (OnLeaveViewAfterSwitched2 != null)
+			if (PreviousAfterSwitched != null)
 			{
 				Debug.Log("Leaving view with leaveviewafterswitchedset " + sView);
-				OnLeaveViewAfterSwitched2();
+				PreviousAfterSwitched();
 			}
 		}
 		
@@ -446,14 +446,12 @@ namespace QualeVel
 				return true;
 			}
 
-			bool _Ret = CurrentView.OnDragMove(FingerPos, Delta);
-			return _Ret;
+			return CurrentView.OnDragMove(FingerPos, Delta);
 		}
 
 		public bool OnFingerUp(int fingerIndex, Vector2 fingerPos, float timeHeldDown)
 		{
-			bool _Ret = CurrentView.OnFingerUp(fingerIndex, fingerPos, timeHeldDown);
-			return _Ret;
+			return CurrentView.OnFingerUp(fingerIndex, fingerPos, timeHeldDown);
 		}
 
 		public bool OnFingerDown(int FingerIndex, Vector2 FingerPos)
@@ -467,7 +465,7 @@ namespace QualeVel
 
 			if (!_Ret)
 			{
-				Vector3 pos = GameObject.Find("_UICamera").GetComponent<Camera>().ScreenToWorldPoint((Vector3)FingerPos);
+				Vector3 pos = GameObject.Find("_UICamera").GetComponent<Camera>().ScreenToWorldPoint(FingerPos);
 				// Casts from far in front (z = -10000) straight along +z so every collider under
 				// the finger is returned, not just the first.
 				RaycastHit[] hits = Physics.RaycastAll(new Vector3(pos.x, pos.y, -10000), new Vector3(0, 0, 1));
@@ -543,7 +541,7 @@ namespace QualeVel
 
 		public bool OnSwipe(Vector2 FingerPos, FingerGestures.SwipeDirection direction, float velocity)
 		{
-			Vector3 pos = GameObject.Find("_UICamera").GetComponent<Camera>().ScreenToWorldPoint((Vector3)FingerPos);
+			Vector3 pos = GameObject.Find("_UICamera").GetComponent<Camera>().ScreenToWorldPoint(FingerPos);
 			RaycastHit[] hits = Physics.RaycastAll(new Vector3(pos.x, pos.y, -10000), new Vector3(0, 0, 1));
 			bool hitAnything = false;
 			RaycastHit closestHit = new RaycastHit();
@@ -603,7 +601,7 @@ namespace QualeVel
 			if (!CurrentView.OnBeforeTap(FingerPos))
 				return true;
 
-			Vector3 pos = GameObject.Find("_UICamera").GetComponent<Camera>().ScreenToWorldPoint((Vector3)FingerPos);
+			Vector3 pos = GameObject.Find("_UICamera").GetComponent<Camera>().ScreenToWorldPoint(FingerPos);
 			RaycastHit[] hits = Physics.RaycastAll(new Vector3(pos.x, pos.y, -10000), new Vector3(0, 0, 1));
 			bool hitAnything = false;
 			RaycastHit closestHit = new RaycastHit();

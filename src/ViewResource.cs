@@ -15,8 +15,7 @@ namespace QualeVel
 		public ViewResource(string _Resource,ViewControlAnchor _Anchor,Vector3 _Offset,int _Amount = -999,float Scale = 1)
 		{
 			Anchor = _Anchor;
-			string ResourceSprite = string.Empty;
-			ResourceSprite = GetResourceSprite(_Resource);
+			string ResourceSprite = GetResourceSprite(_Resource);
 
 			AddElement ("ResourceIcon", SpriteManager.Instance.CreateSprite (ResourceSprite, exPlane.Anchor.MidCenter,false), false);
 			Elements ["ResourceIcon"].GetComponent<exSprite> ().ppfScale = new Vector3 (Scale, Scale, 1);

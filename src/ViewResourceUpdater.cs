@@ -17,7 +17,7 @@ namespace QualeVel
         public int LastValue = -999;
         public int TickRate = 1;
 
-        float UpdateRate = 0;
+        float UpdateDelay = 0;
 
         public bool GenericControl = false;
 
@@ -53,15 +53,15 @@ namespace QualeVel
                 return;
             }
 
-            UpdateRate -= Time.deltaTime;
+            UpdateDelay -= Time.deltaTime;
            
             // The counter steps at most once every 0.05 seconds.
-            if (UpdateRate > 0)
+            if (UpdateDelay > 0)
             {
                 return;
             }
 
-            UpdateRate = 0.05f;
+            UpdateDelay = 0.05f;
 
             if (ResourceString == "Workers")
             {

@@ -301,10 +301,6 @@ namespace QualeVel
         public override void AfterEnterView()
         {
 
-            string QuitCompand = null;
-            
-            QuitCompand = "Settings,Quit";
-           
 
             if (Rules.IsSmallFormFactor())
             {
@@ -352,7 +348,7 @@ namespace QualeVel
                 narr[3, 5] = "Settings,C1";
                 // Quit sits in column 0 between the music row and Flee, matching the large layout
                 // where Quit (cy-540) is drawn above Flee (cy-660).
-                narr[4, 0] = QuitCompand;
+                narr[4, 0] = "Settings,Quit";
                 narr[4, 3] = "Settings,C3";
                 narr[4, 4] = "Settings,C5";
 

@@ -20,19 +20,19 @@ namespace QualeVel
 			AddControl("Background", new ViewBackground("TownUIAtlas1,BackDark", 0, 1));
 			// Control keys differ from button captions ("Flee" adds resources); look up controls
 			// by key, not by caption.
-			AddControl("Flee", new ViewGenericButton("Add Resources", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(0, 0, 0), "Command-Add Resources", String.Empty, true));
-			AddControl("Back", new ViewGenericButton("Return to Game", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(0, -140, 0), "Command-Back", String.Empty, true));
-			AddControl("Regenerate Level", new ViewGenericButton("Zero Resources", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(0, 140, 0), "Command-Zero Resources", String.Empty, true));
-			AddControl("Console", new ViewGenericButton("Debug", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(0, 280, 0), "Command-Debug", String.Empty, true));
+			AddControl("Flee", new ViewGenericButton("Add Resources", 300, 100, ViewControlAnchor.MidCenter, new Vector3(0, 0, 0), "Command-Add Resources", String.Empty, true));
+			AddControl("Back", new ViewGenericButton("Return to Game", 300, 100, ViewControlAnchor.MidCenter, new Vector3(0, -140, 0), "Command-Back", String.Empty, true));
+			AddControl("Regenerate Level", new ViewGenericButton("Zero Resources", 300, 100, ViewControlAnchor.MidCenter, new Vector3(0, 140, 0), "Command-Zero Resources", String.Empty, true));
+			AddControl("Console", new ViewGenericButton("Debug", 300, 100, ViewControlAnchor.MidCenter, new Vector3(0, 280, 0), "Command-Debug", String.Empty, true));
 
-			AddControl("Class Unlock", new ViewGenericButton("Class Unlock", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(-350, 0, 0), "Command-Class Unlock", String.Empty, true));
-			AddControl("Dungeon Unlock", new ViewGenericButton("Dungeon Unlock", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(-350, 280, 0), "Command-Dungeon Unlock", String.Empty, true));
-			AddControl("Add Items", new ViewGenericButton("Add Items", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(-350, 140, 0), "Command-Add Items", String.Empty, true));
-			AddControl("Advance Node", new ViewGenericButton("Advance Node", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(-350, -140, 0), "Command-Advance Node", String.Empty, true));
-			AddControl("Build All", new ViewGenericButton("Build All", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(350, -140, 0), "Command-BuildAll", String.Empty, true));
-			AddControl("Item Reset", new ViewGenericButton("Item Reset", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(350, 280, 0), "Command-ItemReset", String.Empty, true));
-			AddControl("Skill Reset", new ViewGenericButton("Skill Reset", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(350, 0, 0), "Command-UnlockReset", String.Empty, true));
-			AddControl("Win All Normal", new ViewGenericButton("Win All Normal", 300, (int)100, ViewControlAnchor.MidCenter, new Vector3(350, 140, 0), "Command-WinAllNormal", String.Empty, true));
+			AddControl("Class Unlock", new ViewGenericButton("Class Unlock", 300, 100, ViewControlAnchor.MidCenter, new Vector3(-350, 0, 0), "Command-Class Unlock", String.Empty, true));
+			AddControl("Dungeon Unlock", new ViewGenericButton("Dungeon Unlock", 300, 100, ViewControlAnchor.MidCenter, new Vector3(-350, 280, 0), "Command-Dungeon Unlock", String.Empty, true));
+			AddControl("Add Items", new ViewGenericButton("Add Items", 300, 100, ViewControlAnchor.MidCenter, new Vector3(-350, 140, 0), "Command-Add Items", String.Empty, true));
+			AddControl("Advance Node", new ViewGenericButton("Advance Node", 300, 100, ViewControlAnchor.MidCenter, new Vector3(-350, -140, 0), "Command-Advance Node", String.Empty, true));
+			AddControl("Build All", new ViewGenericButton("Build All", 300, 100, ViewControlAnchor.MidCenter, new Vector3(350, -140, 0), "Command-BuildAll", String.Empty, true));
+			AddControl("Item Reset", new ViewGenericButton("Item Reset", 300, 100, ViewControlAnchor.MidCenter, new Vector3(350, 280, 0), "Command-ItemReset", String.Empty, true));
+			AddControl("Skill Reset", new ViewGenericButton("Skill Reset", 300, 100, ViewControlAnchor.MidCenter, new Vector3(350, 0, 0), "Command-UnlockReset", String.Empty, true));
+			AddControl("Win All Normal", new ViewGenericButton("Win All Normal", 300, 100, ViewControlAnchor.MidCenter, new Vector3(350, 140, 0), "Command-WinAllNormal", String.Empty, true));
 		}
 		public override bool OnCommand (string Command)
 		{
@@ -72,10 +72,10 @@ namespace QualeVel
 			if (Command == "UnlockReset")
 			{
 				// Only abilities tied to a dungeon are unset; those with no dungeon stay.
-				foreach (var have in ClassManager.AbilityByID.Values)
+				foreach (var ability in ClassManager.AbilityByID.Values)
 				{
-					if (!String.IsNullOrEmpty(have.Dungeon))
-						ClassManager.UnsetAbility(have.ID);
+					if (!String.IsNullOrEmpty(ability.Dungeon))
+						ClassManager.UnsetAbility(ability.ID);
 				}
 			}
 			if (Command == "WinAllNormal")
@@ -195,12 +195,12 @@ namespace QualeVel
 				foreach (var cl in ClassManager.Class.Keys)
 				{
 					Rules.SetPrefInt("U_Class_"+ClassManager.Class[cl].ID, 1);
-					foreach (var pow in ClassManager.Class[cl].Abilities.Keys)
+					foreach (var abilityId in ClassManager.Class[cl].Abilities.Keys)
 					{
 						// Parent is looked up in AbilityByID but the pref is set from the class's
 						// own entry; only abilities with no parent are unlocked.
-						if (String.IsNullOrEmpty(ClassManager.AbilityByID[pow].Parent))
-							Rules.SetPrefInt(ClassManager.Class[cl].Abilities[pow].ID, 1);
+						if (String.IsNullOrEmpty(ClassManager.AbilityByID[abilityId].Parent))
+							Rules.SetPrefInt(ClassManager.Class[cl].Abilities[abilityId].ID, 1);
 					}
 				}
 				ViewManager.Manager.ShowDialog("All Classes and Powers unlocked!", "Debug Command");

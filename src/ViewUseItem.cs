@@ -221,13 +221,13 @@ namespace QualeVel
 				if (Item == "GoatsMilk")
 				{
 					AdventureController.Controller.Player.GetPart<QualeVel.Parts.Combat>().Health = AdventureController.Controller.Player.GetPart<QualeVel.Parts.Combat>()._MaxHealth;
-					AdventureController.Controller.Stamina = 5;
+					AdventureController.Controller.Stamina = AdventureController.Controller.MaxStamina;
 					AdventureController.Controller.Player.PlaySound("glug");
 					Manager.SetView("Dungeon");
 				}
 				if (Item == "StaminaPotion")
 				{
-					AdventureController.Controller.Stamina = 5;
+					AdventureController.Controller.Stamina = AdventureController.Controller.MaxStamina;
 					AdventureController.Controller.Player.PlaySound("glug");
 					Manager.SetView("Dungeon");
 				}
@@ -396,7 +396,7 @@ namespace QualeVel
 						// cancelled slot item just stays in the slot.
 						if (!InventoryItem)
 						{
-							QualeVel.Particles.ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints[Item].GetTag("Image", string.Empty), new Vector3(Player.CurrentCell.Center.x, Player.CurrentCell.Center.y + 32, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32, 5), 0.85f + ((float)Rules.Random(1, 5) / 10f), "CollectLog", 1f, "Consumable:FireballScroll");
+							QualeVel.Particles.ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints[Item].GetTag("Image", string.Empty), new Vector3(Player.CurrentCell.Center.x, Player.CurrentCell.Center.y + 32, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32, 5), 0.85f + (Rules.Random(1, 5) / 10f), "CollectLog", 1f, "Consumable:FireballScroll");
 						}
 					};
 					AdventureController.Controller.Views.SetView("TargetedAbility");
@@ -404,7 +404,6 @@ namespace QualeVel
 				}
 				if (Item == "PotteryScroll")
 				{
-					int CellsTransmuted = 0;
 					// Pottery turns every non-player, non-boss-door combatant within 7 cells into
 					// jars, then adds up to 3 more jars on empty cells within 4.
 					foreach (QualeVel.Cell C in Player.CurrentCell.GetAdjacentCells(7, false))
@@ -413,7 +412,6 @@ namespace QualeVel
 						{
 							C.CombatObject.Destroy();
 							C.AddActor(QualeVel.EncounterManager.Encounters["ScrollTransmuteJars"].Generate()[0]);
-							CellsTransmuted++;
 						}
 					}
 					int AddedJars = 0;
@@ -592,7 +590,7 @@ namespace QualeVel
 					{
 						if (!bInventoryItem)
 						{
-							QualeVel.Particles.ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints[Item].GetTag("Image", string.Empty), new Vector3(Player.CurrentCell.Center.x, Player.CurrentCell.Center.y + 32, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32, 5), 0.85f + ((float)Rules.Random(1, 5) / 10f), "CollectLog", 1f, "Consumable:TeleportScroll");
+							QualeVel.Particles.ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints[Item].GetTag("Image", string.Empty), new Vector3(Player.CurrentCell.Center.x, Player.CurrentCell.Center.y + 32, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32, 5), 0.85f + (Rules.Random(1, 5) / 10f), "CollectLog", 1f, "Consumable:TeleportScroll");
 						}
 					};
 					AdventureController.Controller.Views.SetView("TargetedAbility");
