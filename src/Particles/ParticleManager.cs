@@ -245,29 +245,22 @@ namespace QualeVel.Particles {
 		
 		// Thrown with gravity set to zero, for spinning pill/gem effects.
 		public static void AddProjectile(string Sprite, Color color, Vector3 Position, float Angle, float Velocity, 
-		                                 Vector3 BaseVelocity, Vector3 Gravity, float Time, float Rotation = 0f, float bAntiGravity = 0f, float ZRotation = 0f, float Scale = 1f) {
+		                                 Vector3 BaseVelocity, Vector3 Gravity, float Time, float Rotation = 0f, float AntiGravity = 0f, float ZRotation = 0f, float Scale = 1f) {
 
 			double angX = (System.Math.PI * Angle) / 180;
 			float x = (float)System.Math.Cos(angX);
 			float y = (float)System.Math.Sin(angX);
 			
-			float x2 = 0;
-			float y2 = 0;
-			
 
-			// With bAntiGravity set, Gravity is ignored and replaced by a pull of that size
+			// With AntiGravity set, Gravity is ignored and replaced by a pull of that size
 			// opposite to the start velocity. Rotation Z and Scale are dropped in this branch,
 			// forced to 0 and 1.
-			if (bAntiGravity != 0) {
-				double angX2 = (System.Math.PI * (180 - Angle)) / 180;
-				x2 = (float)System.Math.Cos(angX2);
-				y2 = (float)System.Math.Sin(angX2);
-				
+			if (AntiGravity != 0) {
 				Vector3 Vel = BaseVelocity + new Vector3(x * Velocity, y * Velocity, 0);
 				
-				// Example: start velocity (10,0) and bAntiGravity 5 give g = (-5,0), which slows
+				// Example: start velocity (10,0) and AntiGravity 5 give g = (-5,0), which slows
 				// the particle and then reverses it.
-				Vector3 g = new Vector3(-Vel.x, -Vel.y, 0).normalized * bAntiGravity;
+				Vector3 g = new Vector3(-Vel.x, -Vel.y, 0).normalized * AntiGravity;
 
                 AddProjectile(Sprite, color, Position, Vel, g, Time, Rotation, 0, 1f);
 
@@ -369,8 +362,8 @@ namespace QualeVel.Particles {
 			// Everything set above for vData2, vData3 and Lifespan is overwritten below. The
 			// particle launches from Position with velocity 700 to 1700 at 20 to 160 degrees,
 			// mostly upward, and Destination is unused.
-			Vector2 er = GetUnitOncircle(Rules.Random(20,160), Rules.Random(700,1700));
-			p.vData3 = new Vector3(er.x, er.y, 0);
+			Vector2 LaunchVelocity = GetUnitOncircle(Rules.Random(20,160), Rules.Random(700,1700));
+			p.vData3 = new Vector3(LaunchVelocity.x, LaunchVelocity.y, 0);
 
 
 			p.bAlive = true;
@@ -389,16 +382,13 @@ namespace QualeVel.Particles {
             float angleRadians;
             float x;
             float y;
-            angleRadians = 0;
-
-            angleRadians = (float)(angleDegrees * Mathf.PI / 180f);
+            angleRadians = angleDegrees * Mathf.PI / 180f;
             x = radius * Mathf.Cos(angleRadians);
             y = radius * Mathf.Sin(angleRadians);
 
 
 
-            Vector2 result = new Vector2(x, y);
-            return result;
+            return new Vector2(x, y);
         }
 
 		
@@ -528,8 +518,8 @@ namespace QualeVel.Particles {
 			p.Sprite.GetComponent<exSprite>().color = C;
 
 			// Random size from 25% to 100%.
-			float Offset = Rules.Random (25, 100) / 100f;
-			p.Sprite.GetComponent<exSprite>().ppfScale = new Vector2(Offset,Offset);
+			float RandomScale = Rules.Random (25, 100) / 100f;
+			p.Sprite.GetComponent<exSprite>().ppfScale = new Vector2(RandomScale,RandomScale);
 			
 			if (angVariance != 0) {
 				angAngle += Rules.Random (-(angVariance / 2), (angVariance / 2));
@@ -619,7 +609,7 @@ namespace QualeVel.Particles {
 					else if (ParticlePool[i].Type == ParticleType.FreeSpliner) {
 						// The final point is read from the target every frame, so the path follows
 						// a moving target. The sprite is placed at z = 1 instead.
-						Vector3 up = iTween.PointOnPath(
+						Vector3 PathPoint = iTween.PointOnPath(
 												                new Vector3[] {
 						                        ParticlePool[i].vData1,
 						                        ParticlePool[i].vData2,
@@ -628,7 +618,7 @@ namespace QualeVel.Particles {
 					                },EasyInOutCirc(ParticlePool[i].Life / ParticlePool[i].fData1) 
 							                );
 						
-						ParticlePool[i].Position = new Vector3(up.x, up.y, 1);
+						ParticlePool[i].Position = new Vector3(PathPoint.x, PathPoint.y, 1);
 					}
 					
 					// Handles updates for the particle type "spliner".
