@@ -242,16 +242,16 @@ namespace QualeVel.Parts
                 }
                 if (!String.IsNullOrEmpty(Animation))
                 {
-                    float diffValue = 0.1f;
+                    float HitLead = 0.1f;
                     // The hit lands 0.1 s (plus the blueprint's HitTimeOffset) before the
                     // animation ends. The tag is parsed with the invariant culture, so "0.2" reads
                     // the same on every locale.
                     if (ParentObject.GetBlueprint().HasTag("HitTimeOffset"))
-                        diffValue += Convert.ToSingle(ParentObject.GetBlueprint().GetTag("HitTimeOffset"), System.Globalization.CultureInfo.InvariantCulture);
+                        HitLead += Convert.ToSingle(ParentObject.GetBlueprint().GetTag("HitTimeOffset"), System.Globalization.CultureInfo.InvariantCulture);
                     // Animation length is in milliseconds. For example, 600 ms with no offset
                     // gives 0.6 - 0.1 = 0.5 s before damage; a negative result is clamped to 0
                     // below.
-                    nDelay = (SpriterAnimationManager.GetAnimation(Animation).Length / 1000.0f) - diffValue;
+                    nDelay = (SpriterAnimationManager.GetAnimation(Animation).Length / 1000.0f) - HitLead;
                     bool bSwapWeapon = false;
                     SpriterAnimationBone.ImageRemapEntry Original = null;
                     // The weapon image is remapped only for the player, for melee animations, for
@@ -364,7 +364,7 @@ namespace QualeVel.Parts
                     Shielded ShieldEffect = CombatObject.GetEffect("Shielded") as Shielded;
                     ShieldEffect.FireEvent(new ActorEvent("ShieldProc"));
                     if (ShieldEffect.DamageReturn > 0)
-                        ParentObject.GetPart<Combat>().Health -= (int)(nDamage * (float)ShieldEffect.DamageReturn);
+                        ParentObject.GetPart<Combat>().Health -= (int)(nDamage * ShieldEffect.DamageReturn);
                 }
             });
         }
@@ -552,8 +552,8 @@ namespace QualeVel.Parts
                     {
                         // Actors are copied first because handlers below may add, remove or
                         // destroy actors in this cell during the loop.
-                        List<Actor> Enum = new List<Actor>(targetCell.Actors);
-                        foreach (Actor Possible in Enum)
+                        List<Actor> CellActors = new List<Actor>(targetCell.Actors);
+                        foreach (Actor Possible in CellActors)
                         {
                             // When the cell has a combat object other than the mover, it decides
                             // the bump, whichever actor is being looped over, and the loop stops.
@@ -567,11 +567,11 @@ namespace QualeVel.Parts
                                 }
                                 else if (ParentObject.IsPlayer() && CombatObject.IsHostile() == false)
                                 {
-                                    Cell ParentObject_CurrentCell = ParentObject.CurrentCell;
-                                    Cell CombatObject_CurrentCell = CombatObject.CurrentCell;
+                                    Cell ParentCell = ParentObject.CurrentCell;
+                                    Cell CombatCell = CombatObject.CurrentCell;
                                     CombatObject.CurrentCell.RemoveActor(CombatObject);
-                                    CombatObject_CurrentCell.AddActor(ParentObject);
-                                    ParentObject_CurrentCell.AddActor(CombatObject);
+                                    CombatCell.AddActor(ParentObject);
+                                    ParentCell.AddActor(CombatObject);
                                     Player.pPhysics.bActed = true;
                                     Player.pPhysics.bMoved = true;;
                                 }
@@ -697,11 +697,11 @@ namespace QualeVel.Parts
                                         PossibleChest.Opened = true;
                                         if(PossibleChest.Type == "TutorialChest")
                                         {
-                                            string PickupLocation = "Equipment:";
+                                            string ItemKind = "Equipment:";
                                             string Sound = "Clang2";
                                             Cell startingCell = Possible.CurrentCell;
                                             Rules.UnlockItem("Pitchfork_Flaming");
-                                            ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints["Pitchfork_Flaming"].GetTag("Image"), new Vector3(startingCell.Center.x, startingCell.Center.y + 32.0f, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32.0f, 5), 0.85f + Rules.Random(1, 5) / 10.0f, Sound, 1.0f, PickupLocation + "Pitchfork_Flaming");
+                                            ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints["Pitchfork_Flaming"].GetTag("Image"), new Vector3(startingCell.Center.x, startingCell.Center.y + 32.0f, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32.0f, 5), 0.85f + Rules.Random(1, 5) / 10.0f, Sound, 1.0f, ItemKind + "Pitchfork_Flaming");
                                             SpriteManager.Instance.SetSprite(Possible.pPhysics.Skeleton.Bones[0].BoneObject, "BaseItemAtlas1,ChestOpen");
                                             bPass = false;
                                         }
@@ -709,9 +709,9 @@ namespace QualeVel.Parts
                                         {
                                             string BlueprintName = "Accessory_AlchemistsVial";
                                             string Sound = "Clang2";
-                                            string pickupLocation = "Equipment:";
+                                            string ItemKind = "Equipment:";
                                             Cell startingCell = Possible.CurrentCell;
-							ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints[BlueprintName].GetTag("Image"), new Vector3(startingCell.Center.x, startingCell.Center.y + 32.0f, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32.0f, 5), 0.85f + Rules.Random(1, 5) / 10.0f, Sound, 1.0f, pickupLocation + BlueprintName);
+							ParticleManager.AddSpliner(ActorFactory.Factory.Blueprints[BlueprintName].GetTag("Image"), new Vector3(startingCell.Center.x, startingCell.Center.y + 32.0f, 5), new Vector3(Player.pPhysics.Position.x, Player.pPhysics.Position.y + 32.0f, 5), 0.85f + Rules.Random(1, 5) / 10.0f, Sound, 1.0f, ItemKind + BlueprintName);
 
                                         }
                                         else if (PossibleChest.Type == "Boss")
@@ -872,8 +872,8 @@ namespace QualeVel.Parts
                                     // After a slip the move fires again in the same direction, so
                                     // the mover slides one more tile when that tile is unoccupied.
                                     // Slides chain across slime until a tile is blocked.
-                                    Cell newCell2 = newCell.GetCellFromDirection(Direction);
-                                    if (newCell2 != null && newCell2.IsUnoccupied())
+                                    Cell SlideCell = newCell.GetCellFromDirection(Direction);
+                                    if (SlideCell != null && SlideCell.IsUnoccupied())
                                     {
                                         bool bOut = ParentObject.FireEvent(E);
                                         Cell.bMutePlayerFootstep = false;

@@ -35,8 +35,8 @@ namespace QualeVel.Parts
 						A.CurrentCell.Bubbles(0);
 						// Needs a Slime part on the same actor; the empty catch swallows a failure
 						// here.
-						String D = ParentObject.GetPart<Slime>().Damage;
-						A.GetPart<Combat>().Health -= Rules.Roll(D);
+						String DamageDice = ParentObject.GetPart<Slime>().Damage;
+						A.GetPart<Combat>().Health -= Rules.Roll(DamageDice);
 						ParentObject.Destroy();
 					}
 				}

@@ -110,7 +110,6 @@ namespace QualeVel.Parts
                 {
                     ParentObject.PlaySpriterAnimation("mushroom people/mushroom_boss_waiting_to_explode_idle");
                     (ParentObject.pPhysics.Skeleton.Bones[0] as SpriterAnimationBone).Animation.AnimateAsLooping = true;
-                    (ParentObject.pPhysics.Skeleton.Bones[0] as SpriterAnimationBone).Animation.AnimateAsLooping = true;
                     ParentObject.pPhysics.bActed = true;
                     return false;
                 }
@@ -145,7 +144,7 @@ namespace QualeVel.Parts
                         // first occluding cell or the map edge.
                         for (int i = 7; (Current != null) && (i > 0); i--)
                         {
-                            if ((Current == null) || Current.IsOccluding())
+                            if (Current.IsOccluding())
                                 break;
 
                             // Copies of the same blueprint, such as split clones, take no damage;

@@ -148,7 +148,6 @@ namespace QualeVel.Parts
 
                                     if (ParentObject.IsHostile())
                                     {
-                                        Directions = string.Empty;
                                         // Grid y grows northward: a player with higher y is N.
                                         if (ParentObject.CurrentCell.x == Player.CurrentCell.x)
                                         {
@@ -186,13 +185,10 @@ namespace QualeVel.Parts
                                                 if (!Current.IsWalkable())
                                                     break;
 
-                                                if (Current == null)
+                                                if (!ParentObject.IsHostile() && !Current.IsVisible())
                                                     break;
 
-                                                if (Current != null && !ParentObject.IsHostile() && !Current.IsVisible())
-                                                    break;
-
-                                                if ((Current != null) && (Current.CombatObject != null) && Current.CombatObject.IsHostile() != ParentObject.IsHostile())
+                                                if ((Current.CombatObject != null) && Current.CombatObject.IsHostile() != ParentObject.IsHostile())
                                                 {
                                                     bUnit = true;
                                                     break;
@@ -461,7 +457,7 @@ namespace QualeVel.Parts
                     return true;
                 }
 
-                if (!string.IsNullOrEmpty(ScriptedMovement) && ScriptedMovement.Length > 0)
+                if (!string.IsNullOrEmpty(ScriptedMovement))
                 {
                     string Next = ScriptedMovement[0].ToString();
                     ScriptedMovement = ScriptedMovement.Substring(1);

@@ -226,8 +226,7 @@ namespace QualeVel.Parts
 
 					if (!ParentObject.IsPlayer())
 					{
-						ActorEvent E2 = new ActorEvent("DealtDamage", "Damage", OldValue - value, "Target", ParentObject);
-						Player.FireEvent(E2);
+						Player.FireEvent(new ActorEvent("DealtDamage", "Damage", OldValue - value, "Target", ParentObject));
 					}
 				}
 				
@@ -309,9 +308,7 @@ namespace QualeVel.Parts
 					// are skipped and death goes ahead.
 					if (ParentObject.FireEvent("CheckBeforeDeath"))
 					{
-						bool Again = ParentObject.FireEvent("BeforeDeath");
-						
-						if (!Again)
+						if (!ParentObject.FireEvent("BeforeDeath"))
 						{
 							//Slapped back alive
 							return;
@@ -376,7 +373,7 @@ namespace QualeVel.Parts
 						}
 
 						//Damage!
-						int DamageThisTurn = OldValue - _Health, DisplayDamage = DamageThisTurn;
+						int DisplayDamage = OldValue - _Health;
 						int SpacingAmount = 42;
 						int XOffset = 0;
 						int TotalHearts = 0;
@@ -459,16 +456,16 @@ namespace QualeVel.Parts
 					// pixels: max 98 with a 10-14 range puts the tick 12 px in, and it stops at
 					// the bar end.
 					float HealthPerPixel = _MaxHealth / 49f;
-					float TargetsDamage = (float)(LastLowDamage + LastHighDamage) / 2f;
+					float AverageDamage = (LastLowDamage + LastHighDamage) / 2f;
 
-					float YourDamage = TargetsDamage / HealthPerPixel;
+					float TickOffset = AverageDamage / HealthPerPixel;
 
-					if (YourDamage > 49f)
+					if (TickOffset > 49f)
 					{
-						YourDamage = 49f;
+						TickOffset = 49f;
 					}
 
-					ParentObject.pPhysics.Skeleton.NamedBones["DamageTick"].Offset = new Vector3(-24f + YourDamage, -14f + Height, -1.1f);
+					ParentObject.pPhysics.Skeleton.NamedBones["DamageTick"].Offset = new Vector3(-24f + TickOffset, -14f + Height, -1.1f);
 					ParentObject.pPhysics.Skeleton.NamedBones["DamageTick"].BoneObject.transform.localScale = new Vector3(1f, 1f, 1f);
 				}
 			}
@@ -588,7 +585,7 @@ namespace QualeVel.Parts
 
 				if (_MaxHealth != 0)
 				{
-					Percent = (float)_Health / (float)_MaxHealth;
+					Percent = (float)_Health / _MaxHealth;
 				}
 
 				// The rounded right end shows only at full health; below that, the middle fill

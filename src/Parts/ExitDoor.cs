@@ -34,7 +34,7 @@ namespace QualeVel.Parts
 
 				if (ShimmerDelay <= 0)
 				{
-					Actor A = ParentObject.CurrentCell.AddActor("DoorShimmer");
+					ParentObject.CurrentCell.AddActor("DoorShimmer");
 
 					bShimmer = true;
 				}
