@@ -23,16 +23,16 @@ namespace QualeVel.Parts
 		{
 			if (E.ID == "PlayerEnteringCell")
 			{
-				string g = "Jar";
+				string LootTable = "Jar";
 				// An empty TableAward means the plain "Jar" loot table is used; otherwise the
 				// named table is used and the lucky coin state is reset.
 				if (TableAward != String.Empty)
 				{ 
 					ViewUseItem.LuckyCoinState = 0;
-					g = "Table:" + TableAward;
+					LootTable = "Table:" + TableAward;
 				}
 				// GoldAward is a dice string; the default "0" rolls no gold.
-				AdventureController.Controller.SpawnLoot(ParentObject.CurrentCell, Rules.Roll(GoldAward), g);
+				AdventureController.Controller.SpawnLoot(ParentObject.CurrentCell, Rules.Roll(GoldAward), LootTable);
 
 				
 				// Six shards, two of each of three sprites, fly from the player's cell; N picks

@@ -150,32 +150,32 @@ namespace QualeVel.Parts
                             int n = Rules.Roll(Number);
                             // A shared batch id tags every creature spawned from this pile so they
                             // can be found as a group.
-                            string g = Guid.NewGuid().ToString();
+                            string BatchID = Guid.NewGuid().ToString();
                             foreach (Cell c in Cells)
                             {
                                 if (c.IsUnoccupied())
                                 {
                                     // The creature type follows difficulty; any difficulty other
-                                    // than Savage, Hard or Easy leaves z null.
-                                    Actor z = null;
+                                    // than Savage, Hard or Easy leaves Mushroom null.
+                                    Actor Mushroom = null;
 									if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Savage)
 									{
-										z = ActorFactory.CreateActor(CreatureSavage);
+										Mushroom = ActorFactory.CreateActor(CreatureSavage);
 									}
 									if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Hard)
 									{
-										z = ActorFactory.CreateActor(CreatureHard);
+										Mushroom = ActorFactory.CreateActor(CreatureHard);
 									}
 									if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Easy)
 									{
-                                    	z = ActorFactory.CreateActor(CreatureEasy);
+                                    	Mushroom = ActorFactory.CreateActor(CreatureEasy);
 									}
-                                    c.AddActor(z);
+                                    c.AddActor(Mushroom);
                                     // New mushrooms cannot attack on the turn they pop out.
-                                    z.GetPart<Brain>().bAttackSurpressed = true;
-                                    AdventureController.Controller.AddActiveActor(z, true);
-                                    z.Property.Add("SpawnBatch", g);
-                                    LeanTween.scalefrom(z.pPhysics.Skeleton.Bones[0].BoneObject, new Vector3(0, 0, 0), 1);
+                                    Mushroom.GetPart<Brain>().bAttackSurpressed = true;
+                                    AdventureController.Controller.AddActiveActor(Mushroom, true);
+                                    Mushroom.Property.Add("SpawnBatch", BatchID);
+                                    LeanTween.scalefrom(Mushroom.pPhysics.Skeleton.Bones[0].BoneObject, new Vector3(0, 0, 0), 1);
                                     n--;
                                     if (n <= 0)
                                     {

@@ -36,8 +36,8 @@ namespace QualeVel.Parts
 				foreach (string d in Rules.OrdinalDirections)
 				{
 					Cell c = ParentObject.CurrentCell.GetCellFromDirection(d);
-					int o = 6;
-					while (c != null && (c.Wall == (int)Cell.WallType.Empty || c.Wall == (int)Cell.WallType.Column) && o > 0)
+					int Range = 6;
+					while (c != null && (c.Wall == (int)Cell.WallType.Empty || c.Wall == (int)Cell.WallType.Column) && Range > 0)
 					{
 						if (c != ParentObject.CurrentCell)
 						{
@@ -45,13 +45,12 @@ namespace QualeVel.Parts
 							{
 								// Damage is rolled separately for each creature hit, 4 to 7 by
 								// default.
-								int b = Rules.Roll(Damage);
-								c.CombatObject.GetPart<Combat>().Health -= b;
+								c.CombatObject.GetPart<Combat>().Health -= Rules.Roll(Damage);
 							}
 							c.Flames();
 						}
 						c = c.GetCellFromDirection(d);
-						o--;
+						Range--;
 					}
 				}
 				ParentObject.Destroy();

@@ -48,22 +48,22 @@ namespace QualeVel.Parts
 					{
 						if (c.IsUnoccupied() && c.IsWalkable())
 						{
-							Actor a2 = null;
+							Actor Wisp = null;
 							if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Hard)
 							{
-								a2 = ActorFactory.CreateActor("Wisp_HARD");
+								Wisp = ActorFactory.CreateActor("Wisp_HARD");
 							}
 							else if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Savage)
 							{
-								a2 = ActorFactory.CreateActor("Wisp_SAVAGE");
+								Wisp = ActorFactory.CreateActor("Wisp_SAVAGE");
 							}
 							else
 							{
-								a2 = ActorFactory.CreateActor("Wisp_EASY");
+								Wisp = ActorFactory.CreateActor("Wisp_EASY");
 							}
-							c.AddActor(a2);
+							c.AddActor(Wisp);
 							// Wisps fade in from transparent grey over one second.
-							iTween.ColorFrom(a2.pPhysics.Skeleton.Bones[0].BoneObject, new Color(0.5f, 0.5f, 0.5f, 0), 1);
+							iTween.ColorFrom(Wisp.pPhysics.Skeleton.Bones[0].BoneObject, new Color(0.5f, 0.5f, 0.5f, 0), 1);
 							n--;
 							if (n <= 0)
 							{

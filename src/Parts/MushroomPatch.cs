@@ -38,12 +38,12 @@ namespace QualeVel.Parts
 					{
 						if (c.IsUnoccupied())
 						{
-							Actor o = c.AddActor(ActorFactory.CreateActor(Creature));
+							Actor Mushroom = c.AddActor(ActorFactory.CreateActor(Creature));
 							// Mushrooms spawn unable to attack right away and are made active at
 							// once. At most Number ("1d3") spawn, limited by free adjacent cells.
-							o.GetPart<Brain>().bAttackSurpressed = true;
-							AdventureController.Controller.AddActiveActor(o, true);
-							LeanTween.scalefrom(o.pPhysics.Skeleton.Bones[0].BoneObject, new Vector3(0, 0, 0), 1);
+							Mushroom.GetPart<Brain>().bAttackSurpressed = true;
+							AdventureController.Controller.AddActiveActor(Mushroom, true);
+							LeanTween.scalefrom(Mushroom.pPhysics.Skeleton.Bones[0].BoneObject, new Vector3(0, 0, 0), 1);
 							n--;
 							if (n <= 0)
 							{

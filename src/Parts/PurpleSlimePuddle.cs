@@ -41,22 +41,22 @@ namespace QualeVel.Parts
 				List<Actor> ActiveTargets = new List<Actor>();
 				this.SlimeBolt(C,ActiveTargets);
 				// Falls back to EasyDamage when the difficulty name matches none of the three.
-				String D = this.EasyDamage;
+				String DamageDice = this.EasyDamage;
 				if (Rules.GetDifficulty() == "Easy")
 				{
-					D = this.EasyDamage;
+					DamageDice = this.EasyDamage;
 				}
 				if (Rules.GetDifficulty() == "Hard")
 				{
-					D = this.HardDamage;
+					DamageDice = this.HardDamage;
 				}
 				if (Rules.GetDifficulty() == "Savage")
 				{
-					D = this.SavageDamage;
+					DamageDice = this.SavageDamage;
 				}
-				foreach (Actor O in ActiveTargets)
+				foreach (Actor Target in ActiveTargets)
 				{
-					O.GetPart<Combat>().Health -= Rules.Roll(D);
+					Target.GetPart<Combat>().Health -= Rules.Roll(DamageDice);
 				}
 			}
 			else
@@ -81,7 +81,6 @@ namespace QualeVel.Parts
 				SoundManager.PlaySound("crackle",false,0.2f,0.2f);
 				List<Cell> Path = new List<Cell>();
 				List<UnityEngine.Vector3> DrawPath = new List<UnityEngine.Vector3>();
-				int Count = 0;
 				while (Length > 0)
 				{
 					Path.Add(C);
@@ -114,10 +113,10 @@ namespace QualeVel.Parts
 					Boolean Found = false;
 					foreach (String dir in Dirs)
 					{
-						Cell C2 = C.GetCellFromDirection(dir);
-						if (C2 != null && C2.IsWalkable() && !Path.Contains(C2))
+						Cell NextCell = C.GetCellFromDirection(dir);
+						if (NextCell != null && NextCell.IsWalkable() && !Path.Contains(NextCell))
 						{
-							C = C2;
+							C = NextCell;
 							Found = true;
 							break;
 						}
@@ -127,7 +126,6 @@ namespace QualeVel.Parts
 						break;
 					}
 					Length--;
-					Count++;
 				}
 				// One cell cannot be drawn as a bolt, so a walk that never left the start cell
 				// shows nothing.

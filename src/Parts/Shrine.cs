@@ -36,9 +36,9 @@ namespace QualeVel.Parts
 		{
 			if (E.ID == "EnteredCell")
 			{
-				// Marks the shrine's own cell as a wall of type 5 when it is placed, so actors
-				// bump into it rather than stepping onto it.
-				this.ParentObject.CurrentCell.Wall = 5;
+				// Marks the shrine's own cell as a column when it is placed, so actors bump into
+				// it rather than stepping onto it.
+				this.ParentObject.CurrentCell.Wall = (int)Cell.WallType.Column;
 				return true;
 			}
 			
@@ -74,7 +74,7 @@ namespace QualeVel.Parts
 					// the drum sound start first.
 					Player.After(0.3f,delegate
 					{
-						Boolean bBob = false;
+						Boolean bBuff = false;
 						// Rules.Random(1,9) must cover every branch below; each value from 1 to 9
 						// has exactly one outcome.
 						int rand = Rules.Random(1,9);
@@ -117,12 +117,11 @@ namespace QualeVel.Parts
 							Player.GetPart<Combat>().Health = Player.GetPart<Combat>()._MaxHealth;
 							AdventureController.Controller.Stamina = AdventureController.Controller.MaxStamina;
 							// Only this outcome plays the buff overlay at the end of the delegate.
-							bBob = true;
+							bBuff = true;
 						}
 						if (rand == 5)
 						{
 							ViewEffects.FloatingBannerText("Your prayers are answered with the wonder of pottery.",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
-							int count = 0;
 							foreach (Cell c in Player.CurrentCell.GetAdjacentCells(7))
 							{
 								// Boss doors are excluded, so this outcome can never remove a boss
@@ -133,19 +132,18 @@ namespace QualeVel.Parts
 									// jar from the same encounter.
 									c.CombatObject.Destroy();
 									c.AddActor(EncounterManager.Encounters["ScrollTransmuteJars"].Generate()[0]);
-									count++;
 								}
 							}
-							int count2 = 0;
+							int ExtraJars = 0;
 							// Then up to 3 more jars go on unoccupied cells within radius 4;
-							// count2 stops it at 3 even when more cells are free.
+							// ExtraJars stops it at 3 even when more cells are free.
 							foreach (Cell c in Player.CurrentCell.GetAdjacentCells(4))
 							{
 								if (c.IsUnoccupied())
 								{
 									c.AddActor(EncounterManager.Encounters["ScrollTransmuteJars"].Generate()[0]);
-									count2++;
-									if (count2 >= 3)
+									ExtraJars++;
+									if (ExtraJars >= 3)
 									{
 										break;
 									}
@@ -156,8 +154,8 @@ namespace QualeVel.Parts
 						if (rand == 6)
 						{
 							// Sub-roll from 1 to 4; each value has its own branch below.
-							int rand2 = Rules.Random(1,4);
-							if (rand2 == 1)
+							int CompanionRoll = Rules.Random(1,4);
+							if (CompanionRoll == 1)
 							{
 								ViewEffects.FloatingBannerText("Your prayers are answered with slimy companionship!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								// Savage is checked by name first, so the CurrentDifficulty enum
@@ -224,7 +222,7 @@ namespace QualeVel.Parts
 									Place(Rules.Random(0,1),"BigIceSlime_SAVAGE");
 								}
 							}
-							if (rand2 == 2)
+							if (CompanionRoll == 2)
 							{
 								ViewEffects.FloatingBannerText("Your prayers are answered with creepy companionship!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Easy)
@@ -249,7 +247,7 @@ namespace QualeVel.Parts
 									Place(Rules.Random(1,2),"IceSpider_SAVAGE");
 								}
 							}
-							if (rand2 == 3)
+							if (CompanionRoll == 3)
 							{
 								ViewEffects.FloatingBannerText("Your prayers are answered with the companionship of frogs!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Easy)
@@ -268,7 +266,7 @@ namespace QualeVel.Parts
 									Place(Rules.Random(1,2),"PurpleFrog_SAVAGE");
 								}
 							}
-							if (rand2 == 4)
+							if (CompanionRoll == 4)
 							{
 								ViewEffects.FloatingBannerText("Your prayers are answered with the companionship of goats!",UnityEngine.Color.white,new UnityEngine.Color(220/255f,1f,1f));
 								if (AdventureController.CurrentDifficulty == AdventureController.DungeonDifficulty.Easy)
@@ -301,12 +299,12 @@ namespace QualeVel.Parts
 							// Converts the shrine's world position to screen space and then into
 							// UI-camera space, so the stars start over the shrine and fly to the
 							// XP bar button.
-							UnityEngine.Vector3 v = UnityEngine.GameObject.Find("Main Camera").GetComponent<UnityEngine.Camera>().WorldToScreenPoint(this.ParentObject.pPhysics.Position);
-							UnityEngine.Vector3 v2 = UnityEngine.GameObject.Find("_UICamera").GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(v);
-							UnityEngine.Vector3 v3 = ViewManager.Manager.GetView<ViewDungeon>()["XPBar"]["Frame"].Elements["ButtonFace"].transform.position;
+							UnityEngine.Vector3 ScreenPoint = UnityEngine.GameObject.Find("Main Camera").GetComponent<UnityEngine.Camera>().WorldToScreenPoint(this.ParentObject.pPhysics.Position);
+							UnityEngine.Vector3 StarStart = UnityEngine.GameObject.Find("_UICamera").GetComponent<UnityEngine.Camera>().ScreenToWorldPoint(ScreenPoint);
+							UnityEngine.Vector3 XPBarPosition = ViewManager.Manager.GetView<ViewDungeon>()["XPBar"]["Frame"].Elements["ButtonFace"].transform.position;
 							for (int i = 0; i < 8; i++)
 							{
-								QualeVel.Particles.ParticleManager.AddSplinerUnhinged("AdventureUIAtlas1,BigStar",v2,v3,0.75f,"Ping",0.0f);
+								QualeVel.Particles.ParticleManager.AddSplinerUnhinged("AdventureUIAtlas1,BigStar",StarStart,XPBarPosition,0.75f,"Ping",0.0f);
 							}
 							// The XP is granted right away; the 8 particles are only visual.
 							AdventureController.Controller.GrantXP(Rules.Random(110,250));
@@ -332,7 +330,7 @@ namespace QualeVel.Parts
 							}
 							Player.PlaySound("Coin");
 						}
-						if (bBob)
+						if (bBuff)
 						{
 							Player.PlayOneoffOverlayAnimation("buff animation/buff_animation_start",0.0f,new UnityEngine.Vector3(0,0,-50),delegate
 							{
@@ -361,8 +359,7 @@ namespace QualeVel.Parts
 			// from rolling again.
 			if (bInitial && ActorFactory.Factory.Blueprints[Blueprint].HasTag("SpecialJar"))
 			{
-				int bonusPercentage = 0;
-				bonusPercentage = (Rules.GetUpgradeLevel("JARS") * 20);
+				int bonusPercentage = Rules.GetUpgradeLevel("JARS") * 20;
 				if (Rules.Random(1,100) <= bonusPercentage)
 				{
 					Place(1,Blueprint,false);

@@ -25,15 +25,15 @@ namespace QualeVel.Parts
         {
             // Stage 0 is the untriggered state; the scene starts once the player stands on row 14
             // or beyond. A null cell, such as before the player is placed, never triggers it.
-            if ((int)_Stage == 0 && Player.CurrentCell != null && Player.CurrentCell.y >= 14)
+            if (_Stage == SurmaSequenceStage.Start && Player.CurrentCell != null && Player.CurrentCell.y >= 14)
             {
                 ViewManager.Manager.ShowChat("OldCapUkku", null, delegate()
                 {
                     Actor A = Player.CurrentCell.ParentMap.FindObject("FrozenSurma");
                     // The cell is kept before removal so Sproggi appears exactly where the frozen
                     // actor stood.
-                    Cell next = A.CurrentCell;
-                    next.RemoveActor(A);
+                    Cell SurmaCell = A.CurrentCell;
+                    SurmaCell.RemoveActor(A);
 
                     // The bone object keeps being tweened after the actor leaves the cell: it
                     // fades in 2 seconds, spins in 3 and drifts far off screen over 5, so the exit
@@ -42,7 +42,7 @@ namespace QualeVel.Parts
                     LeanTween.rotate(A.pPhysics.Skeleton.Bones[0].BoneObject, new Vector3(0, 0, 1000), 3.0f);
                     LeanTween.moveby(A.pPhysics.Skeleton.Bones[0].BoneObject, new Vector3(10000, 10000), 5.0f);
 
-                    next.AddActor("Sproggi");
+                    SurmaCell.AddActor("Sproggi");
 
                     ViewEffects.FloatingBannerText("Sproggi's mushroom costume falls off!", new Color(1, 1, 1, 1), new Color(1, 1, 1, 1));
 

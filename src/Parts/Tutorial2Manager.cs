@@ -60,7 +60,7 @@ namespace QualeVel.Parts
 		public void NextStage()
 		{
 			// Steps to the next stage by integer value, so stages must be consecutive enum values.
-			Stage = (Tutorial2Stage)((int)Stage+1);
+			Stage++;
 			Update();
 		}
 

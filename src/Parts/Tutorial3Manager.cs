@@ -44,13 +44,13 @@ namespace QualeVel.Parts
 						Actor A = ActorFactory.Factory.CreateObject("YellowTutorialArrow");
 						GameObject GO = A.GetShell();
 						GO.name = "YellowTutorialArrow";
-						GameObject poke = ViewManager.Manager["Dungeon"]["Look"].Elements["ButtonFace"];
-						if (poke == null)
+						GameObject LookButton = ViewManager.Manager["Dungeon"]["Look"].Elements["ButtonFace"];
+						if (LookButton == null)
 						{
 							Debug.LogError("Couldn't find poke");
 						}
 						// Places the arrow beside the Look button's face.
-						GO.transform.position = poke.transform.position + new Vector3(-40.0f, -32f, -1f);
+						GO.transform.position = LookButton.transform.position + new Vector3(-40.0f, -32f, -1f);
 						A.pPhysics.Skeleton.Flip = SkeletonAnimationFlipSetting.Flipped;
 						ViewManager.Manager.ShowChat("LookingGlassTutorialb", null, () => {
 							Debug.Log("Destroying");
