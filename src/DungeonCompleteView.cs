@@ -3,8 +3,8 @@ using UnityEngine;
 namespace QualeVel
 {
     /// <summary>
-    /// Results screen shown when a dungeon run ends; FinishState selects won, lost or fled text, sound,
-    /// buttons and which button starts selected.
+    /// Results screen shown when a dungeon run ends; FinishState selects won, lost or fled text,
+    /// sound, buttons and which button starts selected.
     /// </summary>
     class DungeonCompleteView : View
     {
